@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Solmedex.CustomRenders
+{
+    public partial class IncomingViewCell : ViewCell
+    {
+        public IncomingViewCell()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Solmedex.CustomRenders
+{
+    public class MyEntry:Entry
+    {
+        public MyEntry()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Solmedex.Teacher
+{
+    public partial class ScorePage : ContentPage
+    {
+        public ScorePage()
+        {
+            InitializeComponent();
+        }
+    }
+}

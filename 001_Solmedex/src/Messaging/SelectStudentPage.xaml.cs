@@ -1,0 +1,176 @@
+using Solmedex.Helpers;
+using Solmedex.Model.Class;
+using Solmedex.Model.Views;
+using Solmedex.Services;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace Solmedex.Messaging
+{
+    public partial class SelectStudentPage : ContentPage
+    {
+        private List<Recipient> RecipientList { get; set; }
+        private List<Recipient> FirstRecipientList { get; set; }
+
+        public bool FooterIsVisible { get; private set; }
+
+        private bool _firstAppearance = true;
+        INavigation navi;
+        private TaskCompletionSource<List<Recipient>> _tcs = null;
+
+        bool checkAll = false;
+
+        public string ClassID;
+        public SelectStudentPage(List<Recipient> recipients, INavigation navpage, string clsID)
+        {
+            InitializeComponent();
+
+            navi = navpage;
+            FirstRecipientList = recipients;
+            ClassID = clsID;
+        }
+
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+
+            if (_firstAppearance)
+            {
+                _firstAppearance = false;
+
+                var current = Connectivity.NetworkAccess;
+                if (current == NetworkAccess.Internet)
+                {
+                    await GetStudents();
+                }
+                else
+                {
+                    string messsge = "اینترنت شما قطع است";
+                    DependencyService.Get<IMessage>().ShortTime(messsge);
+                }
+
+
+
+
+
+            }
+        }
+
+
+        async System.Threading.Tasks.Task GetStudents()
+        {
+            try
+            {
+                FooterIsVisible = false;
+                DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
+                DependencyService.Get<ILodingPageService>().ShowLoadingPage();
+                ApiTeacher apiTeacher = new ApiTeacher();
+
+                List<Registration> students =
+                    await apiTeacher.SelectAllRegistrationAsync(ClassID, Settings.AccessToken);
+
+                if (students.Count == 0)
+                {
+                    FooterIsVisible = true;
+                }
+
+                RecipientList = new List<Recipient>();
+
+
+                if (students.Count > 0)
+                {
+                    foreach (var item in students)
+                    {
+                        if (item.Student_UserID .HasValue)
+                        {
+                            RecipientList.Add(new Recipient
+                            {
+                                Checked = false,
+                                Course_Name = item.Course_Name,
+                                Full_Name = item.Student_FName + " " + item.Student_LName,
+                                User_ID = item.Student_UserID
+                            });
+                        }                        
+
+                    }
+                }
+                else
+                {
+                    FooterIsVisible = true;
+                }
+
+                ClassesListView.ItemsSource = RecipientList;
+
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+            }
+            catch (Exception ex)
+            {
+
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                if (ex.Message.Contains("401"))
+                {
+                    await Navigation.PushAsync(new Login());
+                }
+
+                else
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+            }
+
+
+
+        }
+
+        void Handle_Clicked_2(object sender, System.EventArgs e)
+        {
+
+            Recipient recipient = (Recipient)(sender as Button).CommandParameter;
+            recipient.Checked = !recipient.Checked;
+            Recipient tmp = RecipientList.FirstOrDefault<Recipient>(x => x.User_ID == recipient.User_ID);
+            if (tmp != null)
+            {
+                int index = RecipientList.IndexOf(tmp);
+                RecipientList[index] = recipient;
+            }
+        }
+        private async void BtnOK_Clicked(object sender, EventArgs e)
+        {
+            await navi.PopModalAsync();
+            List<Recipient> Selecteds = new List<Recipient>();
+            foreach (var item in RecipientList)
+            {
+                if (item.Checked)
+                {
+                    Selecteds.Add(item);
+                }
+            }
+            _tcs?.SetResult(Selecteds);
+
+        }
+        public async System.Threading.Tasks.Task<List<Recipient>> Show()
+        {
+            _tcs = new TaskCompletionSource<List<Recipient>>();
+            await navi.PushModalAsync(this);
+            return await _tcs.Task;
+        }
+
+        private async void Handle_Clicked_1(object sender, EventArgs e)
+        {
+            await navi.PopModalAsync();
+
+            _tcs?.SetResult(FirstRecipientList);
+        }
+
+        private void btnSelectAll_Clicked(object sender, EventArgs e)
+        {
+            if (RecipientList.Count > 0)
+            {
+                checkAll = !checkAll;
+                RecipientList.ToList().ForEach(c => c.Checked = checkAll);
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Solmedex.Models;
+using Solmedex.Registers;
+
+namespace Solmedex.Student
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class WaitingInfo : TabbedPage
+    {
+
+        public WaitingInfo()
+        {
+            InitializeComponent();
+        }
+
+        void Handle_CurrentPageChanged(object sender, System.EventArgs e)
+        {
+            this.Title = this.CurrentPage.Title;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Solmedex
+{
+    public class DownloadEventArgs : EventArgs
+    {
+        public bool FileSaved = false;
+
+        public DownloadEventArgs(bool fileSaved)
+        {
+            FileSaved = fileSaved;
+        }
+    }
+
+}

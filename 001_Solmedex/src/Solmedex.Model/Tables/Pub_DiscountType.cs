@@ -1,0 +1,16 @@
+namespace Solmedex.Model.Tables
+{
+	public class Pub_DiscountType
+	{
+		public long DiscountType_ID { get; set; }
+		public long DiscountType_Company_Ref { get; set; }
+		public long? DiscountType_Branch_Ref { get; set; }
+		public string DiscountType_Name { get; set; }
+		public int DiscountType_Type  { get; set; }
+		public float DiscountType_Amount  { get; set; }
+		public string DiscountType_Description { get; set; }
+		public string DiscountType_Code { get; set; }
+		public bool DiscountType_Active  { get; set; }
+		public long? UserDiscountRel_ID { get; set; }
+	}
+}

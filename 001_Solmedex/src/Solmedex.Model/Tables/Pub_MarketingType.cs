@@ -1,0 +1,10 @@
+namespace Solmedex.Model.Tables
+{
+	public class Pub_MarketingType
+	{
+		public long MarketingType_ID { get; set; }
+		public long MarketingType_Company_Ref { get; set; }
+		public long? MarketingType_Branch_Ref { get; set; }
+		public string MarketingType_Name { get; set; }
+	}
+}

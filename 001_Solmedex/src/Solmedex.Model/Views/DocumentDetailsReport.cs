@@ -1,0 +1,29 @@
+using System;
+
+namespace Solmedex.Model.Views
+{
+  public class DocumentDetailsReport
+  {
+    public int DocumentDtl_Count { get; set; }
+    public int DocumentDtl_AddedTax { get; set; }
+    public decimal DocumentDtl_UnitPrice { get; set; }
+    public decimal DocumentDtl_Discount { get; set; }
+    public decimal DocumentDtl_FinalPrice { get; set; }
+    public DateTime Document_Date { get; set; }
+    public long DocumentDtl_ID { get; set; }
+    public long DocumentDtl_Document_Ref { get; set; }
+    public long? DocumentDtl_Storage_Ref { get; set; }
+    public long? DocumentDtl_DocumentDtl_Ref { get; set; }
+    public long? DocumentDtl_OrderDtl_Ref { get; set; }
+    public long DocumentDtl_Stuff_Ref { get; set; }
+
+    public long Document_Number { get; set; }
+    public string DocumentDtl_Description { get; set; }
+    public string Stuff_Code { get; set; }
+    public string Stuff_Name { get; set; }
+    public string Customer_FName { get; set; }
+    public string Customer_LName { get; set; }
+    public string Branch_Name { get; set; }
+
+  }
+}

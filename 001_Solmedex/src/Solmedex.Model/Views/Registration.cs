@@ -1,0 +1,97 @@
+using Solmedex.Model.Entities;
+using System;
+
+namespace Solmedex.Model.Views
+{
+    public class Registration
+    {
+        public long Registration_ID { get; set; }
+        public long Registration_Class_Ref { get; set; }
+        public long Registration_Student_Ref { get; set; }
+        public System.DateTime Registration_RegDate { get; set; }
+        public decimal Registration_Salary { get; set; }
+        public decimal Registration_SessionSalary { get; set; }
+        public int Registration_SessionCount { get; set; }
+        public bool Registration_Canceled { get; set; }
+        public Nullable<System.DateTime> Registration_CancelDate { get; set; }
+        public string Registration_CancelDesc { get; set; }
+        public decimal Registration_CancelWage { get; set; }
+        public string Registration_Description { get; set; }
+        public int Registration_Tax { get; set; }
+        public int Registration_ForceTax { get; set; }
+        public Nullable<long> Registration_User_Ref { get; set; }
+        public Nullable<long> Registration_Exam_Ref { get; set; }
+        public Nullable<long> Registration_ExamScore_Ref { get; set; }
+        public float Registration_Score { get; set; }
+        public bool Registration_Suspended { get; set; }
+        public bool Registration_IsCompany { get; set; }
+        public bool Registration_Ok { get; set; }
+        public bool Registration_FromWeb { get; set; }
+        public decimal Registration_OrgSalary { get; set; }
+        public float Registration_Unit { get; set; }
+        public decimal Registration_Remain { get; set; }
+        public decimal Registration_Return { get; set; }
+        public decimal Registration_Paid { get; set; }
+        public decimal Registration_Stuff { get; set; }
+        public decimal Registration_FinalSalary { get; set; }
+        public char Registration_Condition { get; set; }
+        public string Class_Title { get; set; }
+        public string Class_Property { get; set; }
+        public Nullable<System.DateTime> Class_BeginDate { get; set; }
+        public Nullable<System.DateTime> Class_MidTermDate { get; set; }
+        public Nullable<System.DateTime> Class_EndDate { get; set; }
+        public Nullable<System.DateTime> Class_ExamDate { get; set; }
+        public int Class_Capacity { get; set; }
+        public int Class_SessionCount { get; set; }
+        public int Class_Duration { get; set; }
+        public decimal Class_Salary { get; set; }
+        public decimal Class_SessionSalary { get; set; }
+        public string Class_Description { get; set; }
+        public int Class_Sex { get; set; }
+        public long Class_Department_Ref { get; set; }
+        public long Class_Term_Ref { get; set; }
+        public long Class_Course_Ref { get; set; }
+        public long Class_ClassType_Ref { get; set; }
+        public string Class_Times { get; set; }
+        public string Class_Rooms { get; set; }
+        public long CourseGroup_ID { get; set; }
+        public string CourseGroup_Name { get; set; }
+        public string ClassType_Name { get; set; }
+        public string Course_Name { get; set; }
+        public string Course_LName { get; set; }
+        public string Student_NCode { get; set; }
+        public string Student_FName { get; set; }
+        public string Student_LName { get; set; }
+        public string Student_LFName { get; set; }
+        public string Student_LLName { get; set; }
+        public string Student_Picture { get; set; }
+        public string Student_Father { get; set; }
+        public string Student_Code { get; set; }
+        public string Student_Phone { get; set; }
+        public string Student_Mobile { get; set; }
+        public string Student_FatherPhone { get; set; }
+        public string Student_MotherMobile { get; set; }
+        public Nullable<Guid> Student_UserID { get; set; }
+        public string Department_Name { get; set; }
+        public long Class_Branch_Ref { get; set; }
+        public long Teacher_ID { get; set; }
+        public string Teacher_Code { get; set; }
+        public string Teacher_NCode { get; set; }
+        public string Teacher_Picture { get; set; }
+        public string Teacher_FName { get; set; }
+        public string Teacher_LName { get; set; }
+        public string Teacher_LFName { get; set; }
+        public string Teacher_LLName { get; set; }
+        public Nullable<Guid> Teacher_UserID { get; set; }
+        public string Branch_Name { get; set; }
+        public string Branch_LName { get; set; }
+        public string Term_Name { get; set; }
+        public string Term_LName { get; set; }
+        public string User_FName { get; set; }
+        public string User_LName { get; set; }
+        public Nullable<long> Transfer_Class_Ref { get; set; }
+        public int Document_Number { get; set; }
+    
+        public string TeacherFullName { get => $"{Teacher_FName} {Teacher_LName}"; }
+    }
+}

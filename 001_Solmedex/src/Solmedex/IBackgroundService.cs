@@ -1,0 +1,7 @@
+namespace Solmedex
+{
+    public interface IBackgroundService
+    {
+        void start();
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Solmedex
+{
+    public interface ILodingPageService
+    {
+        void InitLoadingPage(ContentPage loadingIndicatorPage = null);
+        void ShowLoadingPage();
+        void HideLoadingPage();
+    }
+}

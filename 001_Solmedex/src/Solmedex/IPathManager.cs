@@ -1,0 +1,8 @@
+namespace Solmedex
+{
+    public interface IPathManager
+    {
+        void SetLayoutRTL();
+        void SetLayoutLTR();
+    }
+}

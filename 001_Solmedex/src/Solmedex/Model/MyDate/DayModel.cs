@@ -1,0 +1,7 @@
+namespace Solmedex.Model.MyDate
+{
+    public class DayModel
+    {
+        public int DayNumber { get; set;}
+    }
+}

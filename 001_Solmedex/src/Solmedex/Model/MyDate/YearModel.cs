@@ -1,0 +1,7 @@
+namespace Solmedex.Model.MyDate
+{
+    public class YearModel
+    {
+        public int YearNumber { get; set; }
+    }
+}

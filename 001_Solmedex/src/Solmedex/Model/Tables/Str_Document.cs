@@ -1,0 +1,38 @@
+using System;
+
+namespace Solmedex.Model.Tables
+{
+    public class Str_Document
+    {
+        public long Document_ID { get; set; }
+        public long Document_Branch_Ref { get; set; }
+        public long Document_Year_Ref { get; set; }
+        public long? Document_Storage_Ref { get; set; }
+        public long Document_DocumentKind_Ref { get; set; }
+        public long? Document_Customer_Ref { get; set; }
+        public long? Document_Department_Ref { get; set; }
+        public long? Document_Term_Ref { get; set; }
+        public long? Document_Registration_Ref { get; set; }
+        public long? Document_WaitingList_Ref { get; set; }
+        public long? Document_User_Ref { get; set; }
+        public long? Document_Document_Ref { get; set; }
+        public long? Document_Order_Ref { get; set; }
+        public byte Document_Kind { get; set; }
+        public long Document_Number { get; set; }
+        public long Document_FNumber { get; set; }
+        public DateTime Document_Date { get; set; }
+        public string Document_Description { get; set; }
+        public bool Document_Cancel { get; set; }
+        public bool Document_Archive { get; set; }
+        public decimal Document_Fare { get; set; }
+        public decimal Document_Prepayment { get; set; }
+        public decimal Document_Discount { get; set; }
+        public int Document_PercDiscount { get; set; }
+        public byte Document_ReceiveType { get; set; }
+        public byte Document_ReceiveStatus { get; set; }
+        public string Document_TrackingCode { get; set; }
+        public decimal Document_Remain { get; set; }
+        public bool Document_Ok { get; set; }
+        public bool Document_FromWeb { get; set; }
+    }
+}
