@@ -48,7 +48,7 @@ namespace Solmedex.Admin
         {
             try
             {
-                DependencyService.Get<ILodingPageService>().InitLoadingPage(new Loading.LoadingIndicatorPage1());
+                DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
                 ApiBase api = new ApiBase();
                 var company = await api.SelectDefaultCompanyAsync();
@@ -70,12 +70,12 @@ namespace Solmedex.Admin
                 return;
             if ((sender as Frame) == btnAllBranch)
             {
-                await masterDetail.Detail.Navigation.PushAsync(new View.AllBranchReport());
+                await masterDetail.Detail.Navigation.PushAsync(new AllBranchReport());
             }
 
             if ((sender as Frame) == btnOneBranch)
             {
-                await masterDetail.Detail.Navigation.PushAsync(new View.BranchListPage());
+                await masterDetail.Detail.Navigation.PushAsync(new BranchListPage());
             }
         }
         #endregion

@@ -156,7 +156,7 @@ namespace Solmedex.Student
                             }
                         }
                     };
-                    downloader.StartDownloading(saveToGallery: true);
+                    downloader.StartDownloading(mobileNetworkAllowed: true);
                 }
 
             }

@@ -6,7 +6,7 @@ using Xamarin.Forms.Xaml;
 
 namespace Solmedex.Student
 {
-    public partial class FreeExamDtlTab : TabbedPage
+    public partial class FreeExamDtlTab : Xamarin.Forms.TabbedPage
     {
 
         public string FID { get; set; }

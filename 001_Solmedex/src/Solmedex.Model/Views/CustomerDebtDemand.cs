@@ -1,0 +1,8 @@
+namespace Solmedex.Model.Views
+{
+    public class CustomerDebtDemand
+    {
+        public decimal Result { get; set; }
+        public decimal Credit { get; set; }
+    }
+}

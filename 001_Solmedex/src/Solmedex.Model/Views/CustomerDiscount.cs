@@ -1,0 +1,6 @@
+namespace Solmedex.Model.Views
+{
+    public class CustomerDiscount
+    {
+    }
+}

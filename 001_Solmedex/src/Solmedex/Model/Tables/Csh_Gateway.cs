@@ -1,0 +1,8 @@
+namespace Solmedex.Model.Tables
+{
+    public class Csh_Gateway
+    {
+        public long Gateway_ID { get; set; }
+        public string Gateway_Name { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Solmedex.Model.Tables
+{
+    public class Csh_OnlinePayment
+    {
+        public bool OnlinePayment_Confirmed { get; set; }
+        public string OnlinePayment_BankRef { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Solmedex.Model.Tables
+{
+    public class Edu_Certificate
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Solmedex.Model.Tables
+{
+    public class Edu_Exam
+    {
+        public long Exam_ID { get; set; }
+        public string Exam_Name { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Solmedex.Model
+{
+    public class Users
+    {
+    }
+}

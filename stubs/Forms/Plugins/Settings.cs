@@ -1,0 +1,71 @@
+// Stand-in for Plugin.Settings (Xam.Plugins.Settings): the app's settings, kept in a JSON file in the
+// device's data folder, as Android keeps shared preferences.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Newtonsoft.Json;
+using Plugin.Settings.Abstractions;
+using Xamarin.Forms.Internals;
+
+namespace Plugin.Settings.Abstractions
+{
+    public interface ISettings
+    {
+        string GetValueOrDefault(string key, string defaultValue, string fileName = null);
+        DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null);
+        bool AddOrUpdateValue(string key, string value, string fileName = null);
+        bool AddOrUpdateValue(string key, DateTime value, string fileName = null);
+    }
+}
+
+namespace Plugin.Settings
+{
+    public static class CrossSettings
+    {
+        public static ISettings Current { get; } = new FileSettings();
+    }
+
+    class FileSettings : ISettings
+    {
+        static readonly object gate = new object();
+
+        static string FilePath => Path.Combine(DeviceHost.DataFolder, "settings.json");
+
+        static Dictionary<string, string> Load()
+        {
+            return File.Exists(FilePath)
+                ? JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(FilePath))
+                : new Dictionary<string, string>();
+        }
+
+        public string GetValueOrDefault(string key, string defaultValue, string fileName = null)
+        {
+            lock (gate)
+                return Load().TryGetValue(key, out var value) ? value : defaultValue;
+        }
+
+        public DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null)
+        {
+            var text = GetValueOrDefault(key, (string)null);
+            return text == null ? defaultValue : DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
+        }
+
+        public bool AddOrUpdateValue(string key, string value, string fileName = null)
+        {
+            lock (gate)
+            {
+                var values = Load();
+                values[key] = value;
+                Directory.CreateDirectory(DeviceHost.DataFolder);
+                File.WriteAllText(FilePath, JsonConvert.SerializeObject(values, Formatting.Indented));
+                return true;
+            }
+        }
+
+        public bool AddOrUpdateValue(string key, DateTime value, string fileName = null)
+        {
+            return AddOrUpdateValue(key, value.ToString("o", CultureInfo.InvariantCulture));
+        }
+    }
+}
