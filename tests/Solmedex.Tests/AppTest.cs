@@ -1,0 +1,71 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Plugin.Settings;
+using SolmedexApi;
+using Xamarin.Forms.Internals;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Solmedex.Tests
+{
+    // Each test: the stand-in server on a free port with a fresh store, and the app started on a fresh
+    // phone as the device starts it; the test then types the device's commands.
+    public abstract class AppTest : IDisposable
+    {
+        protected readonly WebApplication Server;
+        protected readonly Store Store;
+        protected readonly string Url;
+        readonly string data = Path.Combine(Path.GetTempPath(), "solmedex-test-" + Guid.NewGuid().ToString("N"));
+
+        protected AppTest()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Server = SolmedexServer.Build(Url);
+            Server.StartAsync().GetAwaiter().GetResult();
+            Store = Server.Services.GetRequiredService<Store>();
+
+            Phone.Reset();
+            DeviceHost.DataFolder = data;
+            Firebase.JobDispatcher.FirebaseJobDispatcher.BackgroundRuns = false;
+        }
+
+        // Writes the settings as the device's --set options do, then starts the launcher activity.
+        protected string Start(params (string key, string value)[] settings)
+        {
+            CrossSettings.Current.AddOrUpdateValue("API_URL", Url);
+            CrossSettings.Current.AddOrUpdateValue("Web_URL", Url);
+            foreach (var (key, value) in settings)
+                CrossSettings.Current.AddOrUpdateValue(key, value);
+            Android.App.HomeScreen.Launch(typeof(Solmedex.Droid.MainActivity).Assembly);
+            return Phone.Screen();
+        }
+
+        protected static string Do(string command) => Phone.Do(command);
+
+        // From the guest main page through Login; returns the screen after the login button.
+        protected string Login(string nationalCode, string password)
+        {
+            Start();
+            Do("menu");
+            Do("item MenuItemsListView 2");
+            Do("type EntryNCode " + nationalCode);
+            Do("type EntryPassword " + password);
+            return Do("tap 3");
+        }
+
+        public void Dispose()
+        {
+            Phone.Reset();
+            Server.StopAsync().GetAwaiter().GetResult();
+            Directory.Delete(data, true);
+        }
+    }
+}
