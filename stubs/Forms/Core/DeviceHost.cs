@@ -32,6 +32,16 @@ namespace Xamarin.Forms.Internals
         public static double? Latitude;
         public static double? Longitude;
 
+        // Raised when the device's location is set.
+        public static event Action LocationChanged;
+
+        public static void SetLocation(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+            LocationChanged?.Invoke();
+        }
+
         static readonly List<string> events = new List<string>();
         static readonly List<Prompt> prompts = new List<Prompt>();
 

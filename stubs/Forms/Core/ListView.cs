@@ -240,7 +240,17 @@ namespace Xamarin.Forms
             Rebuild();
         }
 
-        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Rebuild();
+        void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            // A replaced item gets a fresh cell, as on the phone, even when the same object is put back.
+            if (e.Action == NotifyCollectionChangedAction.Replace)
+                foreach (var r in rows.Where(r => e.NewItems.Contains(r.Item)).ToList())
+                {
+                    rows.Remove(r);
+                    Disown(r.Cell);
+                }
+            Rebuild();
+        }
 
         void Rebuild(bool reuse = true)
         {

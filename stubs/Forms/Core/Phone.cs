@@ -88,8 +88,7 @@ namespace Xamarin.Forms.Internals
                     if (ll.Length != 2 || !double.TryParse(ll[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
                         || !double.TryParse(ll[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lon))
                         return "location LAT LON";
-                    DeviceHost.Latitude = lat;
-                    DeviceHost.Longitude = lon;
+                    DeviceHost.SetLocation(lat, lon);
                     return null;
             }
             if (parts.Length < 2)
@@ -337,6 +336,13 @@ namespace Xamarin.Forms.Internals
             return path;
         }
 
+        // The badge Plugin.Badge puts on a tab, e.g. " (3)".
+        static string Badge(Page page)
+        {
+            var text = Plugin.Badge.Abstractions.TabBadge.GetBadgeText(page);
+            return string.IsNullOrEmpty(text) ? "" : " (" + text + ")";
+        }
+
         public static string Screen()
         {
             var path = Stack();
@@ -348,7 +354,7 @@ namespace Xamarin.Forms.Internals
             var tabs = path.OfType<TabbedPage>().LastOrDefault();
             string tabLine = null;
             if (tabs != null)
-                tabLine = "tabs: " + string.Join(" | ", tabs.Children.Select((c, i) => (i + 1) + " " + c.Title + (c == tabs.CurrentPage ? "*" : "")));
+                tabLine = "tabs: " + string.Join(" | ", tabs.Children.Select((c, i) => (i + 1) + " " + c.Title + Badge(c) + (c == tabs.CurrentPage ? "*" : "")));
             var bottom = tabs != null && PlatformConfiguration.AndroidSpecific.TabbedPage.GetToolbarPlacement(tabs)
                 == PlatformConfiguration.AndroidSpecific.ToolbarPlacement.Bottom;
             if (tabLine != null && !bottom)
@@ -364,7 +370,7 @@ namespace Xamarin.Forms.Internals
                     sb.AppendLine(p.Kind + " \"" + p.Title + "\"" + (string.IsNullOrEmpty(p.Message) ? "" : ": " + p.Message)
                         + " " + string.Join(" ", p.Buttons.Select((b, i) => "[" + (i + 1) + " " + b + "]")));
                 else
-                    sb.AppendLine(p.Kind + ": waiting for a file (file PATH)");
+                    sb.AppendLine(p.Kind + " \"" + p.Title + "\": waiting for a file (file PATH)");
             }
             foreach (var e in DeviceHost.TakeEvents())
                 sb.AppendLine(e);

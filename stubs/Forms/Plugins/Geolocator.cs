@@ -1,7 +1,6 @@
 // Stand-in for Plugin.Geolocator: the phone's position is the one the device was given (`location LAT LON`);
 // with none the position is unavailable, as on a phone without a fix.
 using System;
-using System.Threading;
 using System.Threading.Tasks;
 using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms.Internals;
@@ -53,14 +52,19 @@ namespace Plugin.Geolocator
 
     public class GeolocatorImplementation
     {
-        Timer timer;
+        bool listening;
         (double, double)? reported;
+
+        public GeolocatorImplementation()
+        {
+            DeviceHost.LocationChanged += Check;
+        }
 
         public event EventHandler<PositionEventArgs> PositionChanged;
 
         public bool IsGeolocationAvailable => true;
         public bool IsGeolocationEnabled => true;
-        public bool IsListening => timer != null;
+        public bool IsListening => listening;
         public double DesiredAccuracy { get; set; } = 100;
 
         public Task<Position> GetPositionAsync(TimeSpan? timeout = null)
@@ -74,15 +78,15 @@ namespace Plugin.Geolocator
         // While listening the phone reports each new position on the main thread as soon as it has it.
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance)
         {
-            if (timer == null)
-                timer = new Timer(_ => Check(), null, 0, 10);
+            listening = true;
+            reported = null;
+            Check();
             return Task.FromResult(true);
         }
 
         public Task<bool> StopListeningAsync()
         {
-            timer?.Dispose();
-            timer = null;
+            listening = false;
             reported = null;
             return Task.FromResult(true);
         }
@@ -90,12 +94,9 @@ namespace Plugin.Geolocator
         void Check()
         {
             var position = Read();
-            lock (this)
-            {
-                if (position == null || reported == (position.Latitude, position.Longitude))
-                    return;
-                reported = (position.Latitude, position.Longitude);
-            }
+            if (!listening || position == null || reported == (position.Latitude, position.Longitude))
+                return;
+            reported = (position.Latitude, position.Longitude);
             MainLoop.Instance.Post(_ => PositionChanged?.Invoke(this, new PositionEventArgs(position)), null);
         }
 
