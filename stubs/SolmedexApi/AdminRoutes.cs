@@ -82,7 +82,7 @@ namespace SolmedexApi
                 ExtendRegCount = inRange.Count - news.Count,
                 WaitingCount = db.L<WaitingList>().Count(w => branches.Contains(w.WaitingList_Branch_Ref) && !w.WaitingList_Canceled && w.WaitingList_RegDate >= from && w.WaitingList_RegDate <= to),
                 Income = pays.Sum(p => p.Payment_IsReturn ? -p.Payment_Price : p.Payment_Price),
-                NewRegIncome = pays.Where(p => news.Contains(p.Payment_Registration_Ref)).Sum(p => p.Payment_Price)
+                NewRegIncome = pays.Where(p => news.Contains(p.Payment_Registration_Ref)).Sum(p => p.Payment_IsReturn ? -p.Payment_Price : p.Payment_Price)
             });
         }
     }

@@ -31,6 +31,7 @@ namespace Solmedex.Views {
         #region Constructor And Method
 
         public MyDatePicker() {
+            SelectedDate = DateTime.Now.Date;
             InitializeComponent();
             InitDatePicker();
             BindingContext = this;

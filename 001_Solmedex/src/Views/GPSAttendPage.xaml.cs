@@ -268,6 +268,7 @@ namespace Solmedex.Views
             }
             catch (Exception ex)
             {
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 if (ex.Message.Contains("401"))
                 {
                     await Navigation.PushAsync(new Login());
@@ -315,6 +316,7 @@ namespace Solmedex.Views
             }
             catch (Exception ex)
             {
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 if (ex.Message.Contains("401"))
                 {
                     await Navigation.PushAsync(new Login());
