@@ -217,7 +217,7 @@ namespace SolmedexApi
             decimal paid = Paid(db, p => p.Payment_CertificateRequest_Ref, ci.CertificateIssue_ID);
             var reg = db.Get<Edu_Registration>(ci.CertificateIssue_Registration_Ref ?? 0);
             var cls = db.Get<Edu_Class>(reg?.Registration_Class_Ref ?? 0);
-            var extra = new { CertificateIssue_Paid = paid, CertificateIssue_Remain = Math.Max(0, ci.CertificateIssue_Price - paid) };
+            var extra = new { CertificateIssue_Paid = paid, CertificateIssue_Remain = Math.Max(0, ci.CertificateIssue_Price - paid), CertificateIssue_PDFFile = ci.CertificateIssue_PDFFile ?? "" };
             return Store.As("Edu_CertificateIssue", new object[] { extra, ci, db.Get<Pub_Customer>(ci.CertificateIssue_Customer_Ref) }.Concat(cls == null ? new object[0] : ClassJoins(db, cls)).ToArray());
         }
 

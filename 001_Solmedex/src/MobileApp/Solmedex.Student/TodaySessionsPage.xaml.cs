@@ -128,7 +128,7 @@ namespace Solmedex.Student
                     var found = MySessionList.FirstOrDefault(x => x.ClassSessions_ID == session.ClassSessions_ID);
                     if (found != null)
                     {
-                        session.ClassSessions_StudentConfirmed = !session.ClassSessions_StudentConfirmed; // switch confirm
+                        session.ClassSessions_StudentConfirmed = result; // switch confirm
                         var index = MySessionList.IndexOf(found);
                         MySessionList[index] = session;
                     }
