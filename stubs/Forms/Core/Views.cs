@@ -243,6 +243,7 @@ namespace Xamarin.Forms
                 o.CollectionChanged -= OnSourceCollectionChanged;
             if (newValue is INotifyCollectionChanged n)
                 n.CollectionChanged += OnSourceCollectionChanged;
+            SelectedIndex = -1;
             OnSourceCollectionChanged(null, null);
         }
 
