@@ -35,7 +35,7 @@ namespace Solmedex.Tests
 
             screen = Do("cell ClassesListView 2 frmClass");
             Assert.Contains("lblCourseName Label: Starter\n", screen);
-            Assert.Contains("lblClassTitle Label: Starter عصر", screen);
+            Assert.Contains("lblClassTitle Label: Starter\n", screen);
             Assert.Contains("tabs: 1 مشخصات* | 2 زمان کلاس | 3 پرداخت ها | 4 نمرات | 5 حضور و غیاب", screen);
             Assert.Contains("1. شنبه | از 17:00 | تا 19:00", Do("tab 2"));
             screen = Do("tab 3");

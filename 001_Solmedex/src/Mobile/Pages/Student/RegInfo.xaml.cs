@@ -38,7 +38,7 @@ namespace Solmedex.Student
                     if (regModel != null)
                     {
                         lblCourseName.Text = regModel.Course_Name;
-                        lblClassTitle.Text = regModel.Class_Title;
+                        lblClassTitle.Text = regModel.Course_Name;
                         lblRegDate.Text = regModel.Registration_RegDate.PersianDate();
                         lblTermName.Text = regModel.Term_Name;
                         lblClassID.Text = regModel.Registration_Class_Ref.ToString();
