@@ -154,9 +154,9 @@ namespace SolmedexApi
                     return Store.As<Pub_MessageUser>(new { ShowRecipient = x.Row.MessageUser_Folder == 2 }, x.Row, Views.Named(db, to, "Recipient"), Views.Named(db, x.Msg.Message_UserID, "Sender"), x.Msg);
                 }).ToList());
 
-            // requests and ideas
+            // requests and ideas; a role flag of 1 keeps the types of that role, 0 puts no condition on it
             a.Get(A + "SelectAllRequestType", c => db.L<Req_RequestType>().Where(t => t.RequestType_Company_Ref == c.L("companyId") && !t.RequestType_Archive && t.RequestType_Kind == c.L("kind")
-                && ((c.Q("student") == "1" && t.RequestType_Student) || (c.Q("teacher") == "1" && t.RequestType_Teacher) || (c.Q("personel") == "1" && t.RequestType_Personel))));
+                && (c.Q("student") != "1" || t.RequestType_Student) && (c.Q("teacher") != "1" || t.RequestType_Teacher) && (c.Q("personel") != "1" || t.RequestType_Personel)));
             a.Get(A + "SelectAllRequestCount", c => new Bare(Requests(db, c).Count()));
             a.Get(A + "SelectAllRequest", c => Views.Page(Requests(db, c).OrderByDescending(r => r.Request_Date).ThenByDescending(r => r.Request_ID), c).Select(r =>
             {

@@ -161,14 +161,23 @@ namespace Xamarin.Forms
 
         public bool SendBackButtonPressed() => OnBackButtonPressed();
 
+        // Android shows no dialog for a page that has left the screen (popped): the call waits for ever.
+        Task<string> Alert(Prompt prompt)
+        {
+            Element root = this;
+            while (root.Parent != null)
+                root = root.Parent;
+            return root is Application ? DeviceHost.Ask(prompt) : new TaskCompletionSource<string>().Task;
+        }
+
         public Task DisplayAlert(string title, string message, string cancel)
         {
-            return DeviceHost.Ask(new Prompt { Kind = "alert", Title = title, Message = message, Buttons = { cancel } });
+            return Alert(new Prompt { Kind = "alert", Title = title, Message = message, Buttons = { cancel } });
         }
 
         public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
         {
-            var answer = await DeviceHost.Ask(new Prompt { Kind = "alert", Title = title, Message = message, Buttons = { accept, cancel } });
+            var answer = await Alert(new Prompt { Kind = "alert", Title = title, Message = message, Buttons = { accept, cancel } });
             return answer == accept;
         }
 

@@ -91,6 +91,7 @@ namespace Solmedex.Messaging
                         DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است" + ex.Message);
                     }
                 }
+                BindingContext = null;
                 BindingContext = this;
             }
             else
