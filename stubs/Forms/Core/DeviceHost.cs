@@ -139,6 +139,9 @@ namespace Xamarin.Forms.Internals
 
         public static void BeginWork() => Interlocked.Increment(ref work);
 
+        // A fresh start: handlers of the previous app that still wait (for ever) are forgotten.
+        public void Reset() => outstanding = 0;
+
         public static void EndWork() => Interlocked.Decrement(ref work);
 
         // Runs the action on the calling thread as the main thread, then pumps until the app has
@@ -165,9 +168,9 @@ namespace Xamarin.Forms.Internals
                     // Settled when no request runs and every handler waits on the user (a prompt, or a popup
                     // the user can act on), or when nothing has happened for a while (a handler awaiting a
                     // page that was closed without answering waits for ever, as it would on the phone).
-                    quiet++;
+                    quiet = Volatile.Read(ref work) > 0 ? 0 : quiet + 1;
                     var waiting = Volatile.Read(ref outstanding) <= DeviceHost.Prompts.Count + PopupStack.WaitingOnUser;
-                    if (Volatile.Read(ref work) == 0 && quiet >= (waiting ? 3 : 20))
+                    if (Volatile.Read(ref work) == 0 && quiet >= (waiting ? 3 : 10))
                         break;
                 }
             }

@@ -40,6 +40,7 @@ namespace Xamarin.Forms.Internals
             PageTracker.Refresh();
             MessagingCenter.Clear();
             DeviceHost.Reset();
+            MainLoop.Instance.Reset();
         }
 
         public static string Do(string command)
