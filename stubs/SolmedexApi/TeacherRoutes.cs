@@ -151,7 +151,7 @@ namespace SolmedexApi
             a.Get(T + "SelectAllPersonelPayment", c => db.L<PersonelPayment>().Where(p => p.PersonelPayments_Customer_Ref == c.L("customerId") && db.Get<Statements>(p.PersonelPayments_Statement_Ref)?.Statement_Branch_Ref == c.L("branchId"))
                 .OrderByDescending(p => p.PersonelPayments_FromDate).Select(p =>
                 {
-                    decimal payable = db.L<PersonelPaymentsDetails>().Where(d => d.PersonelPaymentsDtl_PersonelPayments_Ref == p.PersonelPayments_ID).Sum(d => d.PersonelPaymentsDtl_Price * (d.PremiumType_Effect < 0 ? -1 : 1));
+                    decimal payable = db.L<PersonelPaymentsDetails>().Where(d => d.PersonelPaymentsDtl_PersonelPayments_Ref == p.PersonelPayments_ID).Sum(d => d.PremiumType_Effect == 1 ? d.PersonelPaymentsDtl_Price : d.PremiumType_Effect == 0 ? -d.PersonelPaymentsDtl_Price : 0);
                     return Store.As<PersonelPayment>(new { Payable = payable, Remained = payable - p.PricePaying }, p, db.Get<Pub_Customer>(p.PersonelPayments_Customer_Ref), db.Get<Statements>(p.PersonelPayments_Statement_Ref));
                 }).ToList());
             a.Get(T + "SelectPersonelPaymentDetails", c => db.L<PersonelPaymentsDetails>().Where(d => d.PersonelPaymentsDtl_PersonelPayments_Ref == c.L("personelPaymentId")).ToList());
@@ -184,7 +184,8 @@ namespace SolmedexApi
                 db.L<Edu_TeacherTimeDtl>().RemoveAll(d => d.TeacherTimeDtl_TeacherTime_Ref == c.L("timeId"));
                 return db.Remove<Edu_TeacherTime>(c.L("timeId")) ? "1" : "زمان یافت نشد";
             });
-            a.Get(T + "SelectAllTeacherTimeDtl", c => db.L<Edu_TeacherTimeDtl>().Where(d => d.TeacherTimeDtl_TeacherTime_Ref == c.L("timeId")).OrderBy(d => d.TeacherTimeDtl_Day).ThenBy(d => d.TeacherTimeDtl_BeginTime).ToList());
+            a.Get(T + "SelectAllTeacherTimeDtl", c => db.L<Edu_TeacherTimeDtl>().Where(d => d.TeacherTimeDtl_TeacherTime_Ref == c.L("timeId")).OrderBy(d => d.TeacherTimeDtl_Day).ThenBy(d => d.TeacherTimeDtl_BeginTime)
+                .Select(d => Store.As<Edu_TeacherTimeDtl>(new { Day_Name = Views.DayName(d.TeacherTimeDtl_Day) }, d)).ToList());
             a.Put(T + "InsertTeacherTimeDtl", c =>
             {
                 var d = c.Body<Edu_TeacherTimeDtl>();

@@ -213,6 +213,7 @@ namespace Solmedex.Teacher
                 (sender as Entry).Text = "0";
                 return;
             }
+            item.Score_Score = per;
             var ScoresGroup = ModelList.Where(x => x.Registration_ID == item.Score_Registration_Ref).ToList();
             if (ScoresGroup != null)
             {

@@ -170,7 +170,7 @@ namespace Solmedex.Teacher
 
                 if (response.IsSuccessStatusCode)
                 {
-                    (this.BindingContext as Solmedex.Model.Views.ClassSessions).ClassSessions_TeacherConfirmed = !(this.BindingContext as Solmedex.Model.Views.ClassSessions).ClassSessions_TeacherConfirmed;
+                    (this.BindingContext as Solmedex.Model.Views.ClassSessions).ClassSessions_TeacherConfirmed = result;
 
                     Solmedex.Model.Views.ClassSessions temp = this.BindingContext as Solmedex.Model.Views.ClassSessions;
                     this.BindingContext = null;

@@ -7,5 +7,6 @@ namespace Solmedex.Model.Tables
         public byte TeacherTimeDtl_Day { get; set; }
         public string TeacherTimeDtl_BeginTime { get; set; }
         public string TeacherTimeDtl_EndTime { get; set; }
+        public string Day_Name { get; set; }
     }
 }
