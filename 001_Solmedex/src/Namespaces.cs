@@ -1,5 +1,6 @@
 // Namespaces the first commit's files import (using) although none of the types they use lives there;
 // declared empty so those using directives resolve.
+namespace Solmedex.Interfaces { }
 namespace Solmedex.Models { }
 namespace Solmedex.Registers { }
 namespace Solmedex.Model.Class { }

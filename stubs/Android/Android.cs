@@ -52,13 +52,6 @@ namespace Android.Views
     // A native view; a Forms page shown natively is one of these.
     public class View
     {
-        public View(Android.Content.Context context)
-        {
-            Context = context;
-        }
-
-        public Android.Content.Context Context { get; }
-
         internal virtual void Attach()
         {
         }
@@ -96,10 +89,7 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
-
-        public string[] Actions { get; }
     }
 
     public class Application : Context
@@ -113,8 +103,6 @@ namespace Android.App
 
     public class Activity : Context
     {
-        public bool IsFinishing { get; private set; }
-
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -125,53 +113,49 @@ namespace Android.App
             MainLoop.Instance.Post(_ => Create(type), null);
         }
 
-        public virtual void Finish()
+        // This phone keeps no stack of activities: a finished one is simply not shown again.
+        public void Finish()
         {
-            IsFinishing = true;
         }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim)
         {
         }
 
-        internal static Activity Create(Type type)
+        internal static void Create(Type type)
         {
-            var activity = (Activity)Activator.CreateInstance(type);
-            activity.OnCreate(null);
-            return activity;
+            ((Activity)Activator.CreateInstance(type)).OnCreate(null);
         }
     }
 
     // The phone's home screen: starts an app at its launcher activity.
     public static class HomeScreen
     {
-        public static Activity Launch(Assembly app)
+        public static void Launch(Assembly app)
         {
             var type = app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            Activity activity = null;
-            MainLoop.Instance.Run(() => activity = Activity.Create(type));
-            return activity;
+            MainLoop.Instance.Run(() => Activity.Create(type));
         }
     }
 
+    // Shows its content view over the screen while it is showing.
     public class Dialog
     {
         Android.Views.View content;
+        bool showing;
 
         public Dialog(Context context)
         {
-            Context = context;
         }
 
-        public Context Context { get; }
-        public bool IsShowing { get; private set; }
-        public bool Cancelable { get; private set; } = true;
-
-        public void SetCancelable(bool flag) => Cancelable = flag;
+        // The loading dialog is not cancelable; this phone's back button never closes a view that takes no input.
+        public void SetCancelable(bool flag)
+        {
+        }
 
         public void SetContentView(Android.Views.View view)
         {
-            if (IsShowing)
+            if (showing)
             {
                 content?.Detach();
                 view.Attach();
@@ -181,21 +165,19 @@ namespace Android.App
 
         public void Show()
         {
-            if (IsShowing)
+            if (showing)
                 return;
-            IsShowing = true;
+            showing = true;
             content?.Attach();
         }
 
-        public void Hide()
+        public void Dismiss()
         {
-            if (!IsShowing)
+            if (!showing)
                 return;
-            IsShowing = false;
+            showing = false;
             content?.Detach();
         }
-
-        public void Dismiss() => Hide();
     }
 }
 

@@ -1,5 +1,4 @@
-// Stand-in for Xamarin.Forms.Platform.Android: the activity that hosts a Forms application, and Forms
-// pages shown as native views (in a dialog).
+// Stand-in for Xamarin.Forms.Platform.Android: the activity hosting a Forms application, and pages shown as native views.
 using Android.Content;
 using Xamarin.Forms.Internals;
 
@@ -16,7 +15,7 @@ namespace Xamarin.Forms.Platform.Android
 
     public static class PageExtensions
     {
-        public static global::Android.Views.View ToView(this Page page, Context context) => new PageView(context, page);
+        public static global::Android.Views.View ToView(this Page page, Context context) => new PageView(page);
     }
 
     // While attached to a window (a shown dialog) the page is over everything else on the screen.
@@ -24,7 +23,7 @@ namespace Xamarin.Forms.Platform.Android
     {
         readonly Page page;
 
-        public PageView(Context context, Page page) : base(context)
+        public PageView(Page page)
         {
             this.page = page;
         }

@@ -1,5 +1,4 @@
-// Stand-in for Firebase.JobDispatcher (Xamarin binding): scheduled jobs run their JobService in the
-// background, a recurring one again each time its execution window opens.
+// Stand-in for Firebase.JobDispatcher (Xamarin binding): scheduled jobs run their JobService each time their window opens.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ namespace Firebase.JobDispatcher
 {
     public interface IJobParameters
     {
-        string Tag { get; }
     }
 
     public abstract class JobService : Android.App.Service
@@ -39,13 +37,12 @@ namespace Firebase.JobDispatcher
 
     public class Job : IJobParameters
     {
+        internal string Tag;
         internal Type Service;
         internal bool Recurring;
-        internal JobTrigger Trigger = new JobTrigger();
+        internal JobTrigger Trigger;
         internal Timer Timer;
         internal int Running;
-
-        public string Tag { get; internal set; }
 
         internal void Run()
         {
@@ -126,14 +123,12 @@ namespace Firebase.JobDispatcher
 
         // Runs every scheduled job now on the calling thread (as `adb shell cmd jobscheduler run` does);
         // the work a job hands to a background task goes on after this returns.
-        public static int RunJobsNow()
+        public static void RunJobsNow()
         {
             List<Job> due;
             lock (jobs)
                 due = jobs.Values.ToList();
-            foreach (var job in due)
-                job.Run();
-            return due.Count;
+            due.ForEach(job => job.Run());
         }
 
         internal static void Remove(Job job)

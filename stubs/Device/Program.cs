@@ -1,5 +1,4 @@
-// The phone: starts the Android head as its launcher would, shows the screen as text and takes the
-// user's commands, one per line, from standard input (so a run can be scripted from a file).
+// The phone: starts the Android head as its launcher would and takes the user's commands, one per line, from standard input.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,28 +10,20 @@ namespace Solmedex.Device
 {
     static class Program
     {
-        const string Usage = "usage: Device [--data DIR] [--set KEY=VALUE]...";
-
         static int Main(string[] args)
         {
+            // The settings are written once all options are read: --data, wherever it is, says where their file is.
             var settings = new List<string>();
-            for (var i = 0; i < args.Length; i++)
+            for (var i = 0; i < args.Length; i += 2)
             {
-                if (i + 1 >= args.Length)
-                    return Fail(Usage);
-                if (args[i] == "--data")
-                {
-                    DeviceHost.DataFolder = Path.GetFullPath(args[++i]);
-                }
-                else if (args[i] == "--set")
-                {
-                    if (args[++i].IndexOf('=') <= 0)
-                        return Fail(Usage);
-                    settings.Add(args[i]);
-                }
+                if (i + 1 < args.Length && args[i] == "--data")
+                    DeviceHost.DataFolder = Path.GetFullPath(args[i + 1]);
+                else if (i + 1 < args.Length && args[i] == "--set" && args[i + 1].IndexOf('=') > 0)
+                    settings.Add(args[i + 1]);
                 else
                 {
-                    return Fail(Usage);
+                    Console.Error.WriteLine("usage: Device [--data DIR] [--set KEY=VALUE]...");
+                    return 2;
                 }
             }
             foreach (var setting in settings)
@@ -62,12 +53,6 @@ namespace Solmedex.Device
                 Console.Write(Phone.Do(line));
             }
             return 0;
-        }
-
-        static int Fail(string message)
-        {
-            Console.Error.WriteLine(message);
-            return 2;
         }
     }
 }

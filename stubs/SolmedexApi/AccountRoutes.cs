@@ -17,9 +17,8 @@ namespace SolmedexApi
 
             a.Post("/Token", c =>
             {
-                string user = c.Form?["username"].ToString(), pass = c.Form?["password"].ToString();
-                var acc = db.L<Account>().FirstOrDefault(x => x.UserName == user);
-                if (c.Form?["grant_type"].ToString() != "password" || acc == null || acc.Password != pass)
+                var acc = db.AccountOf(c.Form?["username"].ToString());
+                if (c.Form?["grant_type"].ToString() != "password" || acc == null || acc.Password != c.Form["password"].ToString())
                 {
                     return Microsoft.AspNetCore.Http.Results.Text(new JObject { ["error"] = "invalid_grant", ["error_description"] = "نام کاربری یا رمز عبور اشتباه است" }.ToString(Formatting.None), "application/json; charset=utf-8", null, 400);
                 }
@@ -27,27 +26,23 @@ namespace SolmedexApi
                 return new JObject
                 {
                     ["access_token"] = db.IssueToken(acc, expires),
-                    ["token_type"] = "bearer",
-                    ["expires_in"] = (long)(expires - DateTime.UtcNow).TotalSeconds,
-                    ["userName"] = acc.UserName,
                     ["User_ID"] = acc.UserID.ToString(),
                     ["Customer_ID"] = CustomersOf(db, acc.UserID).Select(x => x.Customer_ID).FirstOrDefault(),
                     ["roles"] = JsonConvert.SerializeObject(acc.Roles),
-                    [".issued"] = DateTime.UtcNow.ToString("o"),
                     [".expires"] = expires.ToString("o")
                 };
             }, true);
 
             a.Post(A + "SendPassword", c =>
             {
-                var acc = db.L<Account>().FirstOrDefault(x => x.UserName == c.Q("username"));
+                var acc = db.AccountOf(c.Q("username"));
                 var customer = acc == null ? null : CustomersOf(db, acc.UserID).FirstOrDefault();
-                string mobile = customer == null ? null : Views.Mobile(db, customer.Customer_ID);
+                string mobile = db.L<Pub_CustomerPhoneRel>().Where(p => p.CustomerPhoneRel_Customer_Ref == customer?.Customer_ID).OrderBy(p => p.CustomerPhoneRel_Phone.StartsWith("09") ? 0 : 1).Select(p => p.CustomerPhoneRel_Phone).FirstOrDefault();
                 if (mobile == null)
                 {
                     return Api.Fail("کاربری با این کد ملی و شماره همراه یافت نشد");
                 }
-                db.Add(new Sms { Sms_Mobile = mobile, Sms_Text = "رمز عبور شما: " + acc.Password, Sms_Date = DateTime.Now });
+                db.Add(new Sms { Sms_Mobile = mobile, Sms_Text = "رمز عبور شما: " + acc.Password });
                 return "رمز عبور به شماره " + mobile.Substring(0, 4) + "***" + mobile.Substring(mobile.Length - 4) + " پیامک شد";
             }, true);
 
@@ -60,11 +55,7 @@ namespace SolmedexApi
             a.Get(A + "getUserCompanyID", c => new Bare(CompaniesOf(db, G(c.Q("userId"))).FirstOrDefault()));
             a.Get(A + "getUserBranchCount", c => new Bare(BranchIdsOf(db, G(c.Q("userId")), c.L("companyId")).Count()));
             a.Get(A + "getUserBranchID", c => new Bare(BranchIdsOf(db, G(c.Q("userId")), c.L("companyId")).FirstOrDefault()));
-            a.Get(A + "SelectUserBranchList", c =>
-            {
-                var acc = db.L<Account>().FirstOrDefault(x => x.UserName == c.Q("username"));
-                return acc == null ? new List<Pub_Branch>() : Views.BranchesOf(db, CompaniesOf(db, acc.UserID).SelectMany(co => BranchIdsOf(db, acc.UserID, co)));
-            });
+            a.Get(A + "SelectUserBranchList", c => Views.BranchesOf(db, UserBranchIds(db, c.Q("username"), 0)));
 
             // messages: one Pub_MessageUser row per holder; Folder 1 inbox, 2 sent; the trash is MessageUser_Trash (folder "3" in queries)
             a.Put(A + "InsertMessage", c =>
@@ -78,8 +69,7 @@ namespace SolmedexApi
                 m.Message_FileCount = 0;
                 m.Message_Date = m.Message_Date == default ? DateTime.Now : m.Message_Date;
                 db.Add(m);
-                long branch = c.L("branchId");
-                db.Add(new Pub_MessageUser { MessageUser_Company_Ref = m.Message_Company_Ref, MessageUser_Branch_Ref = branch == 0 ? (long?)null : branch, MessageUser_Message_Ref = m.Message_ID, MessageUser_UserID = c.User.UserID, MessageUser_Folder = 2, MessageUser_IsRead = true });
+                db.Add(new Pub_MessageUser { MessageUser_Company_Ref = m.Message_Company_Ref, MessageUser_Message_Ref = m.Message_ID, MessageUser_UserID = c.User.UserID, MessageUser_Folder = 2, MessageUser_IsRead = true });
                 return m.Message_ID.ToString();
             });
             a.Put(A + "InsertMessageFile", c =>
@@ -143,7 +133,7 @@ namespace SolmedexApi
             a.Get(A + "SelectMessage", c => Views.Of(db.Get<Pub_Message>(c.L("messageId")), m => Store.As<Pub_Message>(Views.Named(db, m.Message_UserID, "Sender"), m)));
             a.Get(A + "SelectMessageAttachments", c => db.L<Pub_MessageAttachment>().Where(x => x.MessageAttachment_Messgae_Ref == c.L("messageId")).Select(x => Store.As<Pub_MessageAttachment>(x, db.Get<Pub_MessageFile>(x.MessageAttachment_MessageFile_Ref))));
             a.Get(A + "SelectAllMessageRecipients", c => db.L<Pub_MessageUser>().Where(x => x.MessageUser_Message_Ref == c.L("messageId") && x.MessageUser_Folder == 1)
-                .Select(x => Store.As<Pub_MessageRecipient>(new { MessageRecipient_ID = x.MessageUser_ID, MessageRecipient_Message_Ref = x.MessageUser_Message_Ref, MessageRecipient_UserID = x.MessageUser_UserID }, Views.Named(db, x.MessageUser_UserID))).ToList());
+                .Select(x => Store.As<Pub_MessageRecipient>(Views.Named(db, x.MessageUser_UserID))).ToList());
             a.Get(A + "SelectUserMessagesCount", c => new Bare(Folder(db, c).Count(x => c.Q("isRead") == "null" || x.MessageUser_IsRead == (c.Q("isRead") == "1"))));
             a.Get(A + "SelectLastMessageID", c => new Bare(db.L<Pub_MessageUser>().Where(x => x.MessageUser_UserID == G(c.Q("userId")) && x.MessageUser_Folder == 1 && x.MessageUser_Company_Ref == c.L("companyId")).Select(x => x.MessageUser_Message_Ref).DefaultIfEmpty(0).Max()));
             a.Get(A + "SelectUserMessages", c => Views.Page(Folder(db, c).Select(x => (Row: x, Msg: db.Get<Pub_Message>(x.MessageUser_Message_Ref))).Where(x => x.Msg != null)
@@ -161,7 +151,7 @@ namespace SolmedexApi
             a.Get(A + "SelectAllRequest", c => Views.Page(Requests(db, c).OrderByDescending(r => r.Request_Date).ThenByDescending(r => r.Request_ID), c).Select(r =>
             {
                 var t = db.Get<Req_RequestType>(r.Request_RequestType_Ref);
-                return Store.As<Req_Request>(r, new { t?.RequestType_Name, MaxRequestType_Name = t?.RequestType_Name, db.Get<Req_RequestStatus>(r.Request_RequestStatus_Ref)?.RequestStatus_Name }, db.Get<Pub_Customer>(r.Request_Customer_Ref));
+                return Store.As<Req_Request>(r, t, db.Get<Req_RequestStatus>(r.Request_RequestStatus_Ref), db.Get<Pub_Customer>(r.Request_Customer_Ref));
             }).ToList());
             a.Put(A + "InsertRequest", c =>
             {
@@ -200,7 +190,7 @@ namespace SolmedexApi
             });
         }
 
-        static Guid? G(string s) => Guid.TryParse(s, out var g) ? g : (Guid?)null;
+        public static Guid? G(string s) => Guid.TryParse(s, out var g) ? g : (Guid?)null;
 
         public static IEnumerable<Pub_Customer> CustomersOf(Store db, Guid? userId) => db.L<Pub_Customer>().Where(x => x.Customer_UserID == userId);
 
@@ -212,19 +202,25 @@ namespace SolmedexApi
         {
             var ids = CustomersOf(db, userId).Where(x => x.Customer_Company_Ref == companyId)
                 .SelectMany(x => db.L<Pub_CustomerBranchRel>().Where(r => r.CustomerBranchRel_Customer_Ref == x.Customer_ID)).Select(r => r.CustomerBranchRel_Branch_Ref).ToList();
-            foreach (var u in db.L<Pub_User>().Where(u => u.User_UserID == userId && u.User_Company_Ref == companyId))
+            if (db.L<Pub_User>().Any(u => u.User_UserID == userId && u.User_Company_Ref == companyId))
             {
-                var rels = db.L<Pub_UserBranchRel>().Where(r => r.UserBranchRel_User_Ref == u.User_ID).Select(r => r.UserBranchRel_Branch_Ref).ToList();
-                ids.AddRange(rels.Count > 0 ? rels : db.L<Pub_Branch>().Where(b => b.Branch_Company_Ref == companyId).Select(b => b.Branch_ID));
+                ids.AddRange(db.L<Pub_Branch>().Select(b => b.Branch_ID));
             }
             return ids.Where(id => db.Get<Pub_Branch>(id)?.Branch_Company_Ref == companyId).Distinct();
+        }
+
+        // branches of a login in its companies (companyId 0: all of them)
+        public static List<long> UserBranchIds(Store db, string username, long companyId)
+        {
+            var acc = db.AccountOf(username);
+            return acc == null ? new List<long>() : CompaniesOf(db, acc.UserID).Where(co => Views.Any(companyId, co)).SelectMany(co => BranchIdsOf(db, acc.UserID, co)).ToList();
         }
 
         static IEnumerable<Pub_MessageUser> Folder(Store db, Ctx c)
         {
             var user = G(c.Q("userId"));
-            long folder = c.L("folder"), branch = c.L("branchId");
-            return db.L<Pub_MessageUser>().Where(x => x.MessageUser_UserID == user && x.MessageUser_Company_Ref == c.L("companyId") && (branch == 0 || x.MessageUser_Branch_Ref == null || x.MessageUser_Branch_Ref == branch)
+            long folder = c.L("folder");
+            return db.L<Pub_MessageUser>().Where(x => x.MessageUser_UserID == user && x.MessageUser_Company_Ref == c.L("companyId")
                 && (folder == 3 ? x.MessageUser_Trash : !x.MessageUser_Trash && x.MessageUser_Folder == folder));
         }
 

@@ -16,21 +16,21 @@ namespace SolmedexApi
 
             a.Get(A + "GetAdminCompanyID", c =>
             {
-                var acc = db.L<Account>().FirstOrDefault(x => x.UserName == c.Q("username"));
+                var acc = db.AccountOf(c.Q("username"));
                 var u = db.L<Pub_User>().FirstOrDefault(x => acc != null && x.User_UserID == acc.UserID);
                 return u == null ? Api.Fail("مدیر یافت نشد", 404) : new Bare(u.User_Company_Ref);
             });
-            a.Get(A + "GetAllBranchStat", c => Counter(db, UserBranches(db, c.Q("username"), c.L("companyId")), c));
-            a.Get(A + "GetBranchStat", c => Counter(db, UserBranches(db, c.Q("username"), 0).Where(b => b == c.L("branchId")).ToList(), c));
+            a.Get(A + "GetAllBranchStat", c => Counter(db, AccountRoutes.UserBranchIds(db, c.Q("username"), c.L("companyId")), c));
+            a.Get(A + "GetBranchStat", c => Counter(db, AccountRoutes.UserBranchIds(db, c.Q("username"), 0).Where(b => b == c.L("branchId")).ToList(), c));
             a.Get(A + "GetRegisterStatisticsReport", c =>
             {
-                var branches = UserBranches(db, c.Q("username"), c.L("companyId")).Where(b => Views.Any(c.L("branchId"), b)).ToList();
+                var branches = AccountRoutes.UserBranchIds(db, c.Q("username"), c.L("companyId")).Where(b => Views.Any(c.L("branchId"), b)).ToList();
                 DateTime from = Views.ParseDate(c.Q("fromDate")) ?? DateTime.Today.AddDays(-6), to = Views.ParseDate(c.Q("toDate")) ?? DateTime.Today;
                 var result = new List<object>();
                 for (var d = from.Date; d <= to.Date; d = d.AddDays(1))
                 {
                     int count = Regs(db, branches).Count(r => r.Registration_RegDate.Date == d);
-                    result.Add(Store.As("RegisterDateCount", new { PersianMonthDay = Views.FaMonthDay(d), RegCount = count, RegDate = d }));
+                    result.Add(Store.As("RegisterDateCount", new { PersianMonthDay = Views.FaMonthDay(d), RegCount = count }));
                 }
                 return result;
             });
@@ -48,14 +48,8 @@ namespace SolmedexApi
                 return db.L<Pub_CustomerBranchRel>().Where(r => r.CustomerBranchRel_Branch_Ref == c.L("branchId")).GroupBy(r => r.CustomerBranchRel_Customer_Ref)
                     .Select(g => (Rel: g.First(), Cu: db.Get<Pub_Customer>(g.Key)))
                     .Where(x => x.Cu != null && x.Cu.Customer_Company_Ref == c.L("companyId") && (k == "" || (x.Cu.Customer_FName + " " + x.Cu.Customer_LName + " " + x.Cu.Customer_NCode).Contains(k)))
-                    .Select(x => Store.As("BranchCustomer", x.Cu, x.Rel, new { Customer_Mobile = Views.Mobile(db, x.Cu.Customer_ID), Customer_FullName = x.Cu.Customer_FName + " " + x.Cu.Customer_LName })).ToList();
+                    .Select(x => Store.As("BranchCustomer", x.Cu, x.Rel)).ToList();
             });
-        }
-
-        static List<long> UserBranches(Store db, string username, long companyId)
-        {
-            var acc = db.L<Account>().FirstOrDefault(x => x.UserName == username);
-            return acc == null ? new List<long>() : AccountRoutes.CompaniesOf(db, acc.UserID).Where(co => Views.Any(companyId, co)).SelectMany(co => AccountRoutes.BranchIdsOf(db, acc.UserID, co)).ToList();
         }
 
         static IEnumerable<Edu_Registration> Regs(Store db, List<long> branches) => db.L<Edu_Registration>().Where(r => !r.Registration_Canceled && branches.Contains(db.Get<Edu_Class>(r.Registration_Class_Ref)?.Class_Branch_Ref ?? 0));

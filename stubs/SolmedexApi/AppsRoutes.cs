@@ -17,7 +17,7 @@ namespace SolmedexApi
 
             a.Post("/Apps/Upload", c =>
             {
-                var file = c.Form?.Files["file"] ?? c.Form?.Files.FirstOrDefault();
+                var file = c.Form?.Files["file"];
                 if (file == null || file.Length == 0)
                 {
                     return Api.Fail("فایلی ارسال نشد");

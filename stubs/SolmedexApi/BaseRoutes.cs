@@ -20,7 +20,7 @@ namespace SolmedexApi
             }, true);
             a.Get(B + "SelectBranch", c => Views.Of(db.Get<Pub_Branch>(c.L("branchId")), b => Views.Branch(db, b)), true);
 
-            a.Get(B + "SelectAllPhoneType", c => db.L<Pub_PhoneType>().Where(x => x.PhoneType_Company_Ref == null || x.PhoneType_Company_Ref == c.L("companyId")), true);
+            a.Get(B + "SelectAllPhoneType", c => db.L<Pub_PhoneType>(), true);
             a.Get(B + "SelectAllAttachmentType", c => db.L<Pub_AttachmentType>().Where(x => x.AttachmentType_Company_Ref == c.L("companyId") && (c.Q("For") == "student" ? x.AttachmentType_ForStudent : x.AttachmentType_ForPersonnel)), true);
             a.Get(B + "SelectAllCountry", c => db.L<Pub_Country>(), true);
             a.Get(B + "SelectAllProvince", c => db.L<Pub_Province>().Select(p => Store.As<Pub_Province>(new { BranchCount = db.L<Pub_Branch>().Count(b => b.Branch_Province_Ref == p.Province_ID) }, p)), true);
@@ -32,9 +32,9 @@ namespace SolmedexApi
             a.Get(B + "GetCompanyMoneyUnit", c => new Bare(db.Get<Pub_Company>(c.L("companyId"))?.Company_MoneyUnit ?? 0), true);
             a.Get(B + "GetVersion", c => new Bare(db.Config["Version"]), true);
 
-            a.Get(B + "SelectAllDepartment", c => db.L<Pub_Department>().Where(d => d.Department_Company_Ref == c.L("companyId") && (d.Department_Branch_Ref == null || d.Department_Branch_Ref == c.L("branchId")) && !d.Department_Archive), true);
+            a.Get(B + "SelectAllDepartment", c => db.L<Pub_Department>().Where(d => d.Department_Company_Ref == c.L("companyId")), true);
             a.Get(B + "SelectAllCourseGroup", c => db.L<Edu_CourseGroup>().Where(g => g.CourseGroup_Department_Ref == c.L("departmentId")).Select(g => Store.As("Edu_CourseGroup", g)), true);
-            a.Get(B + "SelectAllCourse", c => db.L<Edu_Course>().Where(x => x.Course_CourseGroup_Ref == c.L("groupId") && (c.Q("For") != "Waiting" || x.Course_Waiting)).Select(x => Store.As("Edu_Course", x)), true);
+            a.Get(B + "SelectAllCourse", c => db.L<Edu_Course>().Where(x => x.Course_CourseGroup_Ref == c.L("groupId") && x.Course_Waiting).Select(x => Store.As("Edu_Course", x)), true);
 
             a.Get(B + "SelectWaitSetting", c => db.L<Por_WaitSetting>().FirstOrDefault(x => x.WaitSetting_Branch_Ref == c.L("branchId")), true);
             a.Get(B + "SelectRegSetting", c => db.L<Por_RegSetting>().FirstOrDefault(x => x.RegSetting_Branch_Ref == c.L("branchId")), true);
@@ -49,7 +49,7 @@ namespace SolmedexApi
                     && Views.Any(c.L("courseGroupId"), db.Get<Edu_Course>(x.Class_Course_Ref)?.Course_CourseGroup_Ref ?? 0))
                 .Select(x => Views.Class(db, x)), true);
             a.Get(B + "SelectClass", c => Views.Of(db.Get<Edu_Class>(c.L("classId")), x => Views.Class(db, x)), true);
-            a.Get(B + "SelectClassTime", c => db.L<Edu_ClassTime>().Where(t => t.ClassTime_Class_Ref == c.L("classId")).OrderBy(t => t.ClassTime_Day).Select(t => Views.ClassTime(db, t)), true);
+            a.Get(B + "SelectClassTime", c => Views.ClassTimes(db, c.L("classId")), true);
             a.Get(B + "SelectAllClassStuff", c => db.L<Edu_ClassStuffRel>().Where(s => s.ClassStuffRel_Class_Ref == c.L("classId")).Select(s => Store.As("Edu_ClassStuffRel", new { Stuff_Checked = s.ClassStuffRel_Type == 0, StuffCount = 1 }, s)), true);
 
             a.Get(B + "SelectAllGateway", c => db.L<Csh_Gateway>().Where(g => g.Gateway_Branch_Ref == c.L("branchId")).Select(g => Store.As("Csh_Gateway", g)), true);

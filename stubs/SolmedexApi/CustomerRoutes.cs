@@ -17,7 +17,7 @@ namespace SolmedexApi
             a.Get(C + "isCustomerTeacher", c => new Bare(db.L<Pub_CustomerBranchRel>().Any(r => r.CustomerBranchRel_Customer_Ref == c.L("customerId") && r.CustomerBranchRel_Kind == 2 && Views.Any(c.L("branchId"), r.CustomerBranchRel_Branch_Ref)) ? 1 : 0));
             a.Get(C + "SelectCustomer", c => Views.Of(db.Get<Pub_Customer>(c.L("customerId")), cu => Store.As<Pub_Customer>(new { Customer_Password = "" }, cu)));
             a.Get(C + "GetCustomerCredit", c => new Bare(Views.Credit(db, c.L("customerId"), c.L("branchId")).ToString("0")));
-            a.Get(C + "SelectCustomerCompany", c => AccountRoutes.CompaniesOf(db, Guid.TryParse(c.Q("userId"), out var g) ? g : Guid.Empty).Select(id => db.Get<Pub_Company>(id)).ToList());
+            a.Get(C + "SelectCustomerCompany", c => AccountRoutes.CompaniesOf(db, AccountRoutes.G(c.Q("userId"))).Select(id => db.Get<Pub_Company>(id)).ToList());
             a.Get(C + "SelectAllCustomerBranch", c => Views.BranchesOf(db, Memberships(db, c, "no")));
             a.Get(C + "SelectAllCustomerBranchWithKind", c => Views.BranchesOf(db, Memberships(db, c, c.Q("kind"))));
 
@@ -29,7 +29,7 @@ namespace SolmedexApi
                 {
                     return "نام و نام خانوادگی را وارد نمایید";
                 }
-                Store.CopyInto(body, cu, "Customer_ID", "Customer_Company_Ref", "Customer_UserID", "Customer_Password", "Customer_Picture", "Customer_RegDate", "Customer_IsTeacher", "Customer_Active", "Customer_NCode");
+                Store.CopyInto(body, cu, "Customer_ID", "Customer_Company_Ref", "Customer_UserID", "Customer_Password", "Customer_Picture", "Customer_IsTeacher", "Customer_Active", "Customer_NCode");
                 var acc = db.L<Account>().FirstOrDefault(x => x.UserID == cu.Customer_UserID);
                 if (acc != null && !string.IsNullOrEmpty(body.Customer_Password))
                 {
@@ -59,7 +59,7 @@ namespace SolmedexApi
                 }
                 body.CustomerPhoneRel_Customer_Ref = c.L("customerId");
                 var old = db.Get<Pub_CustomerPhoneRel>(body.CustomerPhoneRel_ID);
-                if (body.CustomerPhoneRel_ID == 0 || old == null)
+                if (old == null)
                 {
                     db.Add(Store.As<Pub_CustomerPhoneRel>(body));
                     return "1";
@@ -79,7 +79,7 @@ namespace SolmedexApi
                     return "عنوان دوره را وارد نمایید";
                 }
                 var old = db.Get<Pub_EducationHistory>(body.EducationHistory_ID);
-                if (body.EducationHistory_ID == 0 || old == null)
+                if (old == null)
                 {
                     db.Add(body);
                     return "1";
@@ -137,7 +137,7 @@ namespace SolmedexApi
             {
                 var day = Views.ParseDate(c.Q("adate"));
                 return db.L<App_Attendance>().Where(x => x.Attendance_Branch_Ref == c.L("branchId") && x.Attendance_Customer_Ref == c.L("customerId")
-                        && (day == null || x.Attendance_Date.Date == day) && (c.Q("kind") == "no" || x.Attendance_Kind.ToString() == c.Q("kind")))
+                        && (day == null || x.Attendance_Date.Date == day))
                     .OrderBy(x => x.Attendance_Date).Select(x => Check(db, x)).ToList();
             });
 
@@ -161,12 +161,7 @@ namespace SolmedexApi
             });
         }
 
-        public static App_Attendance Check(Store db, App_Attendance x)
-        {
-            var b = db.Get<Pub_Branch>(x.Attendance_Branch_Ref);
-            string text = x.Attendance_Kind == 1 ? $"{x.Attendance_Duration / 3600:00}:{x.Attendance_Duration % 3600 / 60:00}" : "";
-            return Store.As<App_Attendance>(new { Attendance_DurationText = text }, x, db.Get<Pub_Customer>(x.Attendance_Customer_Ref), new { b?.Branch_Name, b?.Branch_LName });
-        }
+        public static App_Attendance Check(Store db, App_Attendance x) => Store.As<App_Attendance>(x, db.Get<Pub_Customer>(x.Attendance_Customer_Ref), db.Get<Pub_Branch>(x.Attendance_Branch_Ref));
 
         // Branch ids of the customers with this national code in the company; kind "1" student, "2" teacher, "no" any.
         static System.Collections.Generic.IEnumerable<long> Memberships(Store db, Ctx c, string kind)

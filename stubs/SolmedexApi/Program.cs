@@ -27,14 +27,14 @@ namespace SolmedexApi
             Build(i >= 0 && i + 1 < args.Length ? args[i + 1] : "http://127.0.0.1:5080").Run();
         }
 
-        // A fresh server on the given URL; the store is loaded from seedPath (default: seed.json beside the program).
+        // A fresh server on the given URL with a fresh store from seed.json.
         // Tests reach the store with app.Services.GetRequiredService<Store>() (e.g. Store.MarkOrderPaid).
-        public static WebApplication Build(string url, string seedPath = null)
+        public static WebApplication Build(string url)
         {
-            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory, Args = new[] { "--hostBuilder:reloadConfigOnChange=false" } });
             builder.WebHost.UseUrls(url);
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
-            var db = new Store(seedPath ?? Path.Combine(AppContext.BaseDirectory, "seed.json"));
+            var db = new Store(Path.Combine(AppContext.BaseDirectory, "seed.json"));
             builder.Services.AddSingleton(db);
             var app = builder.Build();
             app.Lifetime.ApplicationStopped.Register(() => Directory.Delete(db.FilesDir, true));
@@ -91,25 +91,18 @@ namespace SolmedexApi
                 c.BodyText = await new StreamReader(h.Request.Body).ReadToEndAsync();
             }
             string auth = h.Request.Headers.Authorization.ToString();
-            c.User = auth.StartsWith("Bearer ") ? Db.UserOf(auth.Substring(7).Trim()) : null;
             object r;
-            if (!open && c.User == null)
+            lock (Db)
             {
-                r = Results.Unauthorized();
-            }
-            else
-            {
-                lock (Db)
+                c.User = auth.StartsWith("Bearer ") ? Db.UserOf(auth.Substring(7).Trim()) : null;
+                r = !open && c.User == null ? Results.Unauthorized() : f(c);
+                if (r is Bare b)
                 {
-                    r = f(c);
-                    if (r is Bare b)
-                    {
-                        r = Results.Text(b.Text, "text/plain; charset=utf-8");
-                    }
-                    else if (!(r is IResult))
-                    {
-                        r = Results.Text(Store.Json(r), "application/json; charset=utf-8");
-                    }
+                    r = Results.Text(b.Text, "text/plain; charset=utf-8");
+                }
+                else if (!(r is IResult))
+                {
+                    r = Results.Text(Store.Json(r), "application/json; charset=utf-8");
                 }
             }
             await ((IResult)r).ExecuteAsync(h);
@@ -128,7 +121,7 @@ namespace SolmedexApi
 
     public class Store
     {
-        public static readonly Assembly AppAssembly = typeof(Solmedex.Model.Tables.Pub_Customer).Assembly;
+        static readonly Assembly AppAssembly = typeof(Solmedex.Model.Tables.Pub_Customer).Assembly;
         static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { ContractResolver = new WritableOnly(), DateTimeZoneHandling = DateTimeZoneHandling.Unspecified };
 
         public Dictionary<Type, IList> Tables = new Dictionary<Type, IList>();
@@ -233,14 +226,8 @@ namespace SolmedexApi
                     {
                         continue;
                     }
-                    try
-                    {
-                        tp.SetValue(target, Conv(v, tp.PropertyType));
-                        done.Add(name);
-                    }
-                    catch (Exception)
-                    {
-                    }
+                    tp.SetValue(target, Conv(v, tp.PropertyType));
+                    done.Add(name);
                 }
             }
             return target;
@@ -307,13 +294,9 @@ namespace SolmedexApi
             }
         }
 
-        public Account UserOf(string token)
-        {
-            lock (this)
-            {
-                return Tokens.TryGetValue(token, out var t) && t.Expires > DateTime.UtcNow ? t.User : null;
-            }
-        }
+        public Account AccountOf(string userName) => L<Account>().FirstOrDefault(x => x.UserName == userName);
+
+        public Account UserOf(string token) => Tokens.TryGetValue(token, out var t) && t.Expires > DateTime.UtcNow ? t.User : null;
 
         public string IssueToken(Account user, DateTime expires)
         {
@@ -342,7 +325,6 @@ namespace SolmedexApi
                     Payment_Price = pay.OnlinePayment_Amount,
                     Payment_Kind = 1,
                     PaymentType_Name = "پرداخت آنلاین",
-                    Cash_RefferenceNumber = pay.OnlinePayment_BankRef,
                     Credit_Description = "افزایش اعتبار، سفارش " + orderId
                 });
                 return true;

@@ -9,24 +9,24 @@ using Solmedex.Model.Views;
 namespace SolmedexApi
 {
     public class AppModules { public long Company_ID { get; set; } public string Admin { get; set; } public string Teacher { get; set; } public string Personel { get; set; } public string Student { get; set; } }
-    public class Sms { public long Sms_ID { get; set; } public string Sms_Mobile { get; set; } public string Sms_Text { get; set; } public DateTime Sms_Date { get; set; } }
-    public class Edu_Term { public long Term_ID { get; set; } public long Term_Company_Ref { get; set; } public long Term_Branch_Ref { get; set; } public string Term_Name { get; set; } public string Term_LName { get; set; } public bool Term_Closed { get; set; } public DateTime Term_BeginDate { get; set; } public DateTime Term_EndDate { get; set; } }
-    public class Edu_CourseGroup { public long CourseGroup_ID { get; set; } public long CourseGroup_Department_Ref { get; set; } public string CourseGroup_Name { get; set; } public string CourseGroup_LName { get; set; } }
-    public class Edu_Course { public long Course_ID { get; set; } public long Course_CourseGroup_Ref { get; set; } public string Course_Name { get; set; } public string Course_LName { get; set; } public decimal Course_Salary { get; set; } public decimal Course_SalaryPerSession { get; set; } public int Course_SessionCount { get; set; } public int? Course_Duration { get; set; } public decimal Course_ForceSalary { get; set; } public string Course_Description { get; set; } public bool Course_Waiting { get; set; } }
-    public class Edu_Class { public long Class_ID { get; set; } public long Class_Branch_Ref { get; set; } public long Class_Department_Ref { get; set; } public long Class_Term_Ref { get; set; } public long Class_Course_Ref { get; set; } public long Class_Teacher_Ref { get; set; } public long? Class_Exam_Ref { get; set; } public long Class_ClassType_Ref { get; set; } public string ClassType_Name { get; set; } public string Class_Title { get; set; } public string Class_Property { get; set; } public string Class_Description { get; set; } public int Class_Capacity { get; set; } public int Class_SessionCount { get; set; } public int Class_Duration { get; set; } public int Class_SalaryType { get; set; } public decimal Class_Salary { get; set; } public decimal Class_SessionSalary { get; set; } public decimal Class_TeacherPayment { get; set; } public int Class_TeacherPaymentType { get; set; } public DateTime? Class_BeginDate { get; set; } public DateTime? Class_MidTermDate { get; set; } public DateTime? Class_ExamDate { get; set; } public DateTime? Class_EndDate { get; set; } public bool Class_Closed { get; set; } public bool Class_StudentShow { get; set; } public bool Class_Online { get; set; } }
+    public class Sms { public long Sms_ID { get; set; } public string Sms_Mobile { get; set; } public string Sms_Text { get; set; } }
+    public class Edu_Term { public long Term_ID { get; set; } public string Term_Name { get; set; } public DateTime Term_BeginDate { get; set; } }
+    public class Edu_CourseGroup { public long CourseGroup_ID { get; set; } public long CourseGroup_Department_Ref { get; set; } public string CourseGroup_Name { get; set; } }
+    public class Edu_Course { public long Course_ID { get; set; } public long Course_CourseGroup_Ref { get; set; } public string Course_Name { get; set; } public decimal Course_Salary { get; set; } public decimal Course_SalaryPerSession { get; set; } public int Course_SessionCount { get; set; } public int? Course_Duration { get; set; } public string Course_Description { get; set; } public bool Course_Waiting { get; set; } }
+    public class Edu_Class { public long Class_ID { get; set; } public long Class_Branch_Ref { get; set; } public long Class_Department_Ref { get; set; } public long Class_Term_Ref { get; set; } public long Class_Course_Ref { get; set; } public long Class_Teacher_Ref { get; set; } public long? Class_Exam_Ref { get; set; } public string ClassType_Name { get; set; } public string Class_Title { get; set; } public string Class_Property { get; set; } public int Class_Capacity { get; set; } public int Class_SessionCount { get; set; } public int Class_SalaryType { get; set; } public decimal Class_Salary { get; set; } public decimal Class_SessionSalary { get; set; } public decimal Class_TeacherPayment { get; set; } public int Class_TeacherPaymentType { get; set; } public DateTime? Class_BeginDate { get; set; } public DateTime? Class_ExamDate { get; set; } public DateTime? Class_EndDate { get; set; } public bool Class_StudentShow { get; set; } public bool Class_Online { get; set; } }
     public class Edu_ClassTime { public long ClassTime_ID { get; set; } public long ClassTime_Class_Ref { get; set; } public byte ClassTime_Day { get; set; } public string ClassTime_BeginTime { get; set; } public string ClassTime_EndTime { get; set; } public long? ClassTime_Room_Ref { get; set; } }
-    public class Edu_ClassSessions { public long ClassSessions_ID { get; set; } public long ClassSessions_Class_Ref { get; set; } public long? ClassSessions_Room_Ref { get; set; } public int ClassSessions_No { get; set; } public DateTime ClassSessions_Date { get; set; } public string ClassSessions_BeginTime { get; set; } public string ClassSessions_EndTime { get; set; } public int ClassSessions_Delay { get; set; } public byte ClassSessions_Status { get; set; } public decimal ClassSessions_SessionSalary { get; set; } public string ClassSessions_Description { get; set; } public bool ClassSessions_TeacherConfirmed { get; set; } }
+    public class Edu_ClassSessions { public long ClassSessions_ID { get; set; } public long ClassSessions_Class_Ref { get; set; } public long? ClassSessions_Room_Ref { get; set; } public int ClassSessions_No { get; set; } public DateTime ClassSessions_Date { get; set; } public string ClassSessions_BeginTime { get; set; } public string ClassSessions_EndTime { get; set; } public bool ClassSessions_TeacherConfirmed { get; set; } }
     public class Edu_SessionConfirm { public long SessionConfirm_ID { get; set; } public long SessionConfirm_Session_Ref { get; set; } public long SessionConfirm_Customer_Ref { get; set; } public bool SessionConfirm_Confirmed { get; set; } }
     public class Edu_ClassStuffRel { public long ClassStuffRel_ID { get; set; } public long ClassStuffRel_Class_Ref { get; set; } public byte ClassStuffRel_Type { get; set; } public decimal ClassStuffRel_Price { get; set; } public string Stuff_Name { get; set; } }
-    public class Edu_OnlineClass { public long OnlineClass_ID { get; set; } public long OnlineClass_Class_Ref { get; set; } public string OnlineClass_Title { get; set; } public string OnlineClass_Name { get; set; } public string OnlineClass_Url { get; set; } public int OnlineClass_Status { get; set; } public string OnlineClass_Description { get; set; } }
-    public class Edu_Registration { public long Registration_ID { get; set; } public long Registration_Class_Ref { get; set; } public long Registration_Student_Ref { get; set; } public DateTime Registration_RegDate { get; set; } public decimal Registration_Salary { get; set; } public decimal Registration_SessionSalary { get; set; } public int Registration_SessionCount { get; set; } public decimal Registration_Stuff { get; set; } public decimal Registration_Discount { get; set; } public decimal Registration_FinalSalary { get; set; } public decimal Registration_OrgSalary { get; set; } public decimal Registration_CancelWage { get; set; } public bool Registration_Canceled { get; set; } public DateTime? Registration_CancelDate { get; set; } public string Registration_CancelDesc { get; set; } public string Registration_Description { get; set; } public long? Registration_Exam_Ref { get; set; } public double Registration_Score { get; set; } public double Registration_Unit { get; set; } public string Registration_Condition { get; set; } public bool Registration_Ok { get; set; } public bool Registration_Suspended { get; set; } public bool Registration_IsCompany { get; set; } public bool Registration_FromWeb { get; set; } }
+    public class Edu_OnlineClass { public long OnlineClass_ID { get; set; } public long OnlineClass_Class_Ref { get; set; } public string OnlineClass_Title { get; set; } public string OnlineClass_Url { get; set; } public int OnlineClass_Status { get; set; } }
+    public class Edu_Registration { public long Registration_ID { get; set; } public long Registration_Class_Ref { get; set; } public long Registration_Student_Ref { get; set; } public DateTime Registration_RegDate { get; set; } public decimal Registration_Salary { get; set; } public int Registration_SessionCount { get; set; } public decimal Registration_Stuff { get; set; } public decimal Registration_FinalSalary { get; set; } public decimal Registration_OrgSalary { get; set; } public bool Registration_Canceled { get; set; } public long? Registration_Exam_Ref { get; set; } public double Registration_Score { get; set; } public string Registration_Condition { get; set; } public bool Registration_Ok { get; set; } }
     public class Edu_Attendance { public long Attendance_ID { get; set; } public long Attendance_ClassSessions_Ref { get; set; } public long Attendance_Registration_Ref { get; set; } public byte Attendance_Status { get; set; } public string Attendance_Deferment { get; set; } public string Attendance_Description { get; set; } public string Attendance_SmallDesc { get; set; } }
-    public class Edu_Exam { public long Exam_ID { get; set; } public long Exam_Company_Ref { get; set; } public long Exam_Department_Ref { get; set; } public string Exam_Name { get; set; } public string Exam_LName { get; set; } public double Exam_PassScore { get; set; } }
+    public class Edu_Exam { public long Exam_ID { get; set; } public long Exam_Company_Ref { get; set; } public long Exam_Department_Ref { get; set; } public string Exam_Name { get; set; } public double Exam_PassScore { get; set; } }
     public class Edu_Score { public long Score_ID { get; set; } public long Score_Registration_Ref { get; set; } public long Score_FreeExamDtl_Ref { get; set; } public long Score_Exam_Ref { get; set; } public long Score_ExamScore_Ref { get; set; } public double Score_Score { get; set; } }
     public class Edu_FreeExamSession { public long FreeExamSession_ID { get; set; } public long FreeExamSession_FreeExam_Ref { get; set; } public DateTime FreeExamSession_Date { get; set; } public string FreeExamSession_BeginTime { get; set; } public string FreeExamSession_EndTime { get; set; } public int FreeExamSession_Capacity { get; set; } }
-    public class Edu_CertificateIssue { public long CertificateIssue_ID { get; set; } public long CertificateIssue_Customer_Ref { get; set; } public long CertificateIssue_Branch_Ref { get; set; } public long? CertificateIssue_Registration_Ref { get; set; } public string Certificate_Name { get; set; } public string CertificateIssue_Number { get; set; } public DateTime CertificateIssue_Date { get; set; } public decimal CertificateIssue_Price { get; set; } public string CertificateIssue_PDFFile { get; set; } }
+    public class Edu_CertificateIssue { public long CertificateIssue_ID { get; set; } public long CertificateIssue_Customer_Ref { get; set; } public long CertificateIssue_Branch_Ref { get; set; } public long? CertificateIssue_Registration_Ref { get; set; } public string Certificate_Name { get; set; } public DateTime CertificateIssue_Date { get; set; } public decimal CertificateIssue_Price { get; set; } public string CertificateIssue_PDFFile { get; set; } }
     public class Csh_Gateway { public long Gateway_ID { get; set; } public long Gateway_Branch_Ref { get; set; } public string Gateway_Name { get; set; } }
-    public class Csh_OnlinePayment { public long OnlinePayment_ID { get; set; } public long OnlinePayment_OrderID { get; set; } public long OnlinePayment_Customer_Ref { get; set; } public long OnlinePayment_Branch_Ref { get; set; } public long OnlinePayment_Gateway_Ref { get; set; } public decimal OnlinePayment_Amount { get; set; } public DateTime OnlinePayment_Date { get; set; } public bool OnlinePayment_Confirmed { get; set; } public string OnlinePayment_BankRef { get; set; } }
+    public class Csh_OnlinePayment { public long OnlinePayment_ID { get; set; } public long OnlinePayment_OrderID { get; set; } public long OnlinePayment_Customer_Ref { get; set; } public long OnlinePayment_Branch_Ref { get; set; } public long OnlinePayment_Gateway_Ref { get; set; } public decimal OnlinePayment_Amount { get; set; } public bool OnlinePayment_Confirmed { get; set; } public string OnlinePayment_BankRef { get; set; } }
 
     // Rows joined into the app's views, with the sums and states computed from the store.
     public static class Views
@@ -52,8 +52,6 @@ namespace SolmedexApi
             return rows.Skip((int)(Math.Max(1, c.L("pageNo")) - 1) * size).Take(size);
         }
 
-        public static string Mobile(Store db, long customerId) => db.L<Pub_CustomerPhoneRel>().Where(p => p.CustomerPhoneRel_Customer_Ref == customerId).OrderBy(p => p.CustomerPhoneRel_Phone.StartsWith("09") ? 0 : 1).Select(p => p.CustomerPhoneRel_Phone).FirstOrDefault();
-
         // The names of a login's Guid as {prefix}User_FName/LName (an institute user) or {prefix}Customer_FName/LName; null when nobody has it.
         public static Dictionary<string, object> Named(Store db, Guid? id, string prefix = "")
         {
@@ -66,20 +64,19 @@ namespace SolmedexApi
         public static object Teacher(Store db, long customerId)
         {
             var t = db.Get<Pub_Customer>(customerId);
-            return t == null ? null : new { Teacher_ID = t.Customer_ID, Teacher_FName = t.Customer_FName, Teacher_LName = t.Customer_LName, Teacher_NCode = t.Customer_NCode, Teacher_Picture = t.Customer_Picture, Teacher_UserID = t.Customer_UserID, TeacherFullName = t.Customer_FName + " " + t.Customer_LName };
+            return t == null ? null : new { Teacher_FName = t.Customer_FName, Teacher_LName = t.Customer_LName, Teacher_UserID = t.Customer_UserID };
         }
 
         public static object Student(Store db, long customerId)
         {
             var s = db.Get<Pub_Customer>(customerId);
-            string m = Mobile(db, customerId);
-            return s == null ? null : new { Student_FName = s.Customer_FName, Student_LName = s.Customer_LName, Student_NCode = s.Customer_NCode, Student_Picture = s.Customer_Picture, Student_Father = s.Customer_Father, Student_UserID = s.Customer_UserID, Student_Code = s.Customer_ID.ToString(), Student_Mobile = m, Customer_Mobile = m };
+            return s == null ? null : new { Student_FName = s.Customer_FName, Student_LName = s.Customer_LName, Student_NCode = s.Customer_NCode, Student_Picture = s.Customer_Picture, Student_UserID = s.Customer_UserID, Student_Code = s.Customer_ID.ToString() };
         }
 
         // 0 running, 1 not started, 2 finished
         public static int Status(Edu_Class c)
         {
-            if (c.Class_Closed || (c.Class_EndDate != null && c.Class_EndDate.Value.Date < DateTime.Today))
+            if (c.Class_EndDate != null && c.Class_EndDate.Value.Date < DateTime.Today)
             {
                 return 2;
             }
@@ -88,24 +85,20 @@ namespace SolmedexApi
 
         public static object[] ClassJoins(Store db, Edu_Class c)
         {
+            if (c == null)
+            {
+                return new object[0];
+            }
             var course = db.Get<Edu_Course>(c.Class_Course_Ref);
-            var times = new { Class_Times = string.Join("، ", db.L<Edu_ClassTime>().Where(t => t.ClassTime_Class_Ref == c.Class_ID).Select(t => DayName(t.ClassTime_Day) + " " + t.ClassTime_BeginTime + "-" + t.ClassTime_EndTime)) };
-            return new object[] { c, times, course, db.Get<Edu_CourseGroup>(course?.Course_CourseGroup_Ref ?? 0), db.Get<Edu_Term>(c.Class_Term_Ref), db.Get<Pub_Department>(c.Class_Department_Ref), db.Get<Pub_Branch>(c.Class_Branch_Ref), Teacher(db, c.Class_Teacher_Ref), db.Get<Edu_Exam>(c.Class_Exam_Ref ?? 0) };
+            return new object[] { c, course, db.Get<Edu_CourseGroup>(course?.Course_CourseGroup_Ref ?? 0), db.Get<Edu_Term>(c.Class_Term_Ref), db.Get<Pub_Department>(c.Class_Department_Ref), db.Get<Pub_Branch>(c.Class_Branch_Ref), Teacher(db, c.Class_Teacher_Ref), db.Get<Edu_Exam>(c.Class_Exam_Ref ?? 0) };
         }
 
         public static int RegCount(Store db, long classId) => db.L<Edu_Registration>().Count(r => r.Registration_Class_Ref == classId && !r.Registration_Canceled);
 
-        public static object Class(Store db, Edu_Class c)
-        {
-            var extra = new { IsOpen = Status(c) != 2, Class_FinalSalary = c.Class_SalaryType >= 3 ? c.Class_SessionSalary * c.Class_SessionCount : c.Class_SalaryType == 2 ? c.Class_SessionSalary : c.Class_Salary };
-            return Store.As("Classes", new object[] { extra }.Concat(ClassJoins(db, c)).ToArray());
-        }
+        public static object Class(Store db, Edu_Class c) => Store.As("Classes", new object[] { new { IsOpen = Status(c) != 2 } }.Concat(ClassJoins(db, c)).ToArray());
 
-        public static object ClassTime(Store db, Edu_ClassTime t)
-        {
-            var room = db.Get<Pub_Room>(t.ClassTime_Room_Ref ?? 0);
-            return Store.As("ClassTimes", new { Day_Name = DayName(t.ClassTime_Day), Room_Name = room?.Room_Name }, t, room);
-        }
+        public static List<object> ClassTimes(Store db, long classId) => db.L<Edu_ClassTime>().Where(t => t.ClassTime_Class_Ref == classId).OrderBy(t => t.ClassTime_Day)
+            .Select(t => Store.As("ClassTimes", new { Day_Name = DayName(t.ClassTime_Day) }, t, db.Get<Pub_Room>(t.ClassTime_Room_Ref ?? 0))).ToList();
 
         public static object Session(Store db, Edu_ClassSessions s, string type, long studentId = 0)
         {
@@ -116,28 +109,25 @@ namespace SolmedexApi
             {
                 ClassSessions_Day = DayNo(s.ClassSessions_Date),
                 ClassSessions_StudentConfirmed = confirm?.SessionConfirm_Confirmed ?? false,
-                ClassSessionTeacherRel_Payment = c?.Class_TeacherPayment ?? 0,
                 ClassTeacherRel_Payment = c?.Class_TeacherPayment ?? 0,
                 ClassTeacherRel_PaymentType = c?.Class_TeacherPaymentType ?? 0
             };
-            return Store.As(type, new object[] { extra, s, room }.Concat(c == null ? new object[0] : ClassJoins(db, c)).ToArray());
+            return Store.As(type, new object[] { extra, s, room }.Concat(ClassJoins(db, c)).ToArray());
         }
 
         public static decimal Paid(Store db, Func<CashPaymentCredit, long?> refOf, long id) => db.L<CashPaymentCredit>().Where(p => refOf(p) == id).Sum(p => p.Payment_IsReturn ? -p.Payment_Price : p.Payment_Price);
+
+        // a payment for no registration, waiting list, exam or certificate: money put into the credit
+        public static bool ToCredit(CashPaymentCredit p) => p.Payment_Registration_Ref == null && p.Payment_WaitingList_Ref == null && p.Payment_ExamRegistration_Ref == null && p.Payment_CertificateRequest_Ref == null;
 
         // Credit of a customer in a branch: what was put in (online payments, deposits) less what was spent from it.
         public static decimal Credit(Store db, long customerId, long branchId)
         {
             var rows = db.L<CashPaymentCredit>().Where(p => p.Payment_Customer_Ref == customerId && Any(branchId, p.Payment_Branch_Ref));
-            return rows.Where(p => p.Payment_Kind == 1 && p.Payment_Registration_Ref == null && p.Payment_WaitingList_Ref == null && p.Payment_ExamRegistration_Ref == null && p.Payment_CertificateRequest_Ref == null).Sum(p => p.Payment_Price)
-                - rows.Where(p => p.Payment_Kind == 2).Sum(p => p.Payment_Price);
+            return rows.Where(p => p.Payment_Kind == 1 && ToCredit(p)).Sum(p => p.Payment_Price) - rows.Where(p => p.Payment_Kind == 2).Sum(p => p.Payment_Price);
         }
 
-        public static CashPaymentCredit Payment(Store db, CashPaymentCredit p)
-        {
-            var b = db.Get<Pub_Branch>(p.Payment_Branch_Ref);
-            return Store.As<CashPaymentCredit>(p, db.Get<Pub_Customer>(p.Payment_Customer_Ref), new { b?.Branch_Name, b?.Branch_LName });
-        }
+        public static CashPaymentCredit Payment(Store db, CashPaymentCredit p) => Store.As<CashPaymentCredit>(p, db.Get<Pub_Customer>(p.Payment_Customer_Ref), db.Get<Pub_Branch>(p.Payment_Branch_Ref));
 
         public static object Reg(Store db, Edu_Registration r, string type)
         {
@@ -150,16 +140,10 @@ namespace SolmedexApi
                 Registration_Remain = Math.Max(0, r.Registration_FinalSalary - paid),
                 Registration_Return = Math.Max(0, paid - r.Registration_FinalSalary),
                 Registration_Condition = string.IsNullOrEmpty(r.Registration_Condition) ? "0" : r.Registration_Condition,
-                CancelWage = r.Registration_CancelWage,
-                RankInClass = ranked.IndexOf(r) + 1,
-                OtherExamCount = OtherExams(db, r).Count()
+                RankInClass = ranked.IndexOf(r) + 1
             };
-            return Store.As(type, new object[] { extra, r, Student(db, r.Registration_Student_Ref) }.Concat(c == null ? new object[0] : ClassJoins(db, c)).ToArray());
+            return Store.As(type, new object[] { extra, r, Student(db, r.Registration_Student_Ref) }.Concat(ClassJoins(db, c)).ToArray());
         }
-
-        // the exams other than the final one that the registration has scores in
-        public static IEnumerable<Edu_Exam> OtherExams(Store db, Edu_Registration r) => r == null ? new List<Edu_Exam>() : db.L<Edu_Score>()
-            .Where(s => s.Score_Registration_Ref == r.Registration_ID && s.Score_Exam_Ref != r.Registration_Exam_Ref).Select(s => s.Score_Exam_Ref).Distinct().Select(id => db.Get<Edu_Exam>(id)).Where(e => e != null);
 
         // ScoresStudent rows of one exam for one registration (or free-exam registration), with the class's best and worst.
         public static List<ScoresStudent> Scores(Store db, long examId, Func<Edu_Score, bool> mine, Func<Edu_Score, bool> group)
@@ -174,7 +158,7 @@ namespace SolmedexApi
                     continue;
                 }
                 var all = db.L<Edu_Score>().Where(x => x.Score_ExamScore_Ref == i.ExamScore_ID && group(x)).Select(x => x.Score_Score).ToList();
-                result.Add(Store.As<ScoresStudent>(s, i, new { MaxScore = all.Max(), MinScore = all.Min(), RankInClass = all.Count(v => v > s.Score_Score) + 1 }));
+                result.Add(Store.As<ScoresStudent>(s, i, new { MaxScore = all.Max(), RankInClass = all.Count(v => v > s.Score_Score) + 1 }));
             }
             return result;
         }
@@ -192,8 +176,7 @@ namespace SolmedexApi
         {
             decimal paid = Paid(db, p => p.Payment_WaitingList_Ref, w.WaitingList_ID);
             var course = db.Get<Edu_Course>(w.WaitingList_Course_Ref);
-            var extra = new { WaitingList_Paid = paid, WaitingList_Remain = Math.Max(0, w.WaitingList_FinalSalary - paid), WaitingList_Return = Math.Max(0, paid - w.WaitingList_FinalSalary), RegisteredStudentsCount = db.L<WaitingList>().Count(x => x.WaitingList_Course_Ref == w.WaitingList_Course_Ref && x.WaitingList_Term_Ref == w.WaitingList_Term_Ref && !x.WaitingList_Canceled) };
-            return Store.As<WaitingList>(extra, w, db.Get<Pub_Customer>(w.WaitingList_Student_Ref), Student(db, w.WaitingList_Student_Ref), course, db.Get<Edu_CourseGroup>(course?.Course_CourseGroup_Ref ?? 0), db.Get<Edu_Term>(w.WaitingList_Term_Ref), db.Get<Pub_Department>(w.WaitingList_Department_Ref), db.Get<Pub_Branch>(w.WaitingList_Branch_Ref));
+            return Store.As<WaitingList>(new { WaitingList_Remain = Math.Max(0, w.WaitingList_FinalSalary - paid) }, w, db.Get<Pub_Customer>(w.WaitingList_Student_Ref), Student(db, w.WaitingList_Student_Ref), course, db.Get<Edu_CourseGroup>(course?.Course_CourseGroup_Ref ?? 0), db.Get<Edu_Term>(w.WaitingList_Term_Ref), db.Get<Pub_Department>(w.WaitingList_Department_Ref), db.Get<Pub_Branch>(w.WaitingList_Branch_Ref));
         }
 
         public static int ExamRegCount(Store db, long freeExamId, long sessionId = 0) => db.L<FreeExamDetails>().Count(d => d.FreeExamDtl_FreeExam_Ref == freeExamId && !d.FreeExamDtl_Canceled && Any(sessionId, d.FreeExamDtl_FreeExamSession_Ref ?? 0));
@@ -217,8 +200,8 @@ namespace SolmedexApi
             decimal paid = Paid(db, p => p.Payment_CertificateRequest_Ref, ci.CertificateIssue_ID);
             var reg = db.Get<Edu_Registration>(ci.CertificateIssue_Registration_Ref ?? 0);
             var cls = db.Get<Edu_Class>(reg?.Registration_Class_Ref ?? 0);
-            var extra = new { CertificateIssue_Paid = paid, CertificateIssue_Remain = Math.Max(0, ci.CertificateIssue_Price - paid), CertificateIssue_PDFFile = ci.CertificateIssue_PDFFile ?? "" };
-            return Store.As("Edu_CertificateIssue", new object[] { extra, ci, db.Get<Pub_Customer>(ci.CertificateIssue_Customer_Ref) }.Concat(cls == null ? new object[0] : ClassJoins(db, cls)).ToArray());
+            var extra = new { CertificateIssue_Remain = Math.Max(0, ci.CertificateIssue_Price - paid), CertificateIssue_PDFFile = ci.CertificateIssue_PDFFile ?? "" };
+            return Store.As("Edu_CertificateIssue", new object[] { extra, ci, db.Get<Pub_Customer>(ci.CertificateIssue_Customer_Ref) }.Concat(ClassJoins(db, cls)).ToArray());
         }
 
         public static Pub_Branch Branch(Store db, Pub_Branch b)

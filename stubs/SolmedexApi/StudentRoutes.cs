@@ -23,7 +23,7 @@ namespace SolmedexApi
                     + Waits(db, cu, br).Where(w => !w.WaitingList_Registered).Sum(w => Math.Max(0, w.WaitingList_FinalSalary - Views.Paid(db, p => p.Payment_WaitingList_Ref, w.WaitingList_ID)))
                     + Exams(db, cu, br).Sum(d => Math.Max(0, d.FreeExamDtl_Salary - Views.Paid(db, p => p.Payment_ExamRegistration_Ref, d.FreeExamDtl_ID)))
                     + db.L<Edu_CertificateIssue>().Where(x => x.CertificateIssue_Customer_Ref == cu && Views.Any(br, x.CertificateIssue_Branch_Ref)).Sum(x => Math.Max(0, x.CertificateIssue_Price - Views.Paid(db, p => p.Payment_CertificateRequest_Ref, x.CertificateIssue_ID)));
-                return Store.As("CustomerDebtDemand", new { Result = debt - credit, Credit = credit, Debt = debt, Customer_ID = cu });
+                return Store.As("CustomerDebtDemand", new { Result = debt - credit, Credit = credit });
             });
             a.Get(S + "GetStudentStatistics", c => new Dictionary<string, int>
             {
@@ -42,13 +42,13 @@ namespace SolmedexApi
                 {
                     return Api.Fail("مبلغ نامعتبر است");
                 }
-                var pay = db.Add(new Csh_OnlinePayment { OnlinePayment_Customer_Ref = c.L("customerId"), OnlinePayment_Branch_Ref = g.Gateway_Branch_Ref, OnlinePayment_Gateway_Ref = g.Gateway_ID, OnlinePayment_Amount = amount, OnlinePayment_Date = DateTime.Now });
+                var pay = db.Add(new Csh_OnlinePayment { OnlinePayment_Customer_Ref = c.L("customerId"), OnlinePayment_Branch_Ref = g.Gateway_Branch_Ref, OnlinePayment_Gateway_Ref = g.Gateway_ID, OnlinePayment_Amount = amount });
                 pay.OnlinePayment_OrderID = 1000 + pay.OnlinePayment_ID;
                 return pay.OnlinePayment_OrderID.ToString();
             });
             a.Get(S + "SelectOnlinePayment", c => Views.Of(db.L<Csh_OnlinePayment>().FirstOrDefault(x => x.OnlinePayment_OrderID == c.L("orderId")), p => Store.As("Csh_OnlinePayment", p, db.Get<Csh_Gateway>(p.OnlinePayment_Gateway_Ref))));
             a.Get(S + "SelectCreditPayments", c => db.L<CashPaymentCredit>().Where(p => p.Payment_Customer_Ref == c.L("customerId") && Views.Any(c.L("branchId"), p.Payment_Branch_Ref)
-                    && (p.Payment_Kind == 2 || (p.Payment_Registration_Ref == null && p.Payment_WaitingList_Ref == null && p.Payment_ExamRegistration_Ref == null && p.Payment_CertificateRequest_Ref == null)))
+                    && (p.Payment_Kind == 2 || Views.ToCredit(p)))
                 .OrderByDescending(p => p.Payment_Date).Select(p => Views.Payment(db, p)).ToList());
             a.Put(S + "PayFromCredit", c =>
             {
@@ -136,20 +136,20 @@ namespace SolmedexApi
                 var reg = db.Add(new Edu_Registration
                 {
                     Registration_Class_Ref = cls.Class_ID, Registration_Student_Ref = cu, Registration_RegDate = DateTime.Now,
-                    Registration_Salary = salary, Registration_SessionSalary = cls.Class_SessionSalary, Registration_SessionCount = count, Registration_OrgSalary = salary,
+                    Registration_Salary = salary, Registration_SessionCount = count, Registration_OrgSalary = salary,
                     Registration_Stuff = stuff, Registration_FinalSalary = salary + stuff, Registration_Exam_Ref = cls.Class_Exam_Ref, Registration_Condition = "0",
-                    Registration_Ok = salary + stuff <= 0, Registration_FromWeb = true
+                    Registration_Ok = salary + stuff <= 0
                 });
                 if (!db.L<Pub_CustomerBranchRel>().Any(r => r.CustomerBranchRel_Customer_Ref == cu && r.CustomerBranchRel_Branch_Ref == cls.Class_Branch_Ref && r.CustomerBranchRel_Kind == 1))
                 {
-                    db.Add(new Pub_CustomerBranchRel { CustomerBranchRel_Customer_Ref = cu, CustomerBranchRel_Branch_Ref = cls.Class_Branch_Ref, CustomerBranchRel_Kind = 1, CustomerBranchRel_Ok = true, CustomerBranchRel_FromWeb = true });
+                    db.Add(new Pub_CustomerBranchRel { CustomerBranchRel_Customer_Ref = cu, CustomerBranchRel_Branch_Ref = cls.Class_Branch_Ref, CustomerBranchRel_Kind = 1 });
                 }
                 return reg.Registration_ID.ToString();
             });
             a.Get(S + "SelectRegistrationPrices", c => Views.Of(db.Get<Edu_Registration>(c.L("regId")), r => Views.Reg(db, r, "RegistrationPrices")));
             a.Get(S + "SelectAllRegistration", c => Regs(db, c.L("customerId"), c.L("branchId")).OrderByDescending(r => r.Registration_RegDate).Select(r => Views.Reg(db, r, "Registration")).ToList());
             a.Get(S + "GetRegistration", c => Views.Of(db.Get<Edu_Registration>(c.L("regId")), r => Views.Reg(db, r, "RegistrationStudent")));
-            a.Get(S + "SelectRegPayments", c => db.L<CashPaymentCredit>().Where(p => p.Payment_Registration_Ref == c.L("regId")).OrderBy(p => p.Payment_Date).Select(p => Views.Payment(db, p)).ToList());
+            a.Get(S + "SelectRegPayments", c => Payments(db, p => p.Payment_Registration_Ref == c.L("regId")));
             a.Get(S + "SelectRegAttendance", c =>
             {
                 var r = db.Get<Edu_Registration>(c.L("regId"));
@@ -157,10 +157,15 @@ namespace SolmedexApi
                     .Select(s => Attendance(db, s, r.Registration_ID)).Where(x => x != null).ToList();
             });
             a.Get(S + "SelectRegFinalScores", c => Views.Of(db.Get<Edu_Registration>(c.L("regId")), r => RegScores(db, r, r.Registration_Exam_Ref ?? 0)) ?? new List<ScoresStudent>());
-            a.Get(S + "SelectRegOtherExam", c => Views.OtherExams(db, db.Get<Edu_Registration>(c.L("regId"))).Select(e => Store.As("Edu_Exam", e)).ToList());
+            a.Get(S + "SelectRegOtherExam", c =>
+            {
+                var r = db.Get<Edu_Registration>(c.L("regId"));
+                return db.L<Edu_Score>().Where(s => r != null && s.Score_Registration_Ref == r.Registration_ID && s.Score_Exam_Ref != r.Registration_Exam_Ref).Select(s => s.Score_Exam_Ref).Distinct()
+                    .Select(id => db.Get<Edu_Exam>(id)).Where(e => e != null).Select(e => Store.As("Edu_Exam", e)).ToList();
+            });
             a.Get(S + "SelectRegScores", c => Views.Of(db.Get<Edu_Registration>(c.L("regId")), r => RegScores(db, r, c.L("examId"))) ?? new List<ScoresStudent>());
             a.Get(S + "GetExamStatus", c => Views.PassCode(db, c.L("examId"), s => s.Score_Registration_Ref == c.L("regId")));
-            a.Get(S + "SelectClassTimeWithRegID", c => db.L<Edu_ClassTime>().Where(t => t.ClassTime_Class_Ref == db.Get<Edu_Registration>(c.L("regId"))?.Registration_Class_Ref).OrderBy(t => t.ClassTime_Day).Select(t => Views.ClassTime(db, t)).ToList());
+            a.Get(S + "SelectClassTimeWithRegID", c => Views.ClassTimes(db, db.Get<Edu_Registration>(c.L("regId"))?.Registration_Class_Ref ?? 0));
             a.Get(S + "SelectAllOnlineClass", c => Regs(db, c.L("customerId"), c.L("branchId"))
                 .Where(r => db.Get<Edu_Class>(r.Registration_Class_Ref)?.Class_Online == true || db.L<Edu_OnlineClass>().Any(o => o.OnlineClass_Class_Ref == r.Registration_Class_Ref))
                 .Select(r => Views.Reg(db, r, "RegistrationStudent")).ToList());
@@ -193,7 +198,7 @@ namespace SolmedexApi
 
             a.Get(S + "SelectAllWaitingList", c => Waits(db, c.L("customerId"), c.L("branchId")).OrderByDescending(w => w.WaitingList_RegDate).Select(w => Views.Waiting(db, w)).ToList());
             a.Get(S + "SelectWaitingList", c => Views.Of(db.Get<WaitingList>(c.L("waitingId")), w => Views.Waiting(db, w)));
-            a.Get(S + "SelectWaitPayments", c => db.L<CashPaymentCredit>().Where(p => p.Payment_WaitingList_Ref == c.L("waitingId")).OrderBy(p => p.Payment_Date).Select(p => Views.Payment(db, p)).ToList());
+            a.Get(S + "SelectWaitPayments", c => Payments(db, p => p.Payment_WaitingList_Ref == c.L("waitingId")));
             a.Put(S + "InsertWaiting", c =>
             {
                 var w = c.Body<WaitingList>();
@@ -254,14 +259,13 @@ namespace SolmedexApi
                 {
                     return Api.Fail("زمان برگزاری آزمون گذشته است");
                 }
-                var d = db.Add(new FreeExamDetails { FreeExamDtl_FreeExam_Ref = exam.FreeExam_ID, FreeExamDtl_Customer_Ref = cu, FreeExamDtl_FreeExamSession_Ref = session?.FreeExamSession_ID, FreeExamDtl_Date = DateTime.Now, FreeExamDtl_Salary = exam.FreeExam_Price, FreeExamDtl_Registered = true, FreeExamDtl_Ok = exam.FreeExam_Price <= 0 });
+                var d = db.Add(new FreeExamDetails { FreeExamDtl_FreeExam_Ref = exam.FreeExam_ID, FreeExamDtl_Customer_Ref = cu, FreeExamDtl_FreeExamSession_Ref = session?.FreeExamSession_ID, FreeExamDtl_Date = DateTime.Now, FreeExamDtl_Salary = exam.FreeExam_Price, FreeExamDtl_Ok = exam.FreeExam_Price <= 0 });
                 return d.FreeExamDtl_ID.ToString();
             });
             a.Get(S + "SelectAllFreeExamDetails", c => Exams(db, c.L("customerId"), c.L("branchId"))
-                .Where(d => Views.Any(c.L("termId"), db.Get<FreeExams>(d.FreeExamDtl_FreeExam_Ref)?.FreeExam_Term_Ref ?? 0) && Views.Any(c.L("examId"), d.FreeExamDtl_FreeExam_Ref))
                 .OrderByDescending(d => d.FreeExamDtl_Date).Select(d => Views.ExamDtl(db, d)).ToList());
             a.Get(S + "SelectFreeExamDetails", c => Views.Of(db.Get<FreeExamDetails>(c.L("freeExamDtlId")), d => Views.ExamDtl(db, d)));
-            a.Get(S + "SelectExamPayments", c => db.L<CashPaymentCredit>().Where(p => p.Payment_ExamRegistration_Ref == c.L("freeExamDtlId")).OrderBy(p => p.Payment_Date).Select(p => Views.Payment(db, p)).ToList());
+            a.Get(S + "SelectExamPayments", c => Payments(db, p => p.Payment_ExamRegistration_Ref == c.L("freeExamDtlId")));
             a.Get(S + "SelectFreeExamScores", c =>
             {
                 var exam = db.Get<FreeExams>(c.L("freeExamId"));
@@ -282,6 +286,8 @@ namespace SolmedexApi
 
         public static IEnumerable<Edu_Registration> Regs(Store db, long customerId, long branchId) => db.L<Edu_Registration>()
             .Where(r => r.Registration_Student_Ref == customerId && !r.Registration_Canceled && Views.Any(branchId, db.Get<Edu_Class>(r.Registration_Class_Ref)?.Class_Branch_Ref ?? 0));
+
+        static List<CashPaymentCredit> Payments(Store db, Func<CashPaymentCredit, bool> of) => db.L<CashPaymentCredit>().Where(of).OrderBy(p => p.Payment_Date).Select(p => Views.Payment(db, p)).ToList();
 
         static IEnumerable<WaitingList> Waits(Store db, long customerId, long branchId) => db.L<WaitingList>().Where(w => w.WaitingList_Student_Ref == customerId && !w.WaitingList_Canceled && Views.Any(branchId, w.WaitingList_Branch_Ref));
 

@@ -21,7 +21,7 @@ namespace SolmedexApi
                 .Where(x => Views.Any(c.L("departmentId"), x.Class_Department_Ref) && Views.Any(c.L("termId"), x.Class_Term_Ref) && (c.Q("status") == "" || Views.Status(x).ToString() == c.Q("status")))
                 .OrderBy(x => x.Class_BeginDate).Select(x => Views.Class(db, x)).ToList());
             a.Get(T + "SelectClass", c => Views.Of(db.Get<Edu_Class>(c.L("classId")), x => Views.Class(db, x)));
-            a.Get(T + "SelectClassTime", c => db.L<Edu_ClassTime>().Where(t => t.ClassTime_Class_Ref == c.L("classId")).OrderBy(t => t.ClassTime_Day).Select(t => Views.ClassTime(db, t)).ToList());
+            a.Get(T + "SelectClassTime", c => Views.ClassTimes(db, c.L("classId")));
             a.Get(T + "SelectAllClassSessions", c => Sessions(db, c.L("classId")).Select(s => Views.Session(db, s, "ClassSessions", c.MyCustomerId)).ToList());
             a.Get(T + "SelectAllTeacherClassSessions", c => Sessions(db, c.L("classId")).Where(s => db.Get<Edu_Class>(s.ClassSessions_Class_Ref)?.Class_Teacher_Ref == c.L("customerId"))
                 .Select(s => Views.Session(db, s, "ClassSessions")).ToList());
@@ -138,7 +138,7 @@ namespace SolmedexApi
 
             a.Get(T + "SelectAllOnlineClass", c => db.L<Edu_Class>().Where(x => x.Class_Teacher_Ref == c.L("customerId") && x.Class_Branch_Ref == c.L("branchId") && IsOnline(db, x)
                     && Views.Any(c.L("departmentId"), x.Class_Department_Ref) && Views.Any(c.L("termId"), x.Class_Term_Ref))
-                .Select(x => Store.As<OnlineClass>(new object[] { new { Class_Closed = Views.Status(x) == 2 } }.Concat(Views.ClassJoins(db, x)).ToArray())).ToList());
+                .Select(x => Store.As<OnlineClass>(Views.ClassJoins(db, x))).ToList());
             a.Get(T + "SelectAllClassRoom", c => StudentRoutes.Rooms(db, c.L("classId")));
             a.Get(T + "GetClassRoomUrl", c => StudentRoutes.RoomUrl(db, c, true));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Solmedex.Model.Views;
 using SolmedexApi;
@@ -9,21 +8,9 @@ namespace Solmedex.Tests
 {
     public class AdminReportTests : AppTest
     {
-        static readonly PersianCalendar Pc = new PersianCalendar();
-
-        static string Fa(DateTime d) => $"{Pc.GetYear(d)}/{Pc.GetMonth(d):00}/{Pc.GetDayOfMonth(d):00}";
-
         // The chart's series as the screen prints it: one "MM/dd=count" for each of the last 7 days.
         static string Week(params int[] counts) => "plot نمودار ثبت نام ۷ روز اخیر; series 1:"
-            + string.Concat(counts.Select((c, i) => { var d = DateTime.Today.AddDays(i - 6); return $" {Pc.GetMonth(d):00}/{Pc.GetDayOfMonth(d):00}={c}"; }));
-
-        // Types a Persian date into the entry, opens the date picker on it and confirms it.
-        static string PickDate(string entry, string stack, DateTime day)
-        {
-            Do("type " + entry + " " + Fa(day));
-            Assert.Contains("lblSelectedDate Label: " + Fa(day), Do("tap " + stack));
-            return Do("tap 6");
-        }
+            + string.Concat(counts.Select((c, i) => " " + Fa(DateTime.Today.AddDays(i - 6)).Substring(5) + "=" + c));
 
         Edu_Registration Reg(long student, long classId, DateTime at, bool canceled = false)
         {
@@ -44,16 +31,6 @@ namespace Solmedex.Tests
             Assert.Contains("lblBranchCount Label: 2", screen);
             Assert.Contains("lblTeacherCount Label: 2", screen);
             Assert.Contains("lblStudentCount Label: 4", screen);
-            Assert.Contains(Week(1, 1, 1, 1, 0, 2, 0), screen);
-
-            var day = DateTime.Today.AddDays(-60);
-            var reg = Reg(3, 1, day + DateTime.Now.TimeOfDay - TimeSpan.FromHours(1));
-            Pay(1, reg.Registration_ID, reg.Registration_RegDate, 4000000);
-            screen = PickDate("entDate", "stackDate", day);
-            Assert.Contains("entDate Entry: " + Fa(day), screen);
-            Assert.Contains("lblRegCount Label: 1", screen);
-            Assert.Contains("lblNewRegCount Label: 1", screen);
-            Assert.Contains("lblIncome Label: 4,000,000 ریال", screen);
             Assert.Contains(Week(1, 1, 1, 1, 0, 2, 0), screen);
         }
 
@@ -104,6 +81,8 @@ namespace Solmedex.Tests
             Login("0045678901", "4567");
             Do("tap btnAllBranch");
             var screen = PickDate("entDate", "stackDate", day);
+            Assert.Contains("entDate Entry: " + Fa(day), screen);
+            Assert.Contains(Week(1, 1, 1, 1, 0, 2, 0), screen);
             Assert.Contains("lblRegCount Label: 2", screen);
             Assert.Contains("lblNewRegCount Label: 1", screen);
             Assert.Contains("lblIncome Label: 5,000,000 ریال", screen);
@@ -125,9 +104,7 @@ namespace Solmedex.Tests
         [Fact]
         public void CheckInReportFiltersByBranchPersonAndPersianDates()
         {
-            Login("0045678901", "4567");
-            Do("menu");
-            Do("item MenuItemsListView 4");
+            LoginMenu("0045678901", "4567", 4);
             Assert.Contains("alert \"پیام\": لطفا شعبه را انتخاب نمایید", Do("tap btnReport"));
             Do("answer تایید");
             Do("pick pickerBranch 1");
@@ -157,9 +134,7 @@ namespace Solmedex.Tests
         [Fact]
         public void CheckInReportDateRangesAreWholeDaysAndMayBeOpen()
         {
-            Login("0045678901", "4567");
-            Do("menu");
-            Do("item MenuItemsListView 4");
+            LoginMenu("0045678901", "4567", 4);
             Do("pick pickerBranch 1");
             PickDate("entBeginDate", "stackBDate", DateTime.Today.AddDays(-3));
             PickDate("entEndDate", "stackEDate", DateTime.Today.AddDays(-3));
@@ -177,10 +152,6 @@ namespace Solmedex.Tests
             Assert.DoesNotContain("crash:", screen);
             Assert.Contains("lblSelectedDate Label: " + Fa(DateTime.Today), screen);
             Assert.Contains("entEndDate Entry: " + Fa(DateTime.Today), Do("tap 6"));
-            PickDate("entBeginDate", "stackBDate", DateTime.Today.AddDays(-1));
-            Assert.Contains("AttendListView ListView: 4 items", Do("tap btnReport"));
-
-            Do("tap btnReport");
             PickDate("entBeginDate", "stackBDate", DateTime.Today);
             PickDate("entEndDate", "stackEDate", DateTime.Today.AddDays(-1));
             Assert.Contains("alert \"پیام\": موردی یافت نشد", Do("tap btnReport"));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -50,21 +51,59 @@ namespace Solmedex.Tests
 
         protected static string Do(string command) => Phone.Do(command);
 
+        // Opens item N of the side menu.
+        protected static string Menu(int item)
+        {
+            Do("menu");
+            return Do("item MenuItemsListView " + item);
+        }
+
         // From the guest main page through Login; returns the screen after the login button.
         protected string Login(string nationalCode, string password)
         {
             Start();
-            Do("menu");
-            Do("item MenuItemsListView 2");
+            Menu(2);
             Do("type EntryNCode " + nationalCode);
             Do("type EntryPassword " + password);
             return Do("tap 3");
+        }
+
+        // Logs in, then opens side menu item N.
+        protected string LoginMenu(string nationalCode, string password, int item)
+        {
+            Login(nationalCode, password);
+            return Menu(item);
+        }
+
+        protected string StudentMenu(int item) => LoginMenu("0012345678", "1234", item);
+
+        static readonly PersianCalendar Pc = new PersianCalendar();
+
+        // A date as the app writes it (Persian, yyyy/MM/dd).
+        protected static string Fa(DateTime d) => $"{Pc.GetYear(d)}/{Pc.GetMonth(d):00}/{Pc.GetDayOfMonth(d):00}";
+
+        // Types a Persian date into the entry, opens the date picker from its row and confirms it.
+        protected static string PickDate(string entry, string stack, DateTime day)
+        {
+            Do("type " + entry + " " + Fa(day));
+            Assert.Contains("lblSelectedDate Label: " + Fa(day), Do("tap " + stack));
+            return Do("tap 6");
+        }
+
+        // A file in the phone's data folder, to be picked.
+        protected static string NewFile(string name, string text)
+        {
+            Directory.CreateDirectory(DeviceHost.DataFolder);
+            var path = Path.Combine(DeviceHost.DataFolder, name);
+            File.WriteAllText(path, text);
+            return path;
         }
 
         public void Dispose()
         {
             Phone.Reset();
             Server.StopAsync().GetAwaiter().GetResult();
+            Server.DisposeAsync().AsTask().GetAwaiter().GetResult();
             Directory.Delete(data, true);
         }
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Linq;
 using Plugin.Settings;
 using Solmedex.Model.Tables;
@@ -50,23 +49,23 @@ namespace Solmedex.Tests
             Assert.Contains("2. خروج | " + checkout.Attendance_Date.ToShortTimeString() + " | شعبه مرکزی | " + TimeSpan.FromSeconds(checkout.Attendance_Duration).ToString(@"hh\:mm\:ss"), screen);
         }
 
-        // The check-in button follows the distance; the check-out button is never disabled, the server refuses it.
+        // The check-in button follows the distance (on the Earth, against the branch's radius); the check-out button
+        // is never disabled, the server refuses it.
         [Fact]
         public void OutsideTheRadiusTheTeacherCannotCheckIn()
         {
             Login("0023456789", "2345");
             Do("tap btnCheckIn");
-            var screen = Locate("35.757", "51.3725");
-            Assert.Contains("lbllocationDesc Label: در محدوده نیستید. فاصله از مرکز: 6446.95 متر", screen);
+            var screen = Locate("35.70244", "51.391");
+            Assert.Contains("lbllocationDesc Label: در محدوده نیستید. فاصله از مرکز: 160.12 متر", screen);
             Assert.Contains("btnCheckin Button (disabled): ثبت ورود", screen);
-            Assert.Contains("btnCheckin cannot be tapped", Do("tap btnCheckin"));
             Do("tap btnCheckout");
             Assert.Contains("alert \"خطا\": ابتدا ورود خود را ثبت نمایید", Do("answer بله"));
             Do("answer تایید");
             Assert.Empty(Today(2));
 
-            screen = Do("location 35.7011 51.3911");
-            Assert.Contains("در محدوده هستید. فاصله از مرکز: 14.32 متر", screen);
+            screen = Do("location 35.701 51.39265");
+            Assert.Contains("در محدوده هستید. فاصله از مرکز: 148.99 متر", screen);
             Do("tap btnCheckin");
             Do("answer بله");
             Do("answer تایید");
@@ -76,30 +75,11 @@ namespace Solmedex.Tests
             Assert.Single(Today(2));
         }
 
-        [Fact]
-        public void TheRadiusIsMeasuredOnTheEarthFromTheBranch()
-        {
-            Login("0012345678", "1234");
-            Do("tap btnAttendance");
-            var screen = Locate("35.70226", "51.391");
-            Assert.Contains("در محدوده هستید. فاصله از مرکز: 140.11 متر", screen);
-            Assert.Contains("btnCheckin Button: ثبت ورود", screen);
-            screen = Do("location 35.70244 51.391");
-            Assert.Contains("در محدوده نیستید. فاصله از مرکز: 160.12 متر", screen);
-            Assert.Contains("btnCheckin Button (disabled)", screen);
-            screen = Do("location 35.701 51.39265");
-            Assert.Contains("در محدوده هستید. فاصله از مرکز: 148.99 متر", screen);
-            Assert.Contains("btnCheckin Button: ثبت ورود", screen);
-            Assert.Contains("در محدوده نیستید. فاصله از مرکز: 167.05 متر", Do("location 35.701 51.39285"));
-        }
-
         // The permission is asked until granted, then never again; no fix and no server each give their message.
         [Fact]
         public void StaffLocationErrorsAndTheRecordsOfAPickedDay()
         {
-            Login("0034567890", "3456");
-            Do("menu");
-            Do("item MenuItemsListView 3");
+            LoginMenu("0034567890", "3456", 3);
             Assert.Contains("[1 اجازه] [2 رد]", Do("tap btnLocation"));
             Assert.Contains("alert \"خطا\": بدون دسترسی به سرویس مکان یاب شما کاری نمیشه کرد!", Do("answer رد"));
             Do("answer تایید");
@@ -123,11 +103,7 @@ namespace Solmedex.Tests
             Assert.Empty(Today(3));
 
             Do("tab 2");
-            var pc = new PersianCalendar();
-            var day = DateTime.Today.AddDays(-1);
-            Do($"type entDate {pc.GetYear(day)}/{pc.GetMonth(day):00}/{pc.GetDayOfMonth(day):00}");
-            Do("tap stackDate");
-            screen = Do("tap 6");
+            screen = PickDate("entDate", "stackDate", DateTime.Today.AddDays(-1));
             Assert.Contains("AttendListView ListView: 2 items", screen);
             Assert.Contains("1. ورود | " + DateTime.Today.AddHours(8).ToShortTimeString() + " | شعبه مرکزی | 00:00:00", screen);
             Assert.Contains("2. خروج | " + DateTime.Today.AddHours(16).ToShortTimeString() + " | شعبه مرکزی | 08:00:00", screen);

@@ -41,27 +41,14 @@ namespace Solmedex.Tests
         }
 
         [Fact]
-        public void LoginRoutesTeacherStaffAndAdminToTheirShells()
-        {
-            Assert.StartsWith("TeacherMDPage > NavigationPage > TeacherMDPageDetail", Login("0023456789", "2345"));
-            Assert.Equal(("2", "1", "1"), (Settings.RoleKind, Settings.Company_ID, Settings.Branch_ID));
-
-            Assert.StartsWith("StaffMDPage > NavigationPage > StaffMDPageDetail", Login("0034567890", "3456"));
-            Assert.Equal(("3", "3"), (Settings.RoleKind, Settings.Customer_ID));
-
-            var admin = Login("0045678901", "4567");
-            Assert.StartsWith("AdminMDPage > NavigationPage > AdminMDPageDetail", admin);
-            Assert.Contains("آموزشگاه زبان سلمدکس", admin);
-            Assert.Equal(("4", "1", "ریال"), (Settings.RoleKind, Settings.Company_ID, Settings.MoneyUnitText));
-        }
-
-        [Fact]
         public void LoginErrorsShowTheirMessagesAndStoreNoToken()
         {
             Start();
-            Do("menu");
-            Do("item MenuItemsListView 2");
+            Menu(2);
+            Do("type EntryPassword 1234");
+            Assert.Contains("toast: کد ملی یا نام کاربری را وارد نمایید", Do("tap 3"));
             Do("type EntryNCode 0012345678");
+            Do("type EntryPassword ");
             Assert.Contains("toast: رمز خود را وارد نمایید", Do("tap 3"));
 
             var wrong = Login("0012345678", "9999");
@@ -123,8 +110,7 @@ namespace Solmedex.Tests
         public void SendPassPageTextsThePasswordToTheUsersMobile()
         {
             Start();
-            Do("menu");
-            Do("item MenuItemsListView 2");
+            Menu(2);
             Assert.StartsWith("MainPage > NavigationPage > SendPassPage", Do("tap 4"));
             Do("type EntryNCode ۰۰۱۲۳۴۵۶۷۸");
             Assert.Contains("رمز عبور برای شما ارسال شد", Do("tap 3"));
@@ -138,8 +124,7 @@ namespace Solmedex.Tests
         public void SendPassPageShowsItsErrors()
         {
             Start();
-            Do("menu");
-            Do("item MenuItemsListView 2");
+            Menu(2);
             Do("tap 4");
             Assert.Contains("toast: کد ملی را وارد نمایید", Do("tap 3"));
             Do("type EntryNCode 0099999999");
@@ -161,8 +146,7 @@ namespace Solmedex.Tests
             Assert.Contains("lblRegCount Label: 1", shell);
             Assert.Equal(("1", "2", "1", "1"), (Settings.Company_ID, Settings.Branch_ID, Settings.RoleKind, Settings.CanSwitch));
 
-            Do("menu");
-            var again = Do("item MenuItemsListView 16");
+            var again = Menu(16);
             Assert.StartsWith("StudentMDPage > NavigationPage > SelectBranch \"تغییر نحوه ورود و شعبه\"", again);
             Do("pick pickerBranch 1");
             Assert.Contains("lblRegCount Label: 3", Do("tap 3"));
@@ -179,16 +163,14 @@ namespace Solmedex.Tests
             Assert.Equal(("2", "2"), (Settings.RoleKind, Settings.Branch_ID));
 
             Modules(1).Student = "0";
-            Do("menu");
-            Do("item MenuItemsListView 11");
+            Menu(11);
             Assert.Contains("(1 شعبه مرکزی)", Do("tap btnStudent"));
             Do("pick pickerBranch 1");
             Assert.Contains("ماٰژول دانشپذیران فعال نمی باشد", Do("tap 5"));
             Do("answer تایید");
             Modules(1).Student = "1";
             Do("back");
-            Do("menu");
-            Do("item MenuItemsListView 11");
+            Menu(11);
             Do("pick pickerBranch 1");
             Assert.StartsWith("StudentMDPage > NavigationPage > StudentMDPageDetail", Do("tap 5"));
             Assert.Equal(("1", "1"), (Settings.RoleKind, Settings.Branch_ID));

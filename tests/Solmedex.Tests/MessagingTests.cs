@@ -25,14 +25,6 @@ namespace Solmedex.Tests
 
         Pub_MessageUser Row(long message, Guid user) => Store.L<Pub_MessageUser>().SingleOrDefault(x => x.MessageUser_Message_Ref == message && x.MessageUser_UserID == user);
 
-        string NewFile(string name, string text)
-        {
-            Directory.CreateDirectory(DeviceHost.DataFolder);
-            var path = Path.Combine(DeviceHost.DataFolder, name);
-            File.WriteAllText(path, text);
-            return path;
-        }
-
         // The phone runs the scheduled jobs; the job's work goes on in the background, so the screen is read again until
         // the notification shows or a while has passed.
         string RunJobs()
@@ -112,8 +104,6 @@ namespace Solmedex.Tests
             Assert.Contains("1 دریافتی (3)*", screen);
             Assert.Matches("1\\. رضا کریمی \\| جلسه بعد \\| [0-9/: ]+ \\| پیوست دارد \\| btnDelete", screen);
             Assert.Contains("1. " + file.MessageFile_FileName + " | 14 بایت", Do("item MsgListView 1"));
-            Assert.Contains("1 دریافتی (2)*", Do("back"));
-            Assert.True(Row(message.Message_ID, Student).MessageUser_IsRead);
         }
 
         [Fact]

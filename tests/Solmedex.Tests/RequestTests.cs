@@ -103,8 +103,7 @@ namespace Solmedex.Tests
             Assert.Contains("(1 درخواست مرخصی)", Do("tap btnNewMsg"));
             Do("back");
             Do("back");
-            Do("menu");
-            Assert.Contains("NewIdeaPage \"انتقادات و پیشنهادات\"", Do("item MenuItemsListView 10"));
+            Assert.Contains("NewIdeaPage \"انتقادات و پیشنهادات\"", Menu(10));
             Do("type entBody تهویه کلاس ها");
             Assert.Contains("alert \"خطا\": لطفا موضوع را وارد نمایید", Do("tap btnSave"));
             Do("answer تایید");

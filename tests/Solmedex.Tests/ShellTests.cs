@@ -20,8 +20,7 @@ namespace Solmedex.Tests
         {
             for (int i = 0; i < menu.Length; i++)
             {
-                Do("menu");
-                Shows(shell, menu[i], Do("item MenuItemsListView " + (i + 2)));
+                Shows(shell, menu[i], Menu(i + 2));
                 Shows(shell, shell + "Detail", Do("back"));
             }
             foreach (var (view, page) in tiles)
@@ -36,8 +35,7 @@ namespace Solmedex.Tests
         {
             Assert.Contains("alert \"اخطار!\": آیا مایل به خروج از برنامه هستید؟", Do("back"));
             Shows(shell, shell + "Detail", Do("answer خیر"));
-            Do("menu");
-            Assert.Contains("آیا می خواهید از ناحیه کاربری خارج شوید؟", Do("item MenuItemsListView " + logoutItem));
+            Assert.Contains("آیا می خواهید از ناحیه کاربری خارج شوید؟", Menu(logoutItem));
             Assert.StartsWith("MainPage > NavigationPage > MainPageDetail", Do("answer بله"));
             Assert.Equal(("", "", "0", "0", "0", ""), (Settings.AccessToken, Settings.User_ID, Settings.Customer_ID, Settings.Branch_ID, Settings.Company_ID, Settings.Password));
         }
@@ -53,8 +51,7 @@ namespace Solmedex.Tests
             Assert.Contains("lblMsgCount Label: 2", screen);
 
             Store.L<Pub_MessageUser>().First(m => m.MessageUser_ID == 2).MessageUser_IsRead = true;
-            Do("menu");
-            Assert.Contains("lblMsgCount Label: 1", Do("item MenuItemsListView 1"));
+            Assert.Contains("lblMsgCount Label: 1", Menu(1));
 
             OpensPages("StudentMDPage",
                 new[] { "StudentClasses", "WaitingListPage", "OnlineClassesPage", "TodaySessionsPage", "NewWaitingPage", "NewRegistrationPage", "CreditPaymentsTab",
@@ -73,6 +70,7 @@ namespace Solmedex.Tests
             Assert.Contains("lblClassCount Label: 4", screen);
             Assert.Contains("lblSessionCount Label: 2", screen);
             Assert.Contains("lblMsgCount Label: 2", screen);
+            Assert.Equal(("2", "1", "1"), (Settings.RoleKind, Settings.Company_ID, Settings.Branch_ID));
             Assert.DoesNotContain("تغییر نحوه ورود و شعبه", Do("menu"));
             Do("menu");
 
@@ -87,6 +85,7 @@ namespace Solmedex.Tests
         public void StaffShellOpensEachPage()
         {
             Assert.Contains("lblCustomerName Label (tap): مریم حسینی", Login("0034567890", "3456"));
+            Assert.Equal(("3", "3"), (Settings.RoleKind, Settings.Customer_ID));
             OpensPages("StaffMDPage", new[] { "PaymentsPage", "GPSAttendTabPage", "MessaginPageTab", "RequestListPage", "NewIdeaPage" },
                 ("btnSalary", "PaymentsPage"), ("btnCheckIn", "GPSAttendTabPage"), ("btnMessages", "MessaginPageTab"), ("btnRequest", "RequestListPage"));
             BackAsksThenLogout("StaffMDPage", 7);
@@ -96,11 +95,11 @@ namespace Solmedex.Tests
         public void AdminShellShowsTheCompanyAndOpensEachPage()
         {
             Assert.Contains("lblCompanyName Label: آموزشگاه زبان سلمدکس", Login("0045678901", "4567"));
+            Assert.Equal(("4", "1", "ریال"), (Settings.RoleKind, Settings.Company_ID, Settings.MoneyUnitText));
             OpensPages("AdminMDPage", new[] { "AllBranchReport", "BranchListPage", "AttendReportPage", "MessaginPageTab" },
                 ("btnAllBranch", "AllBranchReport"), ("btnOneBranch", "BranchListPage"));
             Assert.Contains("back: the app goes to the background", Do("back"));
-            Do("menu");
-            Do("item MenuItemsListView 6");
+            Menu(6);
             Assert.StartsWith("MainPage > NavigationPage > MainPageDetail", Do("answer بله"));
             Assert.Equal(("", "0"), (Settings.AccessToken, Settings.Company_ID));
         }

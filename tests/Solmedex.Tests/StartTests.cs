@@ -14,15 +14,5 @@ namespace Solmedex.Tests
             Assert.Contains("ورود به ناحیه کاربری", menu);
             Assert.Contains("link: " + Url + "/Help/App/index.html", Do("item MenuItemsListView 3"));
         }
-
-        [Fact]
-        public void LoginWithAnEmptyNationalCodeAsksForIt()
-        {
-            Start();
-            Do("menu");
-            Do("item MenuItemsListView 2");
-            Do("type EntryPassword 1234");
-            Assert.Contains("toast: کد ملی یا نام کاربری را وارد نمایید", Do("tap 3"));
-        }
     }
 }

@@ -8,19 +8,12 @@ namespace Solmedex.Tests
     // The seed student (customer 1) has registrations 1 (Starter عصر, class 1), 2 (last term, passed) and 3 (online).
     public class StudentClassesTests : AppTest
     {
-        string Open(int menuItem)
-        {
-            Login("0012345678", "1234");
-            Do("menu");
-            return Do("item MenuItemsListView " + menuItem);
-        }
-
         Edu_Class Class(long id) => Store.Get<Edu_Class>(id);
 
         // New registration with the next term's Elementary class (class 3: 18 sessions of 250,000) open.
         string OpenClass3()
         {
-            Open(7);
+            StudentMenu(7);
             Do("pick pickerTerm 2");
             Assert.Contains("1. 3 | Elementary عصر | حضوری", Do("pick pickerCourse 2"));
             return Do("cell ClassesListView 1 frmClass");
@@ -29,7 +22,7 @@ namespace Solmedex.Tests
         [Fact]
         public void MyClassesShowsARegistrationWithItsTabs()
         {
-            var screen = Open(2);
+            var screen = StudentMenu(2);
             Assert.Contains("ClassesListView ListView: 3 items", screen);
             Assert.Contains("2. 1 | Starter | Starter عصر | ترم جاری | استاد: رضا کریمی | تایید شده: True", screen);
 
@@ -55,7 +48,7 @@ namespace Solmedex.Tests
         [Fact]
         public void ScoresShowThePassStatusOfEachExam()
         {
-            Open(2);
+            StudentMenu(2);
             var screen = Do("cell ClassesListView 3 frmClass");
             Assert.Contains("lblRegistration_Condition Label: قبول", screen);
             Assert.Contains("lblRankInClass Label: 1", screen);
@@ -80,7 +73,7 @@ namespace Solmedex.Tests
         [Fact]
         public void SessionConfirmIsStoredForHeldSessionsOnly()
         {
-            Open(2);
+            StudentMenu(2);
             Do("cell ClassesListView 2 frmClass");
             Do("tap btnSession");
             Do("item SessionsListView 5");
@@ -122,8 +115,7 @@ namespace Solmedex.Tests
 
             Do("back");
             Do("back");
-            Do("menu");
-            screen = Do("item MenuItemsListView 2");
+            screen = Menu(2);
             Assert.Contains("ClassesListView ListView: 4 items", screen);
             Assert.Contains("1. " + reg.Registration_ID + " | Elementary | Elementary عصر | ترم آینده", screen);
         }
@@ -164,7 +156,7 @@ namespace Solmedex.Tests
         public void RegistrationIsRefusedTwiceInAClassAndInAFullClass()
         {
             int count = Store.L<Edu_Registration>().Count;
-            var screen = Open(7);
+            var screen = StudentMenu(7);
             Assert.Contains("1. 1 | Starter عصر | حضوری", screen);
             Do("cell ClassesListView 1 frmClass");
             Do("tap btnRegister");
@@ -183,7 +175,7 @@ namespace Solmedex.Tests
         [Fact]
         public void ChangingAPickerReloadsTheClasses()
         {
-            Open(7);
+            StudentMenu(7);
             var screen = Do("pick pickerDepartment 2");
             Assert.Contains("pickerCourse Picker: \"دوره\" آلمانی A1", screen);
             Assert.Contains("کلاسی یافت نشد", screen);
@@ -203,21 +195,19 @@ namespace Solmedex.Tests
             var setting = Store.L<Solmedex.Model.Tables.Por_RegSetting>().Single(x => x.RegSetting_Branch_Ref == 1);
             setting.RegSetting_EndDate = new DateTime(2020, 3, 20, 18, 30, 0);
             setting.RegSetting_BeginDate = new DateTime(2020, 3, 1, 8, 0, 0);
-            var screen = Open(7);
+            var screen = StudentMenu(7);
             Assert.Contains("lblMessage Label: زمان فعال بودن ثبت نام از 1398/12/11 ساعت 08:00 تا 1399/01/01 ساعت 18:30 می باشد.", screen);
             Assert.Contains("ClassesListView ListView: 0 items", screen);
 
             setting.RegSetting_EndDate = DateTime.Now.AddDays(1);
             setting.RegSetting_PreventDebtorRegister = true;
             Do("back");
-            Do("menu");
-            screen = Do("item MenuItemsListView 7");
+            screen = Menu(7);
             Assert.Contains("lblMessage Label: شما به علت داشتن بدهی قادر به ثبت نام نیستید", screen);
 
             Store.L<Solmedex.Model.Tables.Por_RegSetting>().Remove(setting);
             Do("back");
-            Do("menu");
-            Assert.Contains("lblMessage Label: تنظیمات پیش ثبت نام یافت نشد", Do("item MenuItemsListView 7"));
+            Assert.Contains("lblMessage Label: تنظیمات پیش ثبت نام یافت نشد", Menu(7));
         }
     }
 }

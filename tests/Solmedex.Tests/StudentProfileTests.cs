@@ -58,13 +58,13 @@ namespace Solmedex.Tests
         {
             OpenProfile();
             var screen = Do("tap stackMarDate");
-            Assert.Contains("lblSelectedDate Label: " + GlobalToday(), screen);
+            Assert.Contains("lblSelectedDate Label: " + Fa(DateTime.Today), screen);
             Assert.Contains("lstDay ListView: 29 items", PickDate(1402, 12, 1));
             Assert.Contains("lstDay ListView: 30 items", Do("item lstMonth 11"));
             Do("item lstYear 104");
             Assert.Contains("lstDay ListView: 30 items", Do("item lstMonth 12"));
             Assert.Contains("lblSelectedDate Label: 1403/12/30", Do("item lstDay 30"));
-            Assert.Contains("lblSelectedDate Label: " + GlobalToday(), Do("tap 7"));
+            Assert.Contains("lblSelectedDate Label: " + Fa(DateTime.Today), Do("tap 7"));
             PickDate(1399, 7, 1);
             Assert.Contains("entMarDate Entry (disabled): 1399/07/01", Do("tap 6"));
             Do("tap btnSave");
@@ -76,8 +76,6 @@ namespace Solmedex.Tests
             Do("answer بله");
             Assert.Null(Customer.Customer_MarriageDate);
         }
-
-        static string GlobalToday() => Solmedex.Helpers.GlobalFunctions.PersianDate(DateTime.Today);
 
         [Fact]
         public void ProfileSaveChecksPasswordAndRequiredNames()
@@ -157,8 +155,7 @@ namespace Solmedex.Tests
         [Fact]
         public void AttachmentsAreUploadedOncePerTypeAndDownloaded()
         {
-            var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".jpg");
-            File.WriteAllText(photo, "personal photo");
+            var photo = NewFile("photo.jpg", "personal photo");
             OpenProfile();
             Do("tab 5");
             var screen = Do("tap btnAddAttachment");
@@ -175,14 +172,12 @@ namespace Solmedex.Tests
             Assert.Contains("download: ", Do("cell AttachmentListView 2 btnDownload"));
             Do("answer تایید");
             Assert.Contains("lblMsg Label: همه ضمايم قبلا ارسال شده است", Do("tap btnAddAttachment"));
-            File.Delete(photo);
         }
 
         [Fact]
         public void AvatarUploadRefreshesTheShellsPicture()
         {
-            var photo = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
-            File.WriteAllText(photo, "avatar");
+            var photo = NewFile("avatar.png", "avatar");
             Login("0012345678", "1234");
             Do("tap CustomerPic");
             Assert.Contains("alert \"خطا\": تصویری انتخاب نشده است", Do("tap 5"));
@@ -195,7 +190,6 @@ namespace Solmedex.Tests
             Assert.Equal("avatar", File.ReadAllText(Path.Combine(Store.FilesDir, Customer.Customer_Picture)));
             Assert.Contains("CustomerPic Image (tap): " + Url + "/Files/" + Customer.Customer_Picture, screen);
             Assert.Contains("imgAvatar Image (tap): " + Url + "/Files/" + Customer.Customer_Picture, Do("menu"));
-            File.Delete(photo);
         }
     }
 }

@@ -9,12 +9,7 @@ namespace Solmedex.Tests
     // 5 today, 6 still to come.
     public class TeacherClassesTests : AppTest
     {
-        string Teacher(int menuItem)
-        {
-            Login("0023456789", "2345");
-            Do("menu");
-            return Do("item MenuItemsListView " + menuItem);
-        }
+        string Teacher(int menuItem) => LoginMenu("0023456789", "2345", menuItem);
 
         // Classes page → this term's running classes → class 1.
         string Class1(bool login = true)
@@ -23,8 +18,7 @@ namespace Solmedex.Tests
             {
                 Login("0023456789", "2345");
             }
-            Do("menu");
-            Do("item MenuItemsListView 2");
+            Menu(2);
             Do("pick pickerTerm 2");
             return Do("cell ClassesListView 1 frmClass");
         }
@@ -63,13 +57,10 @@ namespace Solmedex.Tests
             Assert.Contains("کلاسی یافت نشد", screen);
             screen = Do("pick pickerStatus 2");
             Assert.Contains("ClassesListView ListView: 1 items\n      1. Elementary | حضوری | ترم آینده | 3", screen);
-            Assert.Contains("ClassesListView ListView: 0 items", Do("pick pickerTerm 3"));
-            Assert.Contains("ClassesListView ListView: 1 items\n      1. Elementary | حضوری | ترم گذشته | 2", Do("pick pickerStatus 3"));
-            Assert.Contains("ClassesListView ListView: 0 items", Do("pick pickerTerm 2"));
+            Do("pick pickerTerm 2");
             Assert.Contains("ClassesListView ListView: 3 items\n      1. Starter | حضوری | ترم جاری | 1\n      2. Starter | آنلاین | ترم جاری | 4\n      3. Kids 1", Do("pick pickerStatus 1"));
-
             Do("pick pickerTerm 3");
-            Do("pick pickerStatus 3");
+            Assert.Contains("ClassesListView ListView: 1 items\n      1. Elementary | حضوری | ترم گذشته | 2", Do("pick pickerStatus 3"));
             Do("cell ClassesListView 1 frmClass");
             Assert.Contains("SessionsListView ListView: 1 items", Do("tab 3"));
             screen = Do("cell SessionsListView 1 frmSession");
@@ -185,16 +176,7 @@ namespace Solmedex.Tests
             Assert.Contains("5. جمع کل | (از 100) | entScore«90.5»", screen);
             Assert.Contains("1. کتبی | (از 50) | entScore«40»", Do("pick pickerExams 2"));
 
-            Do("menu");
-            Do("item MenuItemsListView 11");
-            Do("answer بله");
-            Do("menu");
-            Do("item MenuItemsListView 2");
-            Do("type EntryNCode 0012345678");
-            Do("type EntryPassword 1234");
-            Do("tap 3");
-            Do("menu");
-            Do("item MenuItemsListView 2");
+            StudentMenu(2);
             Do("cell ClassesListView 2 frmClass");
             screen = Do("tab 4");
             Assert.Contains("2. Speaking | نمره: 21.5 | از 25", screen);

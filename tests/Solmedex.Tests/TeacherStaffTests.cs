@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using SolmedexApi;
 using Xunit;
@@ -14,13 +13,6 @@ namespace Solmedex.Tests
     // Salary statements, free times and the profile of the seed teacher (customer 2) and staff member (customer 3).
     public class TeacherStaffTests : AppTest
     {
-        string Open(string code, string pass, int menuItem)
-        {
-            Login(code, pass);
-            Do("menu");
-            return Do("item MenuItemsListView " + menuItem);
-        }
-
         // Picks a date in the Persian date picker: today moved by whole years.
         static void PickYear(string stack, int years)
         {
@@ -44,7 +36,7 @@ namespace Solmedex.Tests
         [Fact]
         public void TheTeacherAcceptsASalaryStatement()
         {
-            var screen = Open("0023456789", "2345", 6);
+            var screen = LoginMenu("0023456789", "2345", 6);
             Assert.Contains("جمع قابل پرداخت: 20,160,000", screen);
             Assert.Contains("جمع مانده: 11,160,000", screen);
             Assert.Contains("قابل پرداخت: 11,160,000 | پرداخت شده: 0 | مانده: 11,160,000 | وضعیت: نامعلوم", screen);
@@ -66,7 +58,7 @@ namespace Solmedex.Tests
         [Fact]
         public void TheStaffMemberRejectsAStatementWithAReason()
         {
-            var screen = Open("0034567890", "3456", 2);
+            var screen = LoginMenu("0034567890", "3456", 2);
             Assert.Contains("StaffMDPage > NavigationPage > PaymentsPage", screen);
             Assert.Contains("جمع قابل پرداخت: 29,760,000", screen);
             Do("cell PaymentsListView 1 frmPayment");
@@ -89,7 +81,7 @@ namespace Solmedex.Tests
         [Fact]
         public void FreeTimeRangesAndTheirSlotsAreAddedEditedAndDeleted()
         {
-            var screen = Open("0023456789", "2345", 7);
+            var screen = LoginMenu("0023456789", "2345", 7);
             Assert.Contains("TimeListView ListView: 2 items", screen);
             Do("tap btnNewTime");
             PickYear("stackBDate", 0);
@@ -137,7 +129,7 @@ namespace Solmedex.Tests
         [Fact]
         public void FreeTimesRefuseMissingAndWrongTimes()
         {
-            Open("0023456789", "2345", 7);
+            LoginMenu("0023456789", "2345", 7);
             Do("tap btnNewTime");
             Assert.Contains("alert \"خطا\": لطفا تاریخ ها را وارد نمایید", Do("tap btnSave"));
             Do("answer تایید");
@@ -180,8 +172,7 @@ namespace Solmedex.Tests
             Do("tab 5");
             screen = Do("tap btnAddAttachment");
             Assert.Contains("(1 تصویر کارت ملی (ضروری) | 2 عکس پرسنلی | 3 مدرک تحصیلی (ضروری))", screen);
-            var photo = Path.Combine(DeviceHostData(), "degree.jpg");
-            File.WriteAllText(photo, "degree");
+            var photo = NewFile("degree.jpg", "degree");
             Do("pick pickerAttachType 3");
             Do("tap btnPick");
             Do("file " + photo);
@@ -231,7 +222,5 @@ namespace Solmedex.Tests
             Do("answer بله");
             Assert.Equal("123456", Password("0023456789"));
         }
-
-        static string DeviceHostData() => Xamarin.Forms.Internals.DeviceHost.DataFolder;
     }
 }

@@ -9,17 +9,10 @@ namespace Solmedex.Tests
     // The seed student (customer 1) is on the waiting lists 1 (Elementary, 500,000 paid) and 2 (آلمانی A1); the only waiting term is the next one.
     public class WaitingListTests : AppTest
     {
-        string Open(int menuItem)
-        {
-            Login("0012345678", "1234");
-            Do("menu");
-            return Do("item MenuItemsListView " + menuItem);
-        }
-
         [Fact]
         public void WaitingListsShowEachWithItsPayments()
         {
-            var screen = Open(3);
+            var screen = StudentMenu(3);
             Assert.Contains("WaitingListView ListView: 2 items", screen);
             Assert.Contains("2. 1 | Elementary | ترم آینده | زبان انگلیسی | تاریخ: " + DateTime.Today.AddDays(-8).ToString("yyyy/MM/dd") + " | شهریه: 4,500,000", screen);
 
@@ -46,7 +39,7 @@ namespace Solmedex.Tests
         {
             Store.L<WaitingList>().Single(w => w.WaitingList_ID == 2).WaitingList_Registered = true;
             Store.L<CashPaymentCredit>().Single(p => p.Payment_ID == 6).Payment_Price = 4500000;
-            Open(3);
+            StudentMenu(3);
             Do("cell WaitingListView 2 frmWaiting");
             var screen = Do("tab 2");
             Assert.Contains("مانده: 0", screen);
@@ -59,7 +52,7 @@ namespace Solmedex.Tests
         [Fact]
         public void NewPreRegistrationShowsInWaitingLists()
         {
-            var screen = Open(6);
+            var screen = StudentMenu(6);
             Assert.Contains("pickerCourse Picker: \"دوره\" Starter (1 Starter | 2 Elementary)", screen);
             Assert.Contains("pickerTerm Picker: \"ترم\" ترم آینده", screen);
             Assert.Contains("lblCourseSalary Label: 4,000,000", screen);
@@ -77,8 +70,7 @@ namespace Solmedex.Tests
 
             Do("back");
             Do("back");
-            Do("menu");
-            screen = Do("item MenuItemsListView 3");
+            screen = Menu(3);
             Assert.Contains("WaitingListView ListView: 3 items", screen);
             Assert.Contains("1. " + w.WaitingList_ID + " | Starter | ترم آینده", screen);
         }
@@ -87,7 +79,7 @@ namespace Solmedex.Tests
         [Fact]
         public void PreRegistrationAsksForACourseAndRefusesADuplicate()
         {
-            Open(6);
+            StudentMenu(6);
             Assert.Contains("pickerCourse Picker: \"دوره\" - ()", Do("pick pickerCourseGroup 3"));
             Assert.Contains("alert \"خطا\": دوره را انتخاب نمایید", Do("tap btnReg"));
             Do("answer تایید");
@@ -106,21 +98,19 @@ namespace Solmedex.Tests
             var setting = Store.L<Por_WaitSetting>().Single(x => x.WaitSetting_Branch_Ref == 1);
             setting.WaitSetting_BeginDate = DateTime.Today.AddDays(1).AddHours(9);
             setting.WaitSetting_EndDate = DateTime.Today.AddDays(20).AddHours(21);
-            var screen = Open(6);
-            Assert.Contains("lblMessage Label: زمان فعال بودن پیش ثبت نام از " + Helpers.GlobalFunctions.PersianDate(setting.WaitSetting_BeginDate) + " ساعت 09:00 تا "
-                + Helpers.GlobalFunctions.PersianDate(setting.WaitSetting_EndDate) + " ساعت 21:00 می باشد.", screen);
+            var screen = StudentMenu(6);
+            Assert.Contains("lblMessage Label: زمان فعال بودن پیش ثبت نام از " + Fa(setting.WaitSetting_BeginDate) + " ساعت 09:00 تا "
+                + Fa(setting.WaitSetting_EndDate) + " ساعت 21:00 می باشد.", screen);
             Assert.Contains("pickerDepartment Picker: \"دپارتمان\" - ()", screen);
 
             setting.WaitSetting_BeginDate = DateTime.Today.AddDays(-1);
             setting.WaitSetting_PreventDebtor = true;
             Do("back");
-            Do("menu");
-            Assert.Contains("lblMessage Label: شما به علت داشتن بدهی قادر به پیش ثبت نام نیستید", Do("item MenuItemsListView 6"));
+            Assert.Contains("lblMessage Label: شما به علت داشتن بدهی قادر به پیش ثبت نام نیستید", Menu(6));
 
             setting.WaitSetting_PreventDebtor = false;
             Do("back");
-            Do("menu");
-            Do("item MenuItemsListView 6");
+            Menu(6);
             setting.WaitSetting_EndDate = DateTime.Now.AddMinutes(-1);
             Do("tap btnReg");
             Assert.Contains("alert \"پیام\": زمان پیش ثبت نام به پایان رسیده است", Do("answer بله"));

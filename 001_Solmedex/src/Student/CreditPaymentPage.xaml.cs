@@ -154,10 +154,5 @@ namespace Solmedex.Student
                 DependencyService.Get<IMessage>().ShortTime("متاسفانه خطایی رخ داده است" + ex.Message);
             }
         }
-
-        private async void BtnIncCredit_Clicked(object sender, EventArgs e)
-        {
-            await Navigation.PushAsync(new IncCreditPage());
-        }
     }
 }

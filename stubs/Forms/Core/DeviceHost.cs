@@ -1,6 +1,4 @@
 // Stand-in only (no such type in Xamarin.Forms): the platform side that the real phone would be.
-// The device console (stubs/Device) and the tests answer what the app asks of the user here, and
-// read what the app shows outside its pages (toasts, notifications, links, downloads).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -10,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms.Internals
 {
-    // Something the app waits on the user for: an alert, an action sheet, a photo or file pick.
+    // Something the app waits on the user for: an alert (Kind "alert"), a photo or a file pick ("photo", "file").
     public class Prompt
     {
         public string Kind = "alert";
@@ -21,6 +19,8 @@ namespace Xamarin.Forms.Internals
             new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
     }
 
+    // The device console (stubs/Device) and the tests answer here what the app asks of the user, and read
+    // what the app shows outside its pages (toasts, notifications, links, downloads).
     public static class DeviceHost
     {
         // The app's data folder on the phone: settings file, downloads, taken photos.
@@ -110,52 +110,35 @@ namespace Xamarin.Forms.Internals
         readonly BlockingCollection<(SendOrPostCallback callback, object state)> queue =
             new BlockingCollection<(SendOrPostCallback, object)>();
         int outstanding;
-        Thread thread;
 
-        public bool IsMainThread => Thread.CurrentThread == thread;
+        // Work the app waits for off the main thread (HTTP requests, downloads): no settling while it runs.
+        static int work;
 
         public override SynchronizationContext CreateCopy() => this;
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsMainThread)
-            {
-                d(state);
-                return;
-            }
-            var done = new ManualResetEventSlim();
-            Post(s => { try { d(s); } finally { done.Set(); } }, state);
-            done.Wait();
-        }
-
         public override void OperationStarted() => Interlocked.Increment(ref outstanding);
 
         public override void OperationCompleted() => Interlocked.Decrement(ref outstanding);
 
-        // Work the app waits for off the main thread (HTTP requests, downloads): no settling while it runs.
-        static int work;
-
         public static void BeginWork() => Interlocked.Increment(ref work);
+
+        public static void EndWork() => Interlocked.Decrement(ref work);
 
         // A fresh start: handlers of the previous app that still wait (for ever) are forgotten.
         public void Reset() => outstanding = 0;
 
-        public static void EndWork() => Interlocked.Decrement(ref work);
-
         // Runs the action on the calling thread as the main thread, then pumps until the app has
-        // settled: nothing queued and every running handler is waiting on the user, or the time is up.
-        public void Run(Action action, int timeoutMs = 30000)
+        // settled: nothing queued and every running handler is waiting on the user, or 30 s are up.
+        public void Run(Action action)
         {
             var previous = Current;
-            var previousThread = thread;
             SetSynchronizationContext(this);
-            thread = Thread.CurrentThread;
             try
             {
                 Execute(_ => action(), null);
-                var deadline = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+                var deadline = DateTime.UtcNow.AddSeconds(30);
                 int quiet = 0;
                 while (DateTime.UtcNow < deadline)
                 {
@@ -176,7 +159,6 @@ namespace Xamarin.Forms.Internals
             }
             finally
             {
-                thread = previousThread;
                 SetSynchronizationContext(previous);
             }
         }

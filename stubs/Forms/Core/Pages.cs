@@ -1,5 +1,4 @@
-// Stand-in for Xamarin.Forms: pages, navigation, the application, toolbar items, the page life cycle
-// and the Android-specific tab placement.
+// Stand-in for Xamarin.Forms: pages, navigation, the application, the page life cycle and the Android tab placement.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,53 +7,13 @@ using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms
 {
-    public class MenuItem : Element
-    {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(MenuItem));
-
-        public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
-        public bool IsEnabled { get; set; } = true;
-
-        public event EventHandler Clicked;
-
-        internal void Activate()
-        {
-            if (IsEnabled)
-                Clicked?.Invoke(this, EventArgs.Empty);
-        }
-    }
-
-    public enum ToolbarItemOrder
-    {
-        Default,
-        Primary,
-        Secondary
-    }
-
-    public class ToolbarItem : MenuItem
-    {
-        public ToolbarItemOrder Order { get; set; }
-        public int Priority { get; set; }
-    }
-
     public interface INavigation
     {
         IReadOnlyList<Page> NavigationStack { get; }
-        IReadOnlyList<Page> ModalStack { get; }
         Task PushAsync(Page page);
         Task<Page> PopAsync();
         Task PushModalAsync(Page page);
         Task<Page> PopModalAsync();
-    }
-
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(Page page)
-        {
-            Page = page;
-        }
-
-        public Page Page { get; }
     }
 
     // A page's Navigation: pushes go to the NavigationPage it is in; modal pages go to the application.
@@ -82,9 +41,7 @@ namespace Xamarin.Forms
 
         static Application App => Application.Current ?? throw new InvalidOperationException("No application");
 
-        public IReadOnlyList<Page> NavigationStack => Nav?.Stack ?? new List<Page>();
-
-        public IReadOnlyList<Page> ModalStack => App.Modals.ToList();
+        public IReadOnlyList<Page> NavigationStack => Nav?.Stack.ToList() ?? new List<Page>();
 
         public Task PushAsync(Page page) => Required.Push(page);
 
@@ -97,31 +54,15 @@ namespace Xamarin.Forms
 
     public class Page : VisualElement
     {
-        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page));
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page));
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page));
-
         INavigation navigation;
 
-        public Page()
-        {
-            ToolbarItems = new OwnedList<ToolbarItem>(Adopt, Disown);
-        }
-
-        public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
-        public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
-
-        public IList<ToolbarItem> ToolbarItems { get; }
+        public string Title { get; set; }
+        public Thickness Padding { get; set; }
 
         public INavigation Navigation => navigation ?? (navigation = new NavigationProxy(this));
 
-        internal bool IsShown { get; private set; }
-
-        public event EventHandler Appearing;
-        public event EventHandler Disappearing;
-
-        internal override IEnumerable<Element> LogicalChildren => ToolbarItems;
+        // On the screen: OnAppearing is sent once each time the page comes onto it.
+        internal bool IsShown;
 
         internal void SendAppearing()
         {
@@ -129,23 +70,9 @@ namespace Xamarin.Forms
                 return;
             IsShown = true;
             OnAppearing();
-            Appearing?.Invoke(this, EventArgs.Empty);
-        }
-
-        internal void SendDisappearing()
-        {
-            if (!IsShown)
-                return;
-            IsShown = false;
-            OnDisappearing();
-            Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
         protected virtual void OnAppearing()
-        {
-        }
-
-        protected virtual void OnDisappearing()
         {
         }
 
@@ -159,33 +86,24 @@ namespace Xamarin.Forms
             return true;
         }
 
-        public bool SendBackButtonPressed() => OnBackButtonPressed();
+        internal bool SendBackButtonPressed() => OnBackButtonPressed();
 
         // Android shows no dialog for a page that has left the screen (popped): the call waits for ever.
-        Task<string> Alert(Prompt prompt)
+        Task<string> Alert(string title, string message, params string[] buttons)
         {
             Element root = this;
             while (root.Parent != null)
                 root = root.Parent;
+            var prompt = new Prompt { Title = title, Message = message };
+            prompt.Buttons.AddRange(buttons);
             return root is Application ? DeviceHost.Ask(prompt) : new TaskCompletionSource<string>().Task;
         }
 
-        public Task DisplayAlert(string title, string message, string cancel)
-        {
-            return Alert(new Prompt { Kind = "alert", Title = title, Message = message, Buttons = { cancel } });
-        }
+        public Task DisplayAlert(string title, string message, string cancel) => Alert(title, message, cancel);
 
         public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
         {
-            var answer = await Alert(new Prompt { Kind = "alert", Title = title, Message = message, Buttons = { accept, cancel } });
-            return answer == accept;
-        }
-
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            var prompt = new Prompt { Kind = "sheet", Title = title };
-            prompt.Buttons.AddRange(buttons.Concat(new[] { destruction, cancel }).Where(b => b != null));
-            return DeviceHost.Ask(prompt);
+            return await Alert(title, message, accept, cancel) == accept;
         }
     }
 
@@ -196,60 +114,44 @@ namespace Xamarin.Forms
 
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
 
-        internal override IEnumerable<Element> LogicalChildren => Content == null ? base.LogicalChildren : base.LogicalChildren.Concat(new[] { Content });
+        internal override IEnumerable<Element> LogicalChildren => Content == null ? Enumerable.Empty<Element>() : new[] { Content };
     }
 
     public class NavigationPage : Page
     {
-        public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
+        static readonly BindableProperty HasNavigationBarProperty = BindableProperty.Create("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
 
-        readonly List<Page> stack = new List<Page>();
-
-        public NavigationPage()
-        {
-        }
+        internal readonly List<Page> Stack = new List<Page>();
 
         public NavigationPage(Page root)
         {
             Push(root);
         }
 
-        public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
 
-        public Page CurrentPage => stack.LastOrDefault();
+        public Page CurrentPage => Stack.LastOrDefault();
 
-        public Page RootPage => stack.FirstOrDefault();
-
-        internal IReadOnlyList<Page> Stack => stack.ToList();
-
-        public event EventHandler<NavigationEventArgs> Pushed;
-        public event EventHandler<NavigationEventArgs> Popped;
-
-        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(stack);
+        internal override IEnumerable<Element> LogicalChildren => Stack;
 
         internal Task Push(Page page)
         {
-            if (stack.Contains(page))
+            if (Stack.Contains(page))
                 throw new InvalidOperationException("Page must not already have a parent.");
-            stack.Add(page);
+            Stack.Add(page);
             page.Parent = this;
-            OnPropertyChanged(nameof(CurrentPage));
-            Pushed?.Invoke(this, new NavigationEventArgs(page));
             PageTracker.Refresh();
             return Task.CompletedTask;
         }
 
         internal Task<Page> Pop()
         {
-            if (stack.Count <= 1)
+            if (Stack.Count <= 1)
                 return Task.FromResult<Page>(null);
-            var page = stack[stack.Count - 1];
-            stack.RemoveAt(stack.Count - 1);
-            OnPropertyChanged(nameof(CurrentPage));
+            var page = Stack[Stack.Count - 1];
+            Stack.RemoveAt(Stack.Count - 1);
             PageTracker.Refresh();
             page.Parent = null;
-            Popped?.Invoke(this, new NavigationEventArgs(page));
             return Task.FromResult(page);
         }
 
@@ -257,7 +159,7 @@ namespace Xamarin.Forms
         {
             if (CurrentPage != null && CurrentPage.SendBackButtonPressed())
                 return true;
-            if (stack.Count > 1)
+            if (Stack.Count > 1)
             {
                 Pop();
                 return true;
@@ -268,15 +170,9 @@ namespace Xamarin.Forms
 
     public class MasterDetailPage : Page
     {
-        public static readonly BindableProperty IsPresentedProperty = BindableProperty.Create(nameof(IsPresented), typeof(bool), typeof(MasterDetailPage), false,
-            propertyChanged: (b, o, n) =>
-            {
-                ((MasterDetailPage)b).IsPresentedChanged?.Invoke(b, EventArgs.Empty);
-                PageTracker.Refresh();
-            });
-
         Page master;
         Page detail;
+        bool presented;
 
         public Page Master
         {
@@ -290,11 +186,17 @@ namespace Xamarin.Forms
             set => Replace(ref detail, value);
         }
 
-        public bool IsPresented { get => (bool)GetValue(IsPresentedProperty); set => SetValue(IsPresentedProperty, value); }
+        public bool IsPresented
+        {
+            get => presented;
+            set
+            {
+                presented = value;
+                PageTracker.Refresh();
+            }
+        }
 
-        public event EventHandler IsPresentedChanged;
-
-        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(new[] { master, detail }.Where(p => p != null));
+        internal override IEnumerable<Element> LogicalChildren => new[] { master, detail }.Where(p => p != null);
 
         void Replace(ref Page field, Page value)
         {
@@ -349,7 +251,7 @@ namespace Xamarin.Forms
 
         public TabbedPage()
         {
-            Children = new OwnedList<Page>(OnChildAdded, OnChildRemoved);
+            Children = new OwnedList<Page>(OnChildAdded);
         }
 
         public IList<Page> Children { get; }
@@ -362,32 +264,22 @@ namespace Xamarin.Forms
                 if (current == value)
                     return;
                 current = value;
-                OnPropertyChanged();
-                OnCurrentPageChanged();
+                CurrentPageChanged?.Invoke(this, EventArgs.Empty);
                 PageTracker.Refresh();
             }
         }
 
         public event EventHandler CurrentPageChanged;
 
-        internal override IEnumerable<Element> LogicalChildren => base.LogicalChildren.Concat(Children);
+        internal override IEnumerable<Element> LogicalChildren => Children;
 
         public IPlatformElementConfiguration<T, TabbedPage> On<T>() where T : IConfigPlatform => new PlatformConfiguration<T, TabbedPage>(this);
-
-        protected virtual void OnCurrentPageChanged() => CurrentPageChanged?.Invoke(this, EventArgs.Empty);
 
         void OnChildAdded(Page page)
         {
             Adopt(page);
             if (CurrentPage == null)
                 CurrentPage = page;
-        }
-
-        void OnChildRemoved(Page page)
-        {
-            Disown(page);
-            if (CurrentPage == page)
-                CurrentPage = Children.FirstOrDefault();
         }
 
         protected override bool OnBackButtonPressed()
@@ -401,7 +293,6 @@ namespace Xamarin.Forms
     public class Application : Element
     {
         Page mainPage;
-        ResourceDictionary resources;
         internal readonly List<Page> Modals = new List<Page>();
 
         public Application()
@@ -423,15 +314,8 @@ namespace Xamarin.Forms
                 Disown(mainPage);
                 mainPage = value;
                 Adopt(value);
-                OnPropertyChanged();
                 PageTracker.Refresh();
             }
-        }
-
-        public ResourceDictionary Resources
-        {
-            get => resources ?? (resources = new ResourceDictionary());
-            set => resources = value;
         }
 
         internal override IEnumerable<Element> LogicalChildren => Modals.Concat(new[] { mainPage }).Where(p => p != null);
@@ -470,14 +354,14 @@ namespace Xamarin.Forms
         }
     }
 
-    // Sends Appearing/Disappearing as pages come onto and leave the screen.
+    // Sends OnAppearing as pages come onto the screen, and notes those that leave it.
     static class PageTracker
     {
         static List<Page> shown = new List<Page>();
 
         // The pages showing from `page` down: a navigation page's top page, a tabbed page's current tab,
         // a master/detail page's detail and, while the drawer is open, its master.
-        internal static List<Page> Chain(Page page)
+        static List<Page> Chain(Page page)
         {
             var chain = new List<Page>();
             while (page != null)
@@ -508,7 +392,7 @@ namespace Xamarin.Forms
             var come = now.Where(p => !shown.Contains(p)).ToList();
             shown = now;
             foreach (var p in gone)
-                p.SendDisappearing();
+                p.IsShown = false;
             foreach (var p in come)
                 p.SendAppearing();
         }
@@ -532,14 +416,6 @@ namespace Xamarin.Forms.Internals
             PageTracker.Refresh();
         }
 
-        public static Page Pop()
-        {
-            var page = Pages.LastOrDefault();
-            if (page != null)
-                Remove(page);
-            return page;
-        }
-
         public static void Remove(Page page)
         {
             Pages.Remove(page);
@@ -561,25 +437,19 @@ namespace Xamarin.Forms.PlatformConfiguration.AndroidSpecific
 
     public enum ToolbarPlacement
     {
-        Default,
         Top,
         Bottom
     }
 
     public static class TabbedPage
     {
-        public static readonly BindableProperty ToolbarPlacementProperty =
-            BindableProperty.CreateAttached("ToolbarPlacement", typeof(ToolbarPlacement), typeof(TabbedPage), ToolbarPlacement.Top);
+        static readonly BindableProperty ToolbarPlacementProperty = BindableProperty.Create("ToolbarPlacement", typeof(ToolbarPlacement), typeof(TabbedPage));
 
-        public static ToolbarPlacement GetToolbarPlacement(BindableObject element) => (ToolbarPlacement)element.GetValue(ToolbarPlacementProperty);
+        internal static ToolbarPlacement GetToolbarPlacement(BindableObject element) => (ToolbarPlacement)element.GetValue(ToolbarPlacementProperty);
 
-        public static void SetToolbarPlacement(BindableObject element, ToolbarPlacement value) => element.SetValue(ToolbarPlacementProperty, value);
-
-        public static IPlatformElementConfiguration<Android, FormsTabbedPage> SetToolbarPlacement(
-            this IPlatformElementConfiguration<Android, FormsTabbedPage> config, ToolbarPlacement value)
+        public static void SetToolbarPlacement(this IPlatformElementConfiguration<Android, FormsTabbedPage> config, ToolbarPlacement value)
         {
-            SetToolbarPlacement(config.Element, value);
-            return config;
+            config.Element.SetValue(ToolbarPlacementProperty, value);
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in only (no such type in Xamarin.Forms): the phone's screen as text and the user's commands on it,
-// used by the device console and the tests.
+// Stand-in only (no such type in Xamarin.Forms): the phone's screen as text and the user's commands on it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace Xamarin.Forms.Internals
 {
-    // Views that are not Forms built-ins say here what they show (the map's pins, the chart's values...).
+    // Views that are not Forms built-ins say here what they show (the map's region, the plot's values).
     public interface IScreenText
     {
         string ScreenText { get; }
@@ -27,7 +26,6 @@ namespace Xamarin.Forms.Internals
         // What FormsAppCompatActivity.LoadApplication does: the application starts and its main page shows.
         public static void Start(Application app)
         {
-            Application.Current = app;
             app.SendStart();
             PageTracker.Refresh();
         }
@@ -112,13 +110,6 @@ namespace Xamarin.Forms.Internals
                         return "no item " + arg;
                     picker.SelectedIndex = n - 1;
                     return null;
-                case "date":
-                    if (!(target is DatePicker dp))
-                        return parts[1] + " is not a date picker";
-                    if (!DateTime.TryParseExact(arg, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
-                        return "date V yyyy-MM-dd";
-                    dp.Date = date;
-                    return null;
                 case "toggle":
                     if (target is Switch sw)
                         sw.IsToggled = !sw.IsToggled;
@@ -129,7 +120,6 @@ namespace Xamarin.Forms.Internals
                     return null;
                 case "item":
                 case "cell":
-                case "refresh":
                 case "more":
                     if (!(target is ListView list))
                         return parts[1] + " is not a list";
@@ -141,13 +131,6 @@ namespace Xamarin.Forms.Internals
         static string ListCommand(string verb, ListView list, string arg)
         {
             var rows = list.ItemRows;
-            if (verb == "refresh")
-            {
-                if (!list.IsPullToRefreshEnabled)
-                    return "pull to refresh is off";
-                list.BeginRefresh();
-                return null;
-            }
             if (verb == "more")
             {
                 list.Appear(rows.Count);
@@ -175,7 +158,7 @@ namespace Xamarin.Forms.Internals
 
         static string Answer(string text)
         {
-            var prompt = DeviceHost.Prompts.FirstOrDefault(p => p.Kind == "alert" || p.Kind == "sheet");
+            var prompt = DeviceHost.Prompts.FirstOrDefault(p => p.Kind == "alert");
             if (prompt == null)
                 return "nothing to answer";
             if (!prompt.Buttons.Contains(text))
@@ -184,7 +167,7 @@ namespace Xamarin.Forms.Internals
                     return "no button " + text;
                 text = prompt.Buttons[n - 1];
             }
-            DeviceHost.Answer(text, "alert", "sheet");
+            DeviceHost.Answer(text, "alert");
             return null;
         }
 
@@ -216,57 +199,34 @@ namespace Xamarin.Forms.Internals
 
         static string TypeInto(object target, string text)
         {
-            switch (target)
-            {
-                case InputView input:
-                    input.Text = text.Length > input.MaxLength ? text.Substring(0, input.MaxLength) : text;
-                    return null;
-                case TimePicker tp:
-                    if (!TimeSpan.TryParseExact(text, "h\\:mm", CultureInfo.InvariantCulture, out var time))
-                        return "type V HH:mm";
-                    tp.Time = time;
-                    return null;
-            }
-            return "cannot type into " + target.GetType().Name;
+            if (!(target is InputView input))
+                return "cannot type into " + target.GetType().Name;
+            input.Text = text;
+            return null;
         }
 
         // A tap reaches the view, or the nearest view around it that reacts to taps.
         static bool Tap(object target)
         {
-            switch (target)
+            if (target is Button b)
             {
-                case Button b:
-                    if (b.IsEnabled)
-                        b.SendClicked();
-                    return b.IsEnabled;
-                case ImageButton ib:
-                    if (ib.IsEnabled)
-                        ib.SendClicked();
-                    return ib.IsEnabled;
-                case MenuItem mi:
-                    mi.Activate();
-                    return true;
-                case SearchBar sb:
-                    sb.SendSearch();
-                    return true;
+                if (b.IsEnabled)
+                    b.SendClicked();
+                return b.IsEnabled;
             }
             for (var e = target as Element; e is View v; e = e.Parent)
             {
-                var taps = v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
-                if (taps.Count > 0)
+                if (Tappable(v))
                 {
                     if (v.IsEnabled)
-                        taps.ForEach(t => t.SendTapped(v));
+                        v.GestureRecognizers.ToList().ForEach(t => t.SendTapped(v));
                     return v.IsEnabled;
                 }
             }
             return false;
         }
 
-        static View InCell(Cell cell, string name)
-        {
-            return cell.FindByName(name) as View ?? Descendants(cell).OfType<View>().FirstOrDefault(v => v.StyleId == name);
-        }
+        static View InCell(Cell cell, string name) => cell.FindByName(name) as View;
 
         static IEnumerable<Element> Descendants(Element e)
         {
@@ -350,8 +310,7 @@ namespace Xamarin.Forms.Internals
             var sb = new StringBuilder();
             var app = Application.Current;
             var head = PopupStack.Pages.Count > 0 ? "popup: " : app?.Modals.Count > 0 ? "modal: " : "";
-            sb.AppendLine(head + string.Join(" > ", path.Select(p => p.GetType().Name + (string.IsNullOrEmpty(p.Title) ? "" : " \"" + p.Title + "\"")))
-                + (path.LastOrDefault()?.IsBusy == true ? " (busy)" : ""));
+            sb.AppendLine(head + string.Join(" > ", path.Select(p => p.GetType().Name + (string.IsNullOrEmpty(p.Title) ? "" : " \"" + p.Title + "\""))));
             var tabs = path.OfType<TabbedPage>().LastOrDefault();
             string tabLine = null;
             if (tabs != null)
@@ -367,7 +326,7 @@ namespace Xamarin.Forms.Internals
                 sb.AppendLine(tabLine);
             foreach (var p in DeviceHost.Prompts)
             {
-                if (p.Kind == "alert" || p.Kind == "sheet")
+                if (p.Kind == "alert")
                     sb.AppendLine(p.Kind + " \"" + p.Title + "\"" + (string.IsNullOrEmpty(p.Message) ? "" : ": " + p.Message)
                         + " " + string.Join(" ", p.Buttons.Select((b, i) => "[" + (i + 1) + " " + b + "]")));
                 else
@@ -381,38 +340,32 @@ namespace Xamarin.Forms.Internals
         static List<Line> Lines(List<Page> path)
         {
             var lines = new List<Line>();
-            foreach (var item in path.SelectMany(p => p.ToolbarItems))
-                lines.Add(new Line { Target = item, Text = Describe(item, "ToolbarItem", item.Text) });
             if (path.LastOrDefault() is ContentPage page && page.Content != null)
                 Walk(page.Content, lines, false);
             return lines;
         }
 
-        static string Describe(Element e, string type, string value)
+        static string Describe(View v, string value)
         {
-            var disabled = e is VisualElement v && !v.IsEnabled || e is MenuItem m && !m.IsEnabled;
-            var tap = e is View view && !(e is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
-            return (e.StyleId == null ? "" : e.StyleId + " ") + type + (tap ? " (tap)" : "") + (disabled ? " (disabled)" : "")
-                + (value == null ? "" : ": " + value);
+            return (v.StyleId == null ? "" : v.StyleId + " ") + v.GetType().Name + (!(v is Button) && Tappable(v) ? " (tap)" : "")
+                + (v.IsEnabled ? "" : " (disabled)") + (value == null ? "" : ": " + value);
         }
 
         internal static bool TakesInput(Page page) => Descendants(page).OfType<View>().Any(v => Interactive(v) && Shown(v));
 
-        static bool Tappable(View v) => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+        static bool Tappable(View v) => v.GestureRecognizers.Count > 0;
 
         static bool Interactive(View v) =>
-            v is Button || v is ImageButton || v is InputView || v is Picker || v is DatePicker || v is TimePicker
-            || v is Switch || v is CheckBox || v is ListView || v is IScreenText || Tappable(v);
+            v is Button || v is InputView || v is Picker || v is Switch || v is CheckBox || v is ListView || v is IScreenText || Tappable(v);
 
         // Views inside a tappable container are read as part of its line, except those that take input.
         static void Walk(View v, List<Line> lines, bool folded)
         {
             if (!v.IsVisible)
                 return;
-            var type = v.GetType().Name;
             if (v is IScreenText st)
             {
-                lines.Add(new Line { Target = v, Text = Describe(v, type, st.ScreenText) });
+                lines.Add(new Line { Target = v, Text = Describe(v, st.ScreenText) });
                 return;
             }
             if (v is ListView list)
@@ -424,47 +377,33 @@ namespace Xamarin.Forms.Internals
             {
                 if (Tappable(v))
                 {
-                    lines.Add(new Line { Target = v, Text = Describe(v, type, Texts(v, false)) });
+                    lines.Add(new Line { Target = v, Text = Describe(v, Texts(v, false)) });
                     folded = true;
                 }
                 foreach (var child in layout.Views.ToList())
                     Walk(child, lines, folded);
                 return;
             }
-            if (folded && !Interactive(v) || v is Image && !(v is ImageButton) && v.StyleId == null && !Tappable(v))
+            if (folded && !Interactive(v) || v is Image && v.StyleId == null && !Tappable(v))
                 return;
             var value = Value(v);
             if (value != null || v.StyleId != null || Interactive(v))
-                lines.Add(new Line { Target = v, Text = Describe(v, type, value) });
+                lines.Add(new Line { Target = v, Text = Describe(v, value) });
         }
 
         static void WalkList(ListView list, List<Line> lines)
         {
             var items = list.ItemRows.Count;
-            lines.Add(new Line { Target = list, Text = Describe(list, list.GetType().Name, items + " items" + (list.IsRefreshing ? " (refreshing)" : "")) });
-            if (list.Header is View header)
-                Walk(header, lines, false);
-            else if (list.Header != null)
-                lines.Add(new Line { Text = list.Header.ToString() });
+            lines.Add(new Line { Target = list, Text = Describe(list, items + " items") });
             var n = 0;
             foreach (var row in list.Rows)
             {
-                var text = row.Cell is TextCell tc ? Join(tc.Text, tc.Detail) : row.Cell is ViewCell vc && vc.View != null ? Texts(vc.View, true) : null;
+                var text = row.Cell is TextCell tc ? tc.Text : row.Cell is ViewCell vc && vc.View != null ? Texts(vc.View, true) : null;
                 if (row.IsHeader)
                     lines.Add(new Line { Text = "== " + text + " ==" });
                 else
                     lines.Add(new Line { Text = (Equals(row.Item, list.SelectedItem) ? "*" : " ") + (++n) + ". " + text });
             }
-            if (list.Footer is View footer)
-                Walk(footer, lines, false);
-            else if (list.Footer != null)
-                lines.Add(new Line { Text = list.Footer.ToString() });
-        }
-
-        static string Join(params string[] texts)
-        {
-            var joined = string.Join(" | ", texts.Where(t => !string.IsNullOrEmpty(t)));
-            return joined == "" ? null : joined;
         }
 
         // The texts a reader sees in a list item or a tappable container, in order.
@@ -483,13 +422,14 @@ namespace Xamarin.Forms.Internals
                     l.Views.ToList().ForEach(Collect);
                 else if (v is Label || v is ListView)
                     texts.Add(Value(v));
-                else if (v is Image && !(v is ImageButton))
+                else if (v is Image)
                     return;
                 else if (v != root && Value(v) is string s)
                     texts.Add((v.StyleId == null ? "" : v.StyleId) + (v is Button ? "[" + s + "]" : "«" + s + "»"));
             }
             Collect(root);
-            return Join(texts.ToArray());
+            var joined = string.Join(" | ", texts.Where(t => !string.IsNullOrEmpty(t)));
+            return joined == "" ? null : joined;
         }
 
         static string Value(View v)
@@ -508,24 +448,16 @@ namespace Xamarin.Forms.Internals
                     var chosen = p.SelectedIndex >= 0 && p.SelectedIndex < p.Items.Count ? p.Items[p.SelectedIndex] : "-";
                     return (string.IsNullOrEmpty(p.Title) ? "" : "\"" + p.Title + "\" ") + chosen
                         + " (" + string.Join(" | ", p.Items.Select((x, i) => (i + 1) + " " + x)) + ")";
-                case DatePicker d:
-                    return d.Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-                case TimePicker t:
-                    return t.Time.ToString("hh\\:mm", CultureInfo.InvariantCulture);
                 case Switch s:
                     return s.IsToggled ? "on" : "off";
                 case CheckBox c:
                     return c.IsChecked ? "on" : "off";
                 case ActivityIndicator a:
                     return a.IsRunning ? "running" : null;
-                case ProgressBar pb:
-                    return Math.Round(pb.Progress * 100) + "%";
                 case Image img:
                     return img.Source?.ToString();
                 case WebView w:
-                    return w.Source is UrlWebViewSource u ? u.Url
-                        : w.Source is HtmlWebViewSource h ? Regex.Replace(Regex.Replace(h.Html ?? "", "<[^>]*>", " "), "\\s+", " ").Trim()
-                        : null;
+                    return w.Source is HtmlWebViewSource h ? Regex.Replace(Regex.Replace(h.Html ?? "", "<[^>]*>", " "), "\\s+", " ").Trim() : null;
                 case ListView list:
                     return list.ItemRows.Count + " items";
             }

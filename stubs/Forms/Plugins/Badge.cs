@@ -5,10 +5,9 @@ namespace Plugin.Badge.Abstractions
 {
     public static class TabBadge
     {
-        public static readonly BindableProperty BadgeTextProperty =
-            BindableProperty.CreateAttached("BadgeText", typeof(string), typeof(TabBadge));
+        public static readonly BindableProperty BadgeTextProperty = BindableProperty.Create("BadgeText", typeof(string), typeof(TabBadge));
 
-        public static string GetBadgeText(BindableObject view) => (string)view.GetValue(BadgeTextProperty);
+        internal static string GetBadgeText(BindableObject view) => (string)view.GetValue(BadgeTextProperty);
 
         public static void SetBadgeText(BindableObject view, string value) => view.SetValue(BadgeTextProperty, value);
     }

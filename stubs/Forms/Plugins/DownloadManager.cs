@@ -1,5 +1,4 @@
-// Stand-in for Plugin.DownloadManager: downloads over HTTP into the device's Download folder in the
-// background, reporting progress through the file's properties as Android's download manager does.
+// Stand-in for Plugin.DownloadManager: HTTP downloads into the device's Download folder, in the background, with progress.
 using System;
 using System.ComponentModel;
 using System.IO;
@@ -25,8 +24,6 @@ namespace Plugin.DownloadManager.Abstractions
 
     public interface IDownloadFile : INotifyPropertyChanged
     {
-        string Url { get; }
-        string DestinationPathName { get; }
         DownloadFileStatus Status { get; }
         float TotalBytesExpected { get; }
         float TotalBytesWritten { get; }
@@ -35,7 +32,7 @@ namespace Plugin.DownloadManager.Abstractions
     public interface IDownloadManager
     {
         IDownloadFile CreateDownloadFile(string url);
-        void Start(IDownloadFile file, bool mobileNetworkAllowed = true);
+        void Start(IDownloadFile file, bool mobileNetworkAllowed);
         void Abort(IDownloadFile file);
     }
 }
@@ -91,7 +88,7 @@ namespace Plugin.DownloadManager
 
         public IDownloadFile CreateDownloadFile(string url) => new DownloadFile { Url = url };
 
-        public void Start(IDownloadFile file, bool mobileNetworkAllowed = true)
+        public void Start(IDownloadFile file, bool mobileNetworkAllowed)
         {
             var download = (DownloadFile)file;
             download.Cancel = new CancellationTokenSource();

@@ -1,15 +1,13 @@
-// Stand-in for Xamarin.Forms.Extended: a collection that loads its next page on demand, and the list
-// behavior that asks for it when the last item appears.
+// Stand-in for Xamarin.Forms.Extended: a collection that loads more on demand, and the list behavior that asks for it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Threading.Tasks;
 
 namespace Xamarin.Forms.Extended
 {
-    public interface IInfiniteScrollLoader
+    interface IInfiniteScrollLoader
     {
         bool CanLoadMore { get; }
         Task LoadMoreAsync();
@@ -17,88 +15,43 @@ namespace Xamarin.Forms.Extended
 
     public class InfiniteScrollCollection<T> : ObservableCollection<T>, IInfiniteScrollLoader
     {
-        bool isLoadingMore;
-
         public Func<Task<IEnumerable<T>>> OnLoadMore { get; set; }
         public Func<bool> OnCanLoadMore { get; set; }
 
         public bool CanLoadMore => OnCanLoadMore?.Invoke() ?? true;
 
-        public bool IsLoadingMore
-        {
-            get => isLoadingMore;
-            private set
-            {
-                isLoadingMore = value;
-                OnPropertyChanged(new PropertyChangedEventArgs(nameof(IsLoadingMore)));
-            }
-        }
-
         public async Task LoadMoreAsync()
         {
             if (OnLoadMore == null)
                 return;
-            IsLoadingMore = true;
-            try
-            {
-                var items = await OnLoadMore();
-                foreach (var item in items ?? new T[0])
-                    Add(item);
-            }
-            finally
-            {
-                IsLoadingMore = false;
-            }
+            foreach (var item in await OnLoadMore() ?? new T[0])
+                Add(item);
         }
     }
 
-    public class InfiniteScrollBehavior : Behavior<ListView>
+    public class InfiniteScrollBehavior : Behavior
     {
-        public static readonly BindableProperty IsLoadingMoreProperty =
-            BindableProperty.Create(nameof(IsLoadingMore), typeof(bool), typeof(InfiniteScrollBehavior), false, BindingMode.OneWayToSource);
+        bool loading;
 
-        ListView list;
-
-        public bool IsLoadingMore
+        protected internal override void OnAttachedTo(BindableObject bindable)
         {
-            get => (bool)GetValue(IsLoadingMoreProperty);
-            private set => SetValue(IsLoadingMoreProperty, value);
-        }
-
-        protected override void OnAttachedTo(ListView bindable)
-        {
-            base.OnAttachedTo(bindable);
-            list = bindable;
-            BindingContext = bindable.BindingContext;
-            bindable.BindingContextChanged += OnListBindingContextChanged;
-            bindable.ItemAppearing += OnItemAppearing;
-        }
-
-        protected override void OnDetachingFrom(ListView bindable)
-        {
-            bindable.BindingContextChanged -= OnListBindingContextChanged;
-            bindable.ItemAppearing -= OnItemAppearing;
-            list = null;
-            base.OnDetachingFrom(bindable);
-        }
-
-        void OnListBindingContextChanged(object sender, EventArgs e) => BindingContext = list.BindingContext;
-
-        async void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
-        {
-            if (IsLoadingMore || !(list.ItemsSource is IList items) || items.Count == 0 || !Equals(e.Item, items[items.Count - 1]))
-                return;
-            if (!(list.ItemsSource is IInfiniteScrollLoader loader) || !loader.CanLoadMore)
-                return;
-            IsLoadingMore = true;
-            try
+            var list = (ListView)bindable;
+            list.ItemAppearing += async (sender, e) =>
             {
-                await loader.LoadMoreAsync();
-            }
-            finally
-            {
-                IsLoadingMore = false;
-            }
+                if (loading || !(list.ItemsSource is IList items) || items.Count == 0 || !Equals(e.Item, items[items.Count - 1]))
+                    return;
+                if (!(list.ItemsSource is IInfiniteScrollLoader loader) || !loader.CanLoadMore)
+                    return;
+                loading = true;
+                try
+                {
+                    await loader.LoadMoreAsync();
+                }
+                finally
+                {
+                    loading = false;
+                }
+            };
         }
     }
 }

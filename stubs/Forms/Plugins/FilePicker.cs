@@ -17,8 +17,8 @@ namespace Plugin.FilePicker.Abstractions
             DataArray = File.ReadAllBytes(filePath);
         }
 
-        public string FileName { get; set; }
-        public string FilePath { get; set; }
+        public string FileName { get; }
+        public string FilePath { get; }
         public byte[] DataArray { get; }
 
         public Stream GetStream() => new MemoryStream(DataArray, false);
@@ -34,22 +34,13 @@ namespace Plugin.FilePicker
 
     public class FilePickerImplementation
     {
-        // allowedTypes: extensions (".pdf", "pdf") or MIME types; the picker lists only matching files.
-        public async Task<FileData> PickFile(string[] allowedTypes = null)
+        // allowedTypes: extensions (".pdf"); the picker lists only matching files.
+        public async Task<FileData> PickFile(string[] allowedTypes)
         {
-            var prompt = new Prompt { Kind = "file", Title = "انتخاب فایل", Message = allowedTypes == null ? null : string.Join(" ", allowedTypes) };
-            var path = await DeviceHost.Ask(prompt);
-            if (path == null || !File.Exists(path) || !Allowed(path, allowedTypes))
+            var path = await DeviceHost.Ask(new Prompt { Kind = "file", Title = "انتخاب فایل", Message = string.Join(" ", allowedTypes) });
+            if (path == null || !File.Exists(path) || !allowedTypes.Contains(Path.GetExtension(path), StringComparer.OrdinalIgnoreCase))
                 return null;
             return new FileData(path);
-        }
-
-        static bool Allowed(string path, string[] allowedTypes)
-        {
-            if (allowedTypes == null || allowedTypes.Length == 0 || allowedTypes.Any(t => t.Contains("/")))
-                return true;
-            var extension = Path.GetExtension(path).TrimStart('.');
-            return allowedTypes.Any(t => string.Equals(t.TrimStart('*', '.'), extension, StringComparison.OrdinalIgnoreCase));
         }
     }
 }

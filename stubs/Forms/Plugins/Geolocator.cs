@@ -1,5 +1,4 @@
-// Stand-in for Plugin.Geolocator: the phone's position is the one the device was given (`location LAT LON`);
-// with none the position is unavailable, as on a phone without a fix.
+// Stand-in for Plugin.Geolocator: the position is the one the device was given (`location LAT LON`), else unavailable.
 using System;
 using System.Threading.Tasks;
 using Plugin.Geolocator.Abstractions;
@@ -11,7 +10,6 @@ namespace Plugin.Geolocator.Abstractions
     {
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public DateTimeOffset Timestamp { get; set; }
     }
 
     public class PositionEventArgs : EventArgs
@@ -24,20 +22,11 @@ namespace Plugin.Geolocator.Abstractions
         public Position Position { get; }
     }
 
-    public enum GeolocationError
-    {
-        PositionUnavailable,
-        Unauthorized
-    }
-
     public class GeolocationException : Exception
     {
-        public GeolocationException(GeolocationError error) : base("A geolocation error occured: " + error)
+        public GeolocationException() : base("A geolocation error occured: PositionUnavailable")
         {
-            Error = error;
         }
-
-        public GeolocationError Error { get; }
     }
 }
 
@@ -52,7 +41,6 @@ namespace Plugin.Geolocator
 
     public class GeolocatorImplementation
     {
-        bool listening;
         (double, double)? reported;
 
         public GeolocatorImplementation()
@@ -64,37 +52,28 @@ namespace Plugin.Geolocator
 
         public bool IsGeolocationAvailable => true;
         public bool IsGeolocationEnabled => true;
-        public bool IsListening => listening;
+        public bool IsListening { get; private set; }
         public double DesiredAccuracy { get; set; } = 100;
 
-        public Task<Position> GetPositionAsync(TimeSpan? timeout = null)
+        public Task<Position> GetPositionAsync()
         {
             var position = Read();
-            return position == null
-                ? Task.FromException<Position>(new GeolocationException(GeolocationError.PositionUnavailable))
-                : Task.FromResult(position);
+            return position == null ? Task.FromException<Position>(new GeolocationException()) : Task.FromResult(position);
         }
 
         // While listening the phone reports each new position on the main thread as soon as it has it.
         public Task<bool> StartListeningAsync(TimeSpan minimumTime, double minimumDistance)
         {
-            listening = true;
+            IsListening = true;
             reported = null;
             Check();
-            return Task.FromResult(true);
-        }
-
-        public Task<bool> StopListeningAsync()
-        {
-            listening = false;
-            reported = null;
             return Task.FromResult(true);
         }
 
         void Check()
         {
             var position = Read();
-            if (!listening || position == null || reported == (position.Latitude, position.Longitude))
+            if (!IsListening || position == null || reported == (position.Latitude, position.Longitude))
                 return;
             reported = (position.Latitude, position.Longitude);
             MainLoop.Instance.Post(_ => PositionChanged?.Invoke(this, new PositionEventArgs(position)), null);
@@ -103,9 +82,7 @@ namespace Plugin.Geolocator
         static Position Read()
         {
             double? latitude = DeviceHost.Latitude, longitude = DeviceHost.Longitude;
-            if (latitude == null || longitude == null)
-                return null;
-            return new Position { Latitude = latitude.Value, Longitude = longitude.Value, Timestamp = DateTimeOffset.Now };
+            return latitude == null || longitude == null ? null : new Position { Latitude = latitude.Value, Longitude = longitude.Value };
         }
     }
 }

@@ -1,8 +1,6 @@
-// Stand-in for Xamarin.Forms.Maps: a map showing a region, its pins and the user's own position.
+// Stand-in for Xamarin.Forms.Maps: a map showing a region and the user's own position.
 using System;
-using System.Collections.ObjectModel;
 using System.Globalization;
-using System.Linq;
 using Xamarin.Forms.Internals;
 
 namespace Xamarin.Forms.Maps
@@ -23,67 +21,35 @@ namespace Xamarin.Forms.Maps
 
     public struct Distance
     {
-        public Distance(double meters)
-        {
-            Meters = meters;
-        }
+        public double Meters { get; private set; }
 
-        public double Meters { get; }
-
-        public static Distance FromMeters(double meters) => new Distance(meters);
-
-        public static Distance FromMiles(double miles) => new Distance(miles * 1609.344);
+        public static Distance FromMiles(double miles) => new Distance { Meters = miles * 1609.344 };
     }
 
     public sealed class MapSpan
     {
-        public MapSpan(Position center, Distance radius)
-        {
-            Center = center;
-            Radius = radius;
-        }
+        public Position Center { get; private set; }
+        public Distance Radius { get; private set; }
 
-        public Position Center { get; }
-        public Distance Radius { get; }
-
-        public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan(center, radius);
-    }
-
-    public class Pin
-    {
-        public string Label { get; set; }
-        public string Address { get; set; }
-        public Position Position { get; set; }
+        public static MapSpan FromCenterAndRadius(Position center, Distance radius) => new MapSpan { Center = center, Radius = radius };
     }
 
     public class Map : View, IScreenText
     {
-        public static readonly BindableProperty IsShowingUserProperty = BindableProperty.Create(nameof(IsShowingUser), typeof(bool), typeof(Map), false);
+        MapSpan region;
 
-        public bool IsShowingUser
-        {
-            get => (bool)GetValue(IsShowingUserProperty);
-            set => SetValue(IsShowingUserProperty, value);
-        }
+        public bool IsShowingUser { get; set; }
 
-        public ObservableCollection<Pin> Pins { get; } = new ObservableCollection<Pin>();
-
-        public MapSpan VisibleRegion { get; private set; }
-
-        public void MoveToRegion(MapSpan mapSpan)
-        {
-            VisibleRegion = mapSpan;
-            OnPropertyChanged(nameof(VisibleRegion));
-        }
+        public void MoveToRegion(MapSpan mapSpan) => region = mapSpan;
 
         public string ScreenText
         {
             get
             {
-                var text = VisibleRegion == null ? "map" : "map " + VisibleRegion.Center + " ±" + Math.Round(VisibleRegion.Radius.Meters) + " m";
+                var text = region == null ? "map" : "map " + region.Center + " ±" + Math.Round(region.Radius.Meters) + " m";
                 if (IsShowingUser && DeviceHost.Latitude != null && DeviceHost.Longitude != null)
                     text += "; you " + new Position(DeviceHost.Latitude.Value, DeviceHost.Longitude.Value);
-                return text + string.Concat(Pins.Select(p => "; pin " + p.Label + " " + p.Position));
+                return text;
             }
         }
     }

@@ -1,16 +1,12 @@
 // Stand-in for XF.Material: its start-up call and the card the lists use (a frame with a shadow).
-using System;
 using Xamarin.Forms;
 
 namespace XF.Material.Forms
 {
     public static class Material
     {
-        public static Xamarin.Forms.Application Application { get; private set; }
-
-        public static void Init(Xamarin.Forms.Application app)
+        public static void Init(Application app)
         {
-            Application = app ?? throw new ArgumentNullException(nameof(app));
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for Plugin.Media (Xam.Plugin.Media): the gallery and the camera are the device's; the user
-// answers a pick or a shot with the path of a photo file.
+// Stand-in for Plugin.Media (Xam.Plugin.Media): the user answers a gallery pick or a camera shot with a photo file's path.
 using System;
 using System.Globalization;
 using System.IO;
@@ -11,17 +10,11 @@ namespace Plugin.Media.Abstractions
 {
     public enum PhotoSize
     {
-        Small,
-        Medium,
-        Large,
-        Full,
-        Custom,
         MaxWidthHeight
     }
 
     public enum CameraDevice
     {
-        Rear,
         Front
     }
 
@@ -33,12 +26,12 @@ namespace Plugin.Media.Abstractions
     {
         public string Directory { get; set; }
         public bool SaveToAlbum { get; set; }
-        public int CompressionQuality { get; set; } = 100;
-        public int CustomPhotoSize { get; set; } = 100;
-        public PhotoSize PhotoSize { get; set; } = PhotoSize.Full;
-        public int? MaxWidthHeight { get; set; }
+        public int CompressionQuality { get; set; }
+        public int CustomPhotoSize { get; set; }
+        public PhotoSize PhotoSize { get; set; }
+        public int MaxWidthHeight { get; set; }
         public CameraDevice DefaultCamera { get; set; }
-        public bool? AllowCropping { get; set; }
+        public bool AllowCropping { get; set; }
     }
 
     public class MediaFile
@@ -82,11 +75,11 @@ namespace Plugin.Media
             if (shot == null || !File.Exists(shot))
                 return null;
             var name = "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture) + Path.GetExtension(shot);
-            var folder = Path.Combine(DeviceHost.DataFolder, "Pictures", options?.Directory ?? "");
+            var folder = Path.Combine(DeviceHost.DataFolder, "Pictures", options.Directory ?? "");
             Directory.CreateDirectory(folder);
             var path = Path.Combine(folder, name);
             File.Copy(shot, path, true);
-            if (options?.SaveToAlbum == true)
+            if (options.SaveToAlbum)
             {
                 var album = Path.Combine(DeviceHost.DataFolder, "DCIM");
                 Directory.CreateDirectory(album);

@@ -1,5 +1,4 @@
-// Stand-in for ModernHttpClient: the native HTTP handler is the framework's own here; the phone's main
-// loop counts its requests as running work.
+// Stand-in for ModernHttpClient: the framework's own HTTP handler, whose requests the phone's main loop counts as running work.
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;

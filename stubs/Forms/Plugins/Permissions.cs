@@ -1,5 +1,4 @@
-// Stand-in for Plugin.Permissions: Android's run-time permissions, kept in the device's data folder;
-// a request asks the user to allow or deny.
+// Stand-in for Plugin.Permissions: the location permission, kept in the device's data folder; a request asks the user.
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -11,16 +10,13 @@ namespace Plugin.Permissions.Abstractions
 {
     public enum Permission
     {
-        Unknown,
         Location
     }
 
     public enum PermissionStatus
     {
         Denied,
-        Disabled,
         Granted,
-        Restricted,
         Unknown
     }
 }
@@ -34,10 +30,7 @@ namespace Plugin.Permissions
 
     public class PermissionsImplementation
     {
-        public const string Allow = "اجازه";
-        public const string Deny = "رد";
-
-        static readonly Dictionary<Permission, string> names = new Dictionary<Permission, string> { { Permission.Location, "مکان این دستگاه" } };
+        const string Allow = "اجازه";
 
         static string FilePath => Path.Combine(DeviceHost.DataFolder, "permissions.json");
 
@@ -69,9 +62,7 @@ namespace Plugin.Permissions
                 var status = Stored(permission) ?? PermissionStatus.Denied;
                 if (status != PermissionStatus.Granted)
                 {
-                    var prompt = new Prompt { Message = "اجازه دسترسی به " + (names.TryGetValue(permission, out var name) ? name : permission.ToString()) + " داده شود؟" };
-                    prompt.Buttons.Add(Allow);
-                    prompt.Buttons.Add(Deny);
+                    var prompt = new Prompt { Message = "اجازه دسترسی به مکان این دستگاه داده شود؟", Buttons = { Allow, "رد" } };
                     status = await DeviceHost.Ask(prompt) == Allow ? PermissionStatus.Granted : PermissionStatus.Denied;
                     var stored = Load();
                     stored[permission] = status;

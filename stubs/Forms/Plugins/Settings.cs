@@ -1,5 +1,4 @@
-// Stand-in for Plugin.Settings (Xam.Plugins.Settings): the app's settings, kept in a JSON file in the
-// device's data folder, as Android keeps shared preferences.
+// Stand-in for Plugin.Settings (Xam.Plugins.Settings): the app's settings, in a JSON file in the device's data folder.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,10 +11,10 @@ namespace Plugin.Settings.Abstractions
 {
     public interface ISettings
     {
-        string GetValueOrDefault(string key, string defaultValue, string fileName = null);
-        DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null);
-        bool AddOrUpdateValue(string key, string value, string fileName = null);
-        bool AddOrUpdateValue(string key, DateTime value, string fileName = null);
+        string GetValueOrDefault(string key, string defaultValue);
+        DateTime GetValueOrDefault(string key, DateTime defaultValue);
+        bool AddOrUpdateValue(string key, string value);
+        bool AddOrUpdateValue(string key, DateTime value);
     }
 }
 
@@ -39,19 +38,19 @@ namespace Plugin.Settings
                 : new Dictionary<string, string>();
         }
 
-        public string GetValueOrDefault(string key, string defaultValue, string fileName = null)
+        public string GetValueOrDefault(string key, string defaultValue)
         {
             lock (gate)
                 return Load().TryGetValue(key, out var value) ? value : defaultValue;
         }
 
-        public DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null)
+        public DateTime GetValueOrDefault(string key, DateTime defaultValue)
         {
             var text = GetValueOrDefault(key, (string)null);
             return text == null ? defaultValue : DateTime.Parse(text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
         }
 
-        public bool AddOrUpdateValue(string key, string value, string fileName = null)
+        public bool AddOrUpdateValue(string key, string value)
         {
             lock (gate)
             {
@@ -63,7 +62,7 @@ namespace Plugin.Settings
             }
         }
 
-        public bool AddOrUpdateValue(string key, DateTime value, string fileName = null)
+        public bool AddOrUpdateValue(string key, DateTime value)
         {
             return AddOrUpdateValue(key, value.ToString("o", CultureInfo.InvariantCulture));
         }

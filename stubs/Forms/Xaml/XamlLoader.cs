@@ -24,59 +24,43 @@ namespace Xamarin.Forms.Xaml
         }
     }
 
-    [Flags]
     public enum XamlCompilationOptions
     {
-        Skip = 1,
-        Compile = 2
+        Compile
     }
 
-    [AttributeUsage(AttributeTargets.Assembly | AttributeTargets.Module | AttributeTargets.Class, Inherited = false)]
+    [AttributeUsage(AttributeTargets.Class)]
     public sealed class XamlCompilationAttribute : Attribute
     {
         public XamlCompilationAttribute(XamlCompilationOptions xamlCompilationOptions)
         {
-            XamlCompilationOptions = xamlCompilationOptions;
         }
-
-        public XamlCompilationOptions XamlCompilationOptions { get; set; }
     }
 
     sealed class XamlLoader
     {
         const string FormsNs = "http://xamarin.com/schemas/2014/forms";
-        static readonly string[] XNs = { "http://schemas.microsoft.com/winfx/2009/xaml", "http://schemas.microsoft.com/winfx/2006/xaml" };
+        static readonly XNamespace XNs = "http://schemas.microsoft.com/winfx/2009/xaml";
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
         // The object whose methods handle the events (the page, also for its templates).
         readonly object root;
         readonly Dictionary<string, object> scope = new Dictionary<string, object>();
-        readonly Dictionary<string, object> outerScope;
         readonly List<ResourceDictionary> resources;
-        readonly List<Action> fixups = new List<Action>();
 
-        sealed class Reference
-        {
-            public string Name;
-        }
-
-        XamlLoader(object root, Dictionary<string, object> outerScope, List<ResourceDictionary> resources)
+        XamlLoader(object root, List<ResourceDictionary> resources)
         {
             this.root = root;
-            this.outerScope = outerScope;
             this.resources = resources;
         }
 
         public static void Load(object view, XElement element)
         {
-            var loader = new XamlLoader(view, null, new List<ResourceDictionary>());
+            var loader = new XamlLoader(view, new List<ResourceDictionary>());
             if (view is Element e)
                 e.NameScope = loader.scope;
             loader.Fill(view, element);
-            loader.fixups.ForEach(f => f());
         }
-
-        static bool IsX(XNamespace ns) => XNs.Contains(ns.NamespaceName);
 
         Type ResolveType(XNamespace ns, string name)
         {
@@ -105,15 +89,10 @@ namespace Xamarin.Forms.Xaml
 
         object Build(XElement el)
         {
-            if (IsX(el.Name.Namespace))
+            if (el.Name.Namespace == XNs)
             {
-                switch (el.Name.LocalName)
-                {
-                    case "String":
-                        return el.Value;
-                    case "Null":
-                        return null;
-                }
+                if (el.Name.LocalName == "String")
+                    return el.Value;
                 throw new XamlParseException("x:" + el.Name.LocalName + " is not supported");
             }
             var type = ResolveType(el.Name.Namespace, el.Name.LocalName);
@@ -128,14 +107,12 @@ namespace Xamarin.Forms.Xaml
         DataTemplate Template(XElement content)
         {
             var snapshot = resources.ToList();
-            var outer = scope;
             return new DataTemplate(() =>
             {
-                var loader = new XamlLoader(root, outer, snapshot.ToList());
+                var loader = new XamlLoader(root, snapshot.ToList());
                 var obj = loader.Build(content);
                 if (obj is Element e)
                     e.NameScope = loader.scope;
-                loader.fixups.ForEach(f => f());
                 return obj;
             });
         }
@@ -150,9 +127,9 @@ namespace Xamarin.Forms.Xaml
                 SetPropertyElement(obj, c);
             foreach (var a in el.Attributes())
             {
-                if (a.IsNamespaceDeclaration || a.Name.Namespace == XNamespace.Xml)
+                if (a.IsNamespaceDeclaration)
                     continue;
-                if (IsX(a.Name.Namespace))
+                if (a.Name.Namespace == XNs)
                 {
                     if (a.Name.LocalName == "Name")
                         Register(a.Value, obj);
@@ -161,11 +138,11 @@ namespace Xamarin.Forms.Xaml
                 var name = a.Name.LocalName;
                 var dot = name.LastIndexOf('.');
                 if (dot < 0)
-                    SetMember(obj, name, a.Value, el);
+                    SetMember(obj, name, a.Value);
                 else
                 {
                     var ns = a.Name.Namespace == XNamespace.None ? el.Name.Namespace : a.Name.Namespace;
-                    SetAttached(obj, ResolveType(ns, name.Substring(0, dot)), name.Substring(dot + 1), a.Value, el);
+                    SetAttached(obj, ResolveType(ns, name.Substring(0, dot)), name.Substring(dot + 1), a.Value);
                 }
             }
             var content = new List<XElement>();
@@ -176,9 +153,8 @@ namespace Xamarin.Forms.Xaml
                 else if (!c.Name.LocalName.EndsWith(".Resources"))
                     SetPropertyElement(obj, c);
             }
-            var text = el.Nodes().OfType<XText>().Select(t => t.Value).FirstOrDefault(t => t.Trim() != "")?.Trim();
-            if (content.Count > 0 || text != null)
-                SetContent(obj, content, text, el);
+            if (content.Count > 0)
+                SetContent(obj, content);
             if (!(obj is ResourceDictionary))
                 resources.RemoveRange(mark, resources.Count - mark);
         }
@@ -208,56 +184,38 @@ namespace Xamarin.Forms.Xaml
             return type.GetField(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy)?.GetValue(null) as BindableProperty;
         }
 
-        void SetMember(object obj, string name, object value, XElement el)
+        void SetMember(object obj, string name, string value)
         {
             var type = obj.GetType();
             var ev = type.GetEvent(name, BindingFlags.Public | BindingFlags.Instance);
-            if (ev != null && value is string handler)
+            if (ev != null)
             {
-                var m = FindHandler(root.GetType(), handler)
-                    ?? throw new XamlParseException("No method " + handler + " on " + root.GetType().Name + " for " + type.Name + "." + name);
+                var m = FindHandler(root.GetType(), value)
+                    ?? throw new XamlParseException("No method " + value + " on " + root.GetType().Name + " for " + type.Name + "." + name);
                 ev.AddEventHandler(obj, Delegate.CreateDelegate(ev.EventHandlerType, root, m));
                 return;
             }
-            if (value is string s && IsMarkup(s))
-                value = Markup(s, el);
-            else if (value is string literal && literal.StartsWith("{}"))
-                value = literal.Substring(2);
             var prop = FindClr(type, name);
             var bp = FindBindable(type, name);
             if (prop == null && bp == null)
                 throw new XamlParseException(type.Name + " has no property " + name);
-            Assign(obj, prop, bp, value);
+            Assign(obj, prop, bp, IsMarkup(value) ? Markup(value) : value);
         }
 
-        void SetAttached(object obj, Type owner, string name, object value, XElement el)
+        void SetAttached(object obj, Type owner, string name, string value)
         {
             var bp = FindBindable(owner, name) ?? throw new XamlParseException(owner.Name + " has no attached property " + name);
-            if (value is string s && IsMarkup(s))
-                value = Markup(s, el);
-            Assign(obj, null, bp, value);
+            Assign(obj, null, bp, IsMarkup(value) ? Markup(value) : value);
         }
 
         void Assign(object obj, PropertyInfo prop, BindableProperty bp, object value)
         {
             var target = prop?.PropertyType ?? bp.ReturnType;
-            if (value is Reference r)
-            {
-                fixups.Add(() => Assign(obj, prop, bp, Find(r.Name)));
-                return;
-            }
-            if (value is Binding binding && !typeof(BindingBase).IsAssignableFrom(target))
+            if (value is Binding binding && target != typeof(Binding))
             {
                 if (bp == null || !(obj is BindableObject bo))
                     throw new XamlParseException(prop.Name + " of " + obj.GetType().Name + " cannot be bound");
-                if (binding.Source is Reference source)
-                    fixups.Add(() =>
-                    {
-                        binding.Source = Find(source.Name);
-                        bo.SetBinding(bp, binding);
-                    });
-                else
-                    bo.SetBinding(bp, binding);
+                bo.SetBinding(bp, binding);
                 return;
             }
             if (!ValueConv.TryTo(value, target, out var converted))
@@ -268,13 +226,6 @@ namespace Xamarin.Forms.Xaml
                 ((BindableObject)obj).SetValue(bp, converted);
             else
                 throw new XamlParseException(prop.Name + " is read-only");
-        }
-
-        object Find(string name)
-        {
-            if (scope.TryGetValue(name, out var found) || outerScope != null && outerScope.TryGetValue(name, out found))
-                return found;
-            throw new XamlParseException("x:Reference " + name + " not found");
         }
 
         static MethodInfo FindHandler(Type type, string name)
@@ -289,27 +240,16 @@ namespace Xamarin.Forms.Xaml
             return null;
         }
 
+        // <Owner.Property> with the property's value (one element) or its items.
         void SetPropertyElement(object obj, XElement el)
         {
             var local = el.Name.LocalName;
             var name = local.Substring(local.LastIndexOf('.') + 1);
-            var prop = FindClr(obj.GetType(), name);
-            var items = el.Elements().ToList();
-            if (prop == null)
-            {
-                var owner = ResolveType(el.Name.Namespace, local.Substring(0, local.LastIndexOf('.')));
-                SetAttached(obj, owner, name, items.Count > 0 ? Build(items[0]) : el.Value.Trim(), el);
-                return;
-            }
-            if (items.Count == 0)
-            {
-                SetMember(obj, name, el.Value.Trim(), el);
-                return;
-            }
-            SetItems(obj, prop, items, el);
+            var prop = FindClr(obj.GetType(), name) ?? throw new XamlParseException(obj.GetType().Name + " has no property " + name);
+            SetItems(obj, prop, el.Elements().ToList());
         }
 
-        void SetContent(object obj, List<XElement> items, string text, XElement el)
+        void SetContent(object obj, List<XElement> items)
         {
             if (obj is ResourceDictionary || obj is IList)
             {
@@ -319,32 +259,24 @@ namespace Xamarin.Forms.Xaml
             }
             var name = obj.GetType().GetCustomAttribute<ContentPropertyAttribute>(true)?.Name
                 ?? throw new XamlParseException(obj.GetType().Name + " takes no content");
-            if (items.Count == 0)
-                SetMember(obj, name, text, el);
-            else
-                SetItems(obj, FindClr(obj.GetType(), name), items, el);
+            SetItems(obj, FindClr(obj.GetType(), name), items);
         }
 
         // A collection property gets the items added; any other property is set to the one item.
-        void SetItems(object obj, PropertyInfo prop, List<XElement> items, XElement el)
+        void SetItems(object obj, PropertyInfo prop, List<XElement> items)
         {
             var current = prop.CanRead ? prop.GetValue(obj) : null;
-            var single = items.Count == 1 && prop.CanWrite && !IsX(items[0].Name.Namespace)
+            var single = items.Count == 1 && prop.CanWrite && items[0].Name.Namespace != XNs
                 && prop.PropertyType.IsAssignableFrom(ResolveType(items[0].Name.Namespace, items[0].Name.LocalName));
-            if ((current is IList || current is ResourceDictionary) && !single)
+            if (current is IList && !single)
             {
-                if (current is ResourceDictionary rd && !resources.Contains(rd))
-                    resources.Add(rd);
                 foreach (var item in items)
                     Add(current, item);
                 return;
             }
             if (items.Count != 1)
                 throw new XamlParseException(prop.Name + " of " + obj.GetType().Name + " takes one element");
-            var value = typeof(DataTemplate).IsAssignableFrom(prop.PropertyType) && !typeof(DataTemplate).IsAssignableFrom(ResolveType(items[0].Name.Namespace, items[0].Name.LocalName))
-                ? Template(items[0])
-                : Build(items[0]);
-            Assign(obj, prop, FindBindable(obj.GetType(), prop.Name), value);
+            Assign(obj, prop, FindBindable(obj.GetType(), prop.Name), Build(items[0]));
         }
 
         void Add(object collection, XElement item)
@@ -352,19 +284,17 @@ namespace Xamarin.Forms.Xaml
             var value = Build(item);
             if (collection is ResourceDictionary rd)
             {
-                var key = item.Attributes().FirstOrDefault(a => IsX(a.Name.Namespace) && a.Name.LocalName == "Key")?.Value
-                    ?? throw new XamlParseException("Resource without x:Key");
+                var key = item.Attribute(XNs + "Key")?.Value ?? throw new XamlParseException("Resource without x:Key");
                 rd[key] = value;
             }
             else
                 ((IList)collection).Add(value);
         }
 
-        static bool IsMarkup(string s) => s.StartsWith("{") && !s.StartsWith("{}");
+        static bool IsMarkup(string s) => s.StartsWith("{");
 
-        // {Binding Path, Converter={StaticResource k}, StringFormat='{0:N0}'}, {StaticResource k},
-        // {x:Static ns:Type.Member}, {x:Reference name}, {x:Null}
-        object Markup(string s, XElement el)
+        // {Binding Path, Mode=TwoWay, Converter={StaticResource k}, StringFormat='{0:N0}'}, {StaticResource k}
+        object Markup(string s)
         {
             s = s.Trim();
             if (!s.EndsWith("}"))
@@ -378,27 +308,12 @@ namespace Xamarin.Forms.Xaml
             {
                 var eq = TopLevelIndex(arg, '=');
                 if (eq < 0)
-                    positional.Add(Value(arg, el));
+                    positional.Add(Value(arg));
                 else
-                    named[arg.Substring(0, eq).Trim()] = Value(arg.Substring(eq + 1), el);
+                    named[arg.Substring(0, eq).Trim()] = Value(arg.Substring(eq + 1));
             }
             object Arg(string key) => named.TryGetValue(key, out var v) ? v : positional.FirstOrDefault();
-            var colon = name.IndexOf(':');
-            var ns = colon < 0 ? el.GetDefaultNamespace() : el.GetNamespaceOfPrefix(name.Substring(0, colon));
-            var local = colon < 0 ? name : name.Substring(colon + 1);
-            if (IsX(ns))
-            {
-                switch (local)
-                {
-                    case "Null":
-                        return null;
-                    case "Reference":
-                        return new Reference { Name = (string)Arg("Name") };
-                    case "Static":
-                        return Static((string)Arg("Member"), el);
-                }
-            }
-            switch (local)
+            switch (name)
             {
                 case "Binding":
                     var binding = new Binding((string)Arg("Path"));
@@ -406,29 +321,21 @@ namespace Xamarin.Forms.Xaml
                         binding.Mode = (BindingMode)Enum.Parse(typeof(BindingMode), (string)mode, true);
                     if (named.TryGetValue("Converter", out var conv))
                         binding.Converter = (IValueConverter)conv;
-                    if (named.TryGetValue("ConverterParameter", out var param))
-                        binding.ConverterParameter = param;
                     if (named.TryGetValue("StringFormat", out var format))
                         binding.StringFormat = (string)format;
-                    if (named.TryGetValue("Source", out var source))
-                        binding.Source = source;
                     return binding;
                 case "StaticResource":
                     return Resource((string)Arg("Key"));
-                case "Reference":
-                    return new Reference { Name = (string)Arg("Name") };
             }
             throw new XamlParseException("Unknown markup extension " + name);
         }
 
-        object Value(string raw, XElement el)
+        object Value(string raw)
         {
             var v = raw.Trim();
             if (v.Length >= 2 && v[0] == '\'' && v[v.Length - 1] == '\'')
-                v = v.Substring(1, v.Length - 2);
-            else if (IsMarkup(v) && v.Length > 1 && !char.IsDigit(v[1]))
-                return Markup(v, el);
-            return v.StartsWith("{}") ? v.Substring(2) : v;
+                return v.Substring(1, v.Length - 2);
+            return IsMarkup(v) ? Markup(v) : v;
         }
 
         object Resource(string key)
@@ -436,26 +343,7 @@ namespace Xamarin.Forms.Xaml
             for (var i = resources.Count - 1; i >= 0; i--)
                 if (resources[i].TryGetValue(key, out var found))
                     return found;
-            var app = Application.Current;
-            if (app != null && app.Resources.TryGetValue(key, out var appValue))
-                return appValue;
             throw new XamlParseException("StaticResource not found for key " + key);
-        }
-
-        object Static(string member, XElement el)
-        {
-            var colon = member.IndexOf(':');
-            var ns = colon < 0 ? el.GetDefaultNamespace() : el.GetNamespaceOfPrefix(member.Substring(0, colon));
-            var path = member.Substring(colon + 1);
-            var dot = path.LastIndexOf('.');
-            var type = ResolveType(ns, path.Substring(0, dot));
-            var name = path.Substring(dot + 1);
-            const BindingFlags flags = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
-            var field = type.GetField(name, flags);
-            if (field != null)
-                return field.GetValue(null);
-            var prop = type.GetProperty(name, flags) ?? throw new XamlParseException("x:Static " + member + " not found");
-            return prop.GetValue(null);
         }
 
         static IEnumerable<string> Split(string args)

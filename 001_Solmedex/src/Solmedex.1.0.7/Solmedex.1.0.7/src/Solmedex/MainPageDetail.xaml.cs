@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using Solmedex.Services;
 using Xamarin.Essentials;
@@ -48,11 +47,6 @@ namespace Solmedex
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
             }
-        }
-
-        private async void btnLogin_Clicked(object sender, EventArgs e)
-        {
-            await Navigation.PushAsync(new Login());
         }
     }
 }

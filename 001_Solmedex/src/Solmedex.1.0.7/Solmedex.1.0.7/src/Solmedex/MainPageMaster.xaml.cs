@@ -19,10 +19,10 @@ namespace Solmedex
         {
             MenuItems = new ObservableCollection<MainPageMenuItem>(new[]
             {
-                new MainPageMenuItem { Id = 0, Title = "پیشخوان", TargetType = typeof(MainPageDetail), Icon = "ic_menu_dashboard.png", CommandName = "dashboard" },
-                new MainPageMenuItem { Id = 1, Title = "ورود به ناحیه کاربری", TargetType = typeof(Login), Icon = "ic_menu_login.png" },
-                new MainPageMenuItem { Id = 2, Title = "راهنما", Icon = "ic_menu_help.png", CommandName = "help" },
-                new MainPageMenuItem { Id = 3, Title = "خروج", Icon = "ic_menu_logout.png", CommandName = "logout" },
+                new MainPageMenuItem { Title = "پیشخوان", CommandName = "dashboard" },
+                new MainPageMenuItem { Title = "ورود به ناحیه کاربری", TargetType = typeof(Login) },
+                new MainPageMenuItem { Title = "راهنما", CommandName = "help" },
+                new MainPageMenuItem { Title = "خروج", CommandName = "logout" },
             });
             MenuItemsListView.ItemsSource = MenuItems;
         }
