@@ -27,7 +27,7 @@ namespace Solmedex.Tests
         {
             Login("0045678901", "4567");
             var screen = Do("tap btnAllBranch");
-            Assert.Contains("entDate Entry: " + Fa(DateTime.Today), screen);
+            Assert.Contains("entDate Entry (disabled): " + Fa(DateTime.Today), screen);
             Assert.Contains("lblBranchCount Label: 2", screen);
             Assert.Contains("lblTeacherCount Label: 2", screen);
             Assert.Contains("lblStudentCount Label: 4", screen);
@@ -81,7 +81,6 @@ namespace Solmedex.Tests
             Login("0045678901", "4567");
             Do("tap btnAllBranch");
             var screen = PickDate("entDate", "stackDate", day);
-            Assert.Contains("entDate Entry: " + Fa(day), screen);
             Assert.Contains(Week(1, 1, 1, 1, 0, 2, 0), screen);
             Assert.Contains("lblRegCount Label: 2", screen);
             Assert.Contains("lblNewRegCount Label: 1", screen);
@@ -123,7 +122,7 @@ namespace Solmedex.Tests
             Do("type entKeyword سارا");
             screen = Do("tap btnSearch");
             Assert.Contains("PersonelListView ListView: 1 items", screen);
-            Assert.Contains("entPersonel Entry: سارا احمدی", Do("item PersonelListView 1"));
+            Assert.Contains("entPersonel Entry (disabled): سارا احمدی", Do("item PersonelListView 1"));
             screen = Do("tap btnReport");
             Assert.Contains("AttendListView ListView: 2 items", screen);
             Assert.Contains("سارا احمدی | 0012345678 | ورود", screen);
@@ -151,7 +150,7 @@ namespace Solmedex.Tests
             screen = Do("tap stackEDate");
             Assert.DoesNotContain("crash:", screen);
             Assert.Contains("lblSelectedDate Label: " + Fa(DateTime.Today), screen);
-            Assert.Contains("entEndDate Entry: " + Fa(DateTime.Today), Do("tap 6"));
+            Assert.Contains("entEndDate Entry (disabled): " + Fa(DateTime.Today), Do("tap 6"));
             PickDate("entBeginDate", "stackBDate", DateTime.Today);
             PickDate("entEndDate", "stackEDate", DateTime.Today.AddDays(-1));
             Assert.Contains("alert \"پیام\": موردی یافت نشد", Do("tap btnReport"));

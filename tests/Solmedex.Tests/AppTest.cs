@@ -82,12 +82,16 @@ namespace Solmedex.Tests
         // A date as the app writes it (Persian, yyyy/MM/dd).
         protected static string Fa(DateTime d) => $"{Pc.GetYear(d)}/{Pc.GetMonth(d):00}/{Pc.GetDayOfMonth(d):00}";
 
-        // Types a Persian date into the entry, opens the date picker from its row and confirms it.
+        // Opens the date picker from the entry's row, picks the Persian date in its lists and confirms it into the entry.
         protected static string PickDate(string entry, string stack, DateTime day)
         {
-            Do("type " + entry + " " + Fa(day));
-            Assert.Contains("lblSelectedDate Label: " + Fa(day), Do("tap " + stack));
-            return Do("tap 6");
+            Do("tap " + stack);
+            Do("item lstYear " + (Pc.GetYear(day) - 1299));
+            Do("item lstMonth " + Pc.GetMonth(day));
+            Assert.Contains("lblSelectedDate Label: " + Fa(day), Do("item lstDay " + Pc.GetDayOfMonth(day)));
+            var screen = Do("tap 6");
+            Assert.Contains(entry + " Entry (disabled): " + Fa(day), screen);
+            return screen;
         }
 
         // A file in the phone's data folder, to be picked.
