@@ -174,6 +174,12 @@ namespace Solmedex.Tests
             Do("pick pickerBranch 1");
             Assert.StartsWith("StudentMDPage > NavigationPage > StudentMDPageDetail", Do("tap 5"));
             Assert.Equal(("1", "1"), (Settings.RoleKind, Settings.Branch_ID));
+
+            // the teacher's shell follows the branch picked now, not the one saved before
+            Menu(16);
+            Do("tap btnTeacher");
+            Do("pick pickerBranch 1");
+            Assert.StartsWith("TeacherMDPage > NavigationPage > TeacherMDPageDetail", Do("tap 5"));
         }
 
         [Fact]

@@ -154,8 +154,6 @@ namespace Solmedex
                 var branches = await apiCustomer.SelectAllCustomerBranchWithKindAsync(Solmedex.Helpers.Settings.Username, companyID, Solmedex.Helpers.Settings.AccessToken, "2");
                 pickerBranch.ItemsSource = branches;
 
-                IsTeacher = await apiCustomer.isCustomerTeacherAsync(Solmedex.Helpers.Settings.Branch_ID, Solmedex.Helpers.Settings.Customer_ID, Solmedex.Helpers.Settings.AccessToken);
-
                 ApiBase apiBase = new ApiBase();
                 string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(Solmedex.Helpers.Settings.Company_ID);
                 Solmedex.Helpers.Settings.MoneyUnit = moneyUnit;
@@ -240,6 +238,7 @@ namespace Solmedex
 
             Solmedex.Helpers.Settings.Company_ID = (pickerCompany.SelectedItem as Pub_Company).Company_ID.ToString();
             Solmedex.Helpers.Settings.Branch_ID = (pickerBranch.SelectedItem as Pub_Branch).Branch_ID.ToString();
+            IsTeacher = await new ApiCustomer().isCustomerTeacherAsync(Solmedex.Helpers.Settings.Branch_ID, Solmedex.Helpers.Settings.Customer_ID, Solmedex.Helpers.Settings.AccessToken);
 
             if (Solmedex.Helpers.Settings.ShowType == "1")
             {
