@@ -47,8 +47,8 @@ namespace Solmedex.Tests
             Do("back");
             screen = Do("tap 4");
             Assert.Contains("entShsh Entry: 4521", screen);
-            // (the city is not checked: the page's province handler and its loading race to set it)
             Assert.Contains("ProvincePicker Picker: \"استان\" اصفهان", screen);
+            Assert.Contains("CityPicker Picker: \"شهر\" کاشان", screen);
             Assert.Contains("entBirthday Entry (disabled): 1380/05/10", screen);
         }
 

@@ -180,6 +180,9 @@ namespace Solmedex.Tests
             Assert.Contains("1. مدرک تحصیلی |", Do("answer تایید"));
             Assert.Single(Store.L<Solmedex.Model.Tables.Pub_Attachment>(), a => a.Attachment_Customer_Ref == 2 && a.Attachment_AttachmentType_Ref == 3);
 
+            Do("tab 2");
+            Do("pick ProvincePicker 2");
+            Do("pick CityPicker 2");
             Do("tab 1");
             Do("type entLFName Reza");
             Do("type entChildCount ۲");
@@ -192,6 +195,9 @@ namespace Solmedex.Tests
             Assert.Equal(1, me.Customer_MarriageType);
             Assert.Equal("2345", Password("0023456789"));
             Do("answer تایید");
+            Do("back");
+            Do("tap 4");
+            Assert.Contains("CityPicker Picker: \"شهر\" کاشان", Do("tab 2"));
 
             Login("0034567890", "3456");
             screen = Do("tap 4");

@@ -290,7 +290,9 @@ namespace Solmedex.Student
                                          x.Province_ID == customer.Customer_Province_Ref);
                         if (index > -1)
                         {
+                            ProvincePicker.SelectedIndexChanged -= ProvincePicker_SelectedIndexChanged;
                             ProvincePicker.SelectedItem = provinceList[index];
+                            ProvincePicker.SelectedIndexChanged += ProvincePicker_SelectedIndexChanged;
                             var cityList = await apiBase.SelectAllCityAsync(provinceList[index].Province_ID.ToString());
                             CityPicker.ItemsSource = cityList;
                             // Select Customer's City
