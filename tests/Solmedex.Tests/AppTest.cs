@@ -86,12 +86,18 @@ namespace Solmedex.Tests
         protected static string PickDate(string entry, string stack, DateTime day)
         {
             Do("tap " + stack);
-            Do("item lstYear " + (Pc.GetYear(day) - 1299));
-            Do("item lstMonth " + Pc.GetMonth(day));
-            Assert.Contains("lblSelectedDate Label: " + Fa(day), Do("item lstDay " + Pc.GetDayOfMonth(day)));
+            Assert.Contains("lblSelectedDate Label: " + Fa(day), PickDate(Pc.GetYear(day), Pc.GetMonth(day), Pc.GetDayOfMonth(day)));
             var screen = Do("tap 6");
             Assert.Contains(entry + " Entry (disabled): " + Fa(day), screen);
             return screen;
+        }
+
+        // Picks a Persian date in the open MyDatePicker: year, month and day as the lists number them.
+        protected static string PickDate(int year, int month, int day)
+        {
+            Do("item lstYear " + (year - 1299));
+            Do("item lstMonth " + month);
+            return Do("item lstDay " + day);
         }
 
         // A file in the phone's data folder, to be picked.

@@ -19,14 +19,6 @@ namespace Solmedex.Tests
             return Do("tap btnEditProfile");
         }
 
-        // Picks a Persian date in the open MyDatePicker: year, month and day as the lists number them.
-        string PickDate(int year, int month, int day)
-        {
-            Do("item lstYear " + (year - 1299));
-            Do("item lstMonth " + month);
-            return Do("item lstDay " + day);
-        }
-
         [Fact]
         public void SavedProfileShowsWhenThePageIsOpenedAgain()
         {
