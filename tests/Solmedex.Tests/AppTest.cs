@@ -51,6 +51,9 @@ namespace Solmedex.Tests
 
         protected static string Do(string command) => Phone.Do(command);
 
+        // The network drops: from now on every request of the app fails.
+        protected void Offline() => Server.StopAsync().GetAwaiter().GetResult();
+
         // Opens item N of the side menu.
         protected static string Menu(int item)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Plugin.Settings;
 using Solmedex.Helpers;
 using SolmedexApi;
 using Xunit;
@@ -16,7 +17,8 @@ namespace Solmedex.Tests
         public void StartRefreshesAStoredTokenNearItsExpiry()
         {
             var soon = DateTime.UtcNow.AddMinutes(30).ToString("o");
-            Start(("Username", "0023456789"), ("Password", "2345"), ("AccessToken", "old-token"), ("AccessTokenExpiration", soon));
+            Settings.Password = "2345";
+            Start(("Username", "0023456789"), ("AccessToken", "old-token"), ("AccessTokenExpiration", soon));
             for (int i = 0; i < 50 && Settings.AccessToken == "old-token"; i++)
             {
                 Thread.Sleep(100);
@@ -38,6 +40,7 @@ namespace Solmedex.Tests
             Assert.Contains("سارا احمدی", screen);
             Assert.Equal("0012345678", Store.UserOf(Settings.AccessToken)?.UserName);
             Assert.Equal(("1", "1", "1", "1", "1234"), (Settings.Customer_ID, Settings.Company_ID, Settings.Branch_ID, Settings.RoleKind, Settings.Password));
+            Assert.Null(CrossSettings.Current.GetValueOrDefault("Password", null));
         }
 
         [Fact]
@@ -137,6 +140,7 @@ namespace Solmedex.Tests
         [Fact]
         public void SelectBranchOpensTheShellOfTheChosenBranch()
         {
+            Store.Get<Solmedex.Model.Tables.Pub_Company>(1).Company_MoneyUnit = 1;
             Login("0067890123", "6789");
             Assert.Contains("alert \"خطا\": مرکز یا شعبه انتخاب نشده است", Do("tap 3"));
             Do("answer تایید");
@@ -144,6 +148,7 @@ namespace Solmedex.Tests
             var shell = Do("tap 3");
             Assert.StartsWith("StudentMDPage > NavigationPage > StudentMDPageDetail", shell);
             Assert.Contains("lblRegCount Label: 1", shell);
+            Assert.Contains("lblCreditCaption Label: اعتبار - تومان", shell);
             Assert.Equal(("1", "2", "1", "1"), (Settings.Company_ID, Settings.Branch_ID, Settings.RoleKind, Settings.CanSwitch));
 
             var again = Menu(16);
@@ -151,13 +156,23 @@ namespace Solmedex.Tests
             Do("pick pickerBranch 1");
             Assert.Contains("lblRegCount Label: 3", Do("tap 3"));
             Assert.Equal("1", Settings.Branch_ID);
+
+            // an expired token on confirming sends the user to log in again
+            Menu(16);
+            Do("pick pickerBranch 2");
+            Store.Tokens.Clear();
+            var screen = Do("tap 3");
+            Assert.StartsWith("StudentMDPage > NavigationPage > Login", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
         public void SelectBranchWithBothRolesOpensTheChosenRolesShell()
         {
             Login("0056789012", "5678");
+            Store.Get<Solmedex.Model.Tables.Pub_Company>(1).Company_MoneyUnit = 1;
             Assert.Contains("(1 شعبه غرب)", Do("tap btnTeacher"));
+            Assert.Equal("تومان", Settings.MoneyUnitText);
             Do("pick pickerBranch 1");
             Assert.StartsWith("TeacherMDPage > NavigationPage > TeacherMDPageDetail", Do("tap 5"));
             Assert.Equal(("2", "2"), (Settings.RoleKind, Settings.Branch_ID));

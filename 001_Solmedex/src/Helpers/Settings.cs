@@ -31,11 +31,11 @@ namespace Solmedex.Helpers
         {
             get 
             {
-                return AppSettings.GetValueOrDefault(nameof(Password), string.Empty);
+                return Xamarin.Essentials.SecureStorage.GetAsync(nameof(Password)).Result ?? string.Empty;
             }
             set 
             {
-                AppSettings.AddOrUpdateValue(nameof(Password), value);
+                Xamarin.Essentials.SecureStorage.SetAsync(nameof(Password), value).Wait();
             }
         }
         public static string AccessToken

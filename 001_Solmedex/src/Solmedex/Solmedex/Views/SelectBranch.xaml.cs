@@ -115,7 +115,7 @@ namespace Solmedex
                 pickerBranch.ItemsSource = branches;
 
                 ApiBase apiBase = new ApiBase();
-                string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(Solmedex.Helpers.Settings.Company_ID);
+                string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(companyID.ToString());
                 Solmedex.Helpers.Settings.MoneyUnit = moneyUnit;
                 Solmedex.Helpers.Settings.MoneyUnitText = moneyUnit == "0" ? "ریال" : "تومان";
 
@@ -155,7 +155,7 @@ namespace Solmedex
                 pickerBranch.ItemsSource = branches;
 
                 ApiBase apiBase = new ApiBase();
-                string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(Solmedex.Helpers.Settings.Company_ID);
+                string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(companyID.ToString());
                 Solmedex.Helpers.Settings.MoneyUnit = moneyUnit;
                 Solmedex.Helpers.Settings.MoneyUnitText = moneyUnit == "0" ? "ریال" : "تومان";
 
@@ -203,7 +203,7 @@ namespace Solmedex
                         pickerBranch.ItemsSource = branches;
                     }
                     ApiBase apiBase = new ApiBase();
-                    string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(Solmedex.Helpers.Settings.Company_ID);
+                    string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(companyID.ToString());
                     Solmedex.Helpers.Settings.MoneyUnit = moneyUnit;
                     Solmedex.Helpers.Settings.MoneyUnitText = moneyUnit == "0" ? "ریال" : "تومان";
                 }
@@ -238,7 +238,22 @@ namespace Solmedex
 
             Solmedex.Helpers.Settings.Company_ID = (pickerCompany.SelectedItem as Pub_Company).Company_ID.ToString();
             Solmedex.Helpers.Settings.Branch_ID = (pickerBranch.SelectedItem as Pub_Branch).Branch_ID.ToString();
-            IsTeacher = await new ApiCustomer().isCustomerTeacherAsync(Solmedex.Helpers.Settings.Branch_ID, Solmedex.Helpers.Settings.Customer_ID, Solmedex.Helpers.Settings.AccessToken);
+            try
+            {
+                IsTeacher = await new ApiCustomer().isCustomerTeacherAsync(Solmedex.Helpers.Settings.Branch_ID, Solmedex.Helpers.Settings.Customer_ID, Solmedex.Helpers.Settings.AccessToken);
+            }
+            catch (Exception ex)
+            {
+                if (ex.Message.Contains("401"))
+                {
+                    await Navigation.PushAsync(new Login());
+                }
+                else
+                {
+                    Xamarin.Forms.DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                }
+                return;
+            }
 
             if (Solmedex.Helpers.Settings.ShowType == "1")
             {
