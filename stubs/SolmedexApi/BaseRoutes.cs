@@ -50,7 +50,7 @@ namespace SolmedexApi
                 .Select(x => Views.Class(db, x)), true);
             a.Get(B + "SelectClass", c => Views.Of(db.Get<Edu_Class>(c.L("classId")), x => Views.Class(db, x)), true);
             a.Get(B + "SelectClassTime", c => Views.ClassTimes(db, c.L("classId")), true);
-            a.Get(B + "SelectAllClassStuff", c => db.L<Edu_ClassStuffRel>().Where(s => s.ClassStuffRel_Class_Ref == c.L("classId")).Select(s => Store.As("Edu_ClassStuffRel", new { Stuff_Checked = s.ClassStuffRel_Type == 0, StuffCount = 1 }, s)), true);
+            a.Get(B + "SelectAllClassStuff", c => db.L<Edu_ClassStuffRel>().Where(s => s.ClassStuffRel_Class_Ref == c.L("classId")).Select(s => Store.As("Edu_ClassStuffRel", new { StuffCount = 1 }, s)), true);
 
             a.Get(B + "SelectAllGateway", c => db.L<Csh_Gateway>().Where(g => g.Gateway_Branch_Ref == c.L("branchId")).Select(g => Store.As("Csh_Gateway", g)), true);
 

@@ -23,6 +23,16 @@ namespace Solmedex.Tests
             return Do("tap btnMessages");
         }
 
+        // Twenty messages of today in the student's inbox (1, from the teacher, every other one read), sent folder (2) or trash (3).
+        void Twenty(string subject, int folder)
+        {
+            for (int i = 1; i <= 20; i++)
+            {
+                var m = Store.Add(new Pub_Message { Message_Company_Ref = 1, Message_UserID = folder == 2 ? Student : Teacher, Message_Subject = subject + i, Message_Body = "متن", Message_Date = DateTime.Today.AddMinutes(i) });
+                Store.Add(new Pub_MessageUser { MessageUser_Company_Ref = 1, MessageUser_Message_Ref = m.Message_ID, MessageUser_UserID = Student, MessageUser_Folder = (byte)(folder == 2 ? 2 : 1), MessageUser_Trash = folder == 3, MessageUser_IsRead = i % 2 == 0 });
+            }
+        }
+
         Pub_MessageUser Row(long message, Guid user) => Store.L<Pub_MessageUser>().SingleOrDefault(x => x.MessageUser_Message_Ref == message && x.MessageUser_UserID == user);
 
         // The phone runs the scheduled jobs; the job's work goes on in the background, so the screen is read again until
@@ -104,6 +114,19 @@ namespace Solmedex.Tests
             Assert.Contains("1 دریافتی (3)*", screen);
             Assert.Matches("1\\. رضا کریمی \\| جلسه بعد \\| [0-9/: ]+ \\| پیوست دارد \\| btnDelete", screen);
             Assert.Contains("1. " + file.MessageFile_FileName + " | 14 بایت", Do("item MsgListView 1"));
+
+            // without the network the class's student list stays empty and picks no one
+            Phone.Reset();
+            Messages("0023456789", "2345");
+            Do("tap btnNewMsg");
+            Do("tap btnRecipients");
+            Do("pick pickerTerm 2");
+            Offline();
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", Do("item ClassesListView 1"));
+            Do("tap btnSelectAll");
+            screen = Do("tap btnOK");
+            Assert.Contains("lblRecipients Label\n", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
@@ -125,13 +148,29 @@ namespace Solmedex.Tests
             Assert.Contains("alert \"خطا\": متن پیام را وارد نمایید", Do("tap btnSend"));
             Do("answer تایید");
             Do("type entBody جلسه بعد غایب هستم");
+            Do("tap btnAddAttachment");
+            Do("file " + NewFile("empty.txt", ""));
+            Assert.Contains("alert \"پیام\": متاسفانه پیام شما ارسال نشد", Do("tap btnSend"));
+            Do("answer تایید");
+            Assert.Null(Row(Store.L<Pub_Message>().Single(m => m.Message_Subject == "غیبت").Message_ID, Teacher));
+            Do("cell AttachListView 1 btnDelAttachment");
             Do("tap btnSend");
             screen = Do("answer تایید");
             Assert.Contains("InboxPage", screen);
 
-            var message = Store.L<Pub_Message>().Single(m => m.Message_Subject == "غیبت");
+            var message = Store.L<Pub_Message>().Last(m => m.Message_Subject == "غیبت");
             Assert.Equal(new[] { Student, Teacher }, Store.L<Pub_MessageUser>().Where(x => x.MessageUser_Message_Ref == message.Message_ID).Select(x => x.MessageUser_UserID.Value));
             Assert.Contains("1. رضا کریمی | غیبت", Do("tab 2"));
+
+            // without the network the teacher list stays empty and picks no one
+            Do("tab 1");
+            Do("tap btnNewMsg");
+            Offline();
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", Do("tap btnRecipients"));
+            Do("tap btnSelectAll");
+            screen = Do("tap btnOK");
+            Assert.Contains("lblRecipients Label\n", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
@@ -144,17 +183,24 @@ namespace Solmedex.Tests
             Assert.Contains("Label: گیرنده: رضا کریمی", screen);
             Assert.Contains("entSubject Entry: پاسخ:تکلیف جلسه ششم", screen);
             Do("type entBody تمرین ها انجام شد");
+            Do("tap btnAddAttachment");
+            Do("file " + NewFile("empty.txt", ""));
             var path = NewFile("answers.txt", "page 42: a b c");
             Do("tap btnAddAttachment");
             Do("file " + path);
             Do("tap btnAddAttachment");
             screen = Do("file " + path);
             Assert.Contains("toast: فایل قبلا انتخاب شده است", screen);
-            Assert.Contains("ReplyListView ListView: 1 items", screen);
+            Assert.Contains("ReplyListView ListView: 2 items", screen);
+            // the empty file is refused by the server: the reply does not go without it
+            Assert.Contains("alert \"پیام\": متاسفانه پیام شما ارسال نشد", Do("tap btnSend"));
+            Do("answer تایید");
+            Assert.Null(Row(Store.L<Pub_Message>().Single(m => m.Message_Subject == "پاسخ:تکلیف جلسه ششم").Message_ID, Teacher));
+            Assert.Contains("ReplyListView ListView: 1 items", Do("cell ReplyListView 1 btnDelAttachment"));
             Assert.Contains("alert \"پیام\": پیام شما ارسال شد", Do("tap btnSend"));
             Assert.Contains("ViewMessagePage", Do("answer تایید"));
 
-            var reply = Store.L<Pub_Message>().Single(m => m.Message_Subject == "پاسخ:تکلیف جلسه ششم");
+            var reply = Store.L<Pub_Message>().Last(m => m.Message_Subject == "پاسخ:تکلیف جلسه ششم");
             Assert.Equal((Student, "تمرین ها انجام شد", 1), (reply.Message_UserID, reply.Message_Body, reply.Message_FileCount));
             Assert.Equal(1, Row(reply.Message_ID, Teacher).MessageUser_Folder);
             Assert.Equal(2, Row(reply.Message_ID, Student).MessageUser_Folder);
@@ -204,25 +250,54 @@ namespace Solmedex.Tests
             Assert.False(Row(2, Teacher).MessageUser_Trash);
         }
 
+        // Each folder shows fifteen a page; after a delete the next page adds only the messages not shown yet.
         [Fact]
-        public void TheInboxShowsFifteenMessagesAPageNewestFirst()
+        public void EachFolderShowsFifteenMessagesAPageNewestFirst()
         {
-            var today = DateTime.Today;
-            for (int i = 1; i <= 20; i++)
-            {
-                var m = Store.Add(new Pub_Message { Message_Company_Ref = 1, Message_UserID = Teacher, Message_Subject = "پیام " + i, Message_Body = "متن", Message_Date = today.AddMinutes(i) });
-                Store.Add(new Pub_MessageUser { MessageUser_Company_Ref = 1, MessageUser_Message_Ref = m.Message_ID, MessageUser_UserID = Student, MessageUser_Folder = 1, MessageUser_IsRead = i % 2 == 0 });
-            }
+            Twenty("پیام ", 1);
+            Twenty("ارسال ", 2);
+            Twenty("حذف ", 3);
             var screen = Messages("0012345678", "1234");
             Assert.Contains("1 دریافتی (12)*", screen);
             Assert.Contains("MsgListView ListView: 15 items", screen);
             Assert.Contains("1. رضا کریمی | پیام 20 |", screen);
             Assert.Contains("15. رضا کریمی | پیام 6 |", screen);
-            screen = Do("more MsgListView");
-            Assert.Contains("MsgListView ListView: 22 items", screen);
-            Assert.Contains("20. رضا کریمی | پیام 1 |", screen);
-            Assert.Contains("22. رضا کریمی | تکلیف جلسه ششم |", screen);
-            Assert.Contains("22 items", Do("more MsgListView"));
+
+            // inbox 22, sent 21, trash 21 and the two deleted before it; the fifteenth after the delete, the total left
+            foreach (var (tab, subject, fifteenth, left) in new[] { (1, "پیام ", 5, 21), (2, "ارسال ", 5, 20), (3, "حذف ", 7, 22) })
+            {
+                Assert.Contains("MsgListView ListView: 15 items", tab == 1 ? screen : Do("tab " + tab));
+                Do("cell MsgListView 1 btnDelete");
+                Assert.Contains("MsgListView ListView: 14 items", Do("answer بله"));
+                screen = Do("more MsgListView");
+                Assert.Contains("MsgListView ListView: 15 items", screen);
+                Assert.Matches("15\\. .*" + subject + fifteenth + " \\|", screen);
+                screen = Do("more MsgListView");
+                Assert.Contains("MsgListView ListView: " + left + " items", screen);
+            }
+            Assert.Contains("22. علی محمدی | تعطیلی آموزشگاه |", screen);
+        }
+
+        // A further page that cannot be loaded (the token has expired meanwhile) is reported and leaves the list usable.
+        [Fact]
+        public void AFurtherPageThatFailsToLoadIsReported()
+        {
+            Twenty("پیام ", 1);
+            Twenty("ارسال ", 2);
+            Twenty("حذف ", 3);
+            Messages("0012345678", "1234");
+            Do("tab 2");
+            Do("tab 3");
+            Store.Tokens.Clear();
+            foreach (var tab in new[] { 3, 2, 1 })
+            {
+                Do("tab " + tab);
+                var screen = Do("more MsgListView");
+                Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+                Assert.Contains("MsgListView ListView: 15 items", screen);
+                Assert.DoesNotContain("LoadingIndicatorPage1", screen);
+                Assert.DoesNotContain("crash:", screen);
+            }
         }
 
         [Fact]

@@ -128,6 +128,19 @@ namespace Solmedex.Tests
             var screen = Requests("0012345678", "1234");
             Assert.Contains("RequestListView ListView: 15 items", screen);
             Assert.Contains("1. درخواست گواهی | درخواست 15 |", screen);
+
+            // a further page that cannot be loaded (the token has expired) is reported; opened again, the list loads it
+            var tokens = Store.Tokens.ToList();
+            Store.Tokens.Clear();
+            screen = Do("more RequestListView");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.Contains("RequestListView ListView: 15 items", screen);
+            Assert.DoesNotContain("LoadingIndicatorPage1", screen);
+            Assert.DoesNotContain("crash:", screen);
+            foreach (var t in tokens)
+                Store.Tokens[t.Key] = t.Value;
+            Do("back");
+            Do("tap btnRequest");
             screen = Do("more RequestListView");
             Assert.Contains("RequestListView ListView: 17 items", screen);
             Assert.Contains("16. تغییر کلاس | تغییر ساعت کلاس |", screen);

@@ -102,6 +102,14 @@ namespace Solmedex.Tests
             Assert.Contains("3. جزوه هر جلسه | 20,000 | تعداد: 18 | انتخاب شده: True", screen);
             Assert.Contains("لوازم: 1,360,000", screen);
             Assert.Contains("مبلغ نهایی: 5,860,000", screen);
+
+            // a per-session item the class checks beforehand counts every session from the start
+            Do("back");
+            Store.Get<Edu_ClassStuffRel>(4).Stuff_Checked = true;
+            screen = Do("cell ClassesListView 1 frmClass");
+            Assert.Contains("3. جزوه هر جلسه | 20,000 | تعداد: 18 | انتخاب شده: True", screen);
+            Assert.Contains("لوازم: 1,360,000", screen);
+            Assert.Contains("مبلغ نهایی: 5,860,000", screen);
             Assert.Contains("1. یکشنبه | از 10:00 | تا 12:00", Do("tab 2"));
             Do("tab 1");
 
@@ -186,6 +194,12 @@ namespace Solmedex.Tests
             screen = Do("pick pickerTerm 2");
             Assert.Contains("ClassesListView ListView: 1 items", screen);
             Assert.Contains("1. 3 | Elementary عصر", screen);
+
+            Offline();
+            screen = Do("pick pickerDepartment 2");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("popup:", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         // Registration is open between the branch setting's dates, and closed to a debtor when the setting says so.

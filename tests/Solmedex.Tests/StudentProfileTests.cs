@@ -90,7 +90,17 @@ namespace Solmedex.Tests
             Do("tap btnSave");
             Do("answer بله");
             Assert.Equal("احمدی نیا", Customer.Customer_LName);
+            Do("answer تایید");
             Assert.Contains("lblCustomerName Label: سارا احمدی نیا", Login("0012345678", "123456"));
+
+            Do("menu");
+            Do("tap btnEditProfile");
+            Offline();
+            Do("tap btnSave");
+            var screen = Do("answer بله");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("LoadingIndicatorPage1", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
@@ -117,6 +127,12 @@ namespace Solmedex.Tests
             screen = Do("answer بله");
             Assert.Contains("PhonesListView ListView: 2 items", screen);
             Assert.Equal(new[] { "02188776600", "02166554433" }, Store.L<Pub_CustomerPhoneRel>().Where(p => p.CustomerPhoneRel_Customer_Ref == 1).Select(p => p.CustomerPhoneRel_Phone));
+
+            Offline();
+            Do("cell PhonesListView 1 btnDeletePhone");
+            screen = Do("answer بله");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
@@ -142,6 +158,12 @@ namespace Solmedex.Tests
             Do("cell HistoryListView 2 btnDeleteHistory");
             Assert.Contains("HistoryListView ListView: 1 items", Do("answer بله"));
             Assert.Equal("19", Store.L<Pub_EducationHistory>().Single(h => h.EducationHistory_Customer_Ref == 1).EducationHistory_Score);
+
+            Offline();
+            Do("cell HistoryListView 1 btnDeleteHistory");
+            var screen = Do("answer بله");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
@@ -154,6 +176,11 @@ namespace Solmedex.Tests
             Assert.Contains("pickerAttachType Picker: \"نوع ضمیمه\" عکس پرسنلی (1 عکس پرسنلی)", screen);
             Assert.Contains("alert \"خطا\": تصویری انتخاب نشده است", Do("tap 5"));
             Do("answer تایید");
+            Do("tap btnPick");
+            Do("file " + NewFile("empty.jpg", ""));
+            screen = Do("tap 5");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("LoadingIndicatorPage1", screen);
             Do("tap btnPick");
             Do("file " + photo);
             Do("tap 5");

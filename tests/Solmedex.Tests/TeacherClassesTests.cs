@@ -149,6 +149,14 @@ namespace Solmedex.Tests
             Do("tap btnConfirm");
             Assert.Contains("تایید برگزاری: False", Do("answer خیر"));
             Assert.False(Store.Get<Edu_ClassSessions>(4).ClassSessions_TeacherConfirmed);
+
+            // a list that could not be loaded is asked for again on save
+            Do("back");
+            Offline();
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", Do("cell SessionsListView 5 frmSession"));
+            screen = Do("tap btnSave");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         [Fact]
@@ -220,6 +228,13 @@ namespace Solmedex.Tests
             Assert.Contains("RoomsListView ListView: 2 items", screen);
             Assert.Contains("link: https://skyroom.example.com/ch/solmedex/starter-online?role=host&user=0023456789", Do("cell RoomsListView 1 frmRoom"));
             Assert.Contains("alert \"خطا\": این اتاق مجازی فعال نمی باشد", Do("cell RoomsListView 2 frmRoom"));
+            Do("answer تایید");
+
+            Offline();
+            screen = Do("cell RoomsListView 1 frmRoom");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("LoadingIndicatorPage1", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
     }
 }

@@ -227,6 +227,21 @@ namespace Solmedex.Tests
             Do("tap btnSave");
             Do("answer بله");
             Assert.Equal("123456", Password("0023456789"));
+            Do("answer تایید");
+
+            Offline();
+            Do("tap btnSave");
+            var screen = Do("answer بله");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("LoadingIndicatorPage1", screen);
+            Do("tab 2");
+            Do("cell PhonesListView 1 btnDeletePhone");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", Do("answer بله"));
+            Do("tab 3");
+            Do("cell HistoryListView 1 btnDeleteHistory");
+            screen = Do("answer بله");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
     }
 }

@@ -89,6 +89,13 @@ namespace Solmedex.Tests
             Do("tap btnReg");
             Assert.Contains("alert \"پیام\": شما قبلا در این دوره و ترم پیش ثبت نام کرده اید", Do("answer بله"));
             Assert.Equal(3, Store.L<WaitingList>().Count);
+            Do("answer تایید");
+
+            Offline();
+            var screen = Do("pick pickerDepartment 2");
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
+            Assert.DoesNotContain("popup:", screen);
+            Assert.DoesNotContain("crash:", screen);
         }
 
         // Pre-registration is open between the branch's wait setting dates, and closed to a debtor when the setting says so.

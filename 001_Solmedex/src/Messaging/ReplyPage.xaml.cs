@@ -226,6 +226,12 @@ namespace Solmedex.Messaging
 
                         }
 
+                        if (count != AttachList.Count)
+                        {
+                            DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                            await DisplayAlert("پیام", "متاسفانه پیام شما ارسال نشد", "تایید");
+                            return;
+                        }
 
                         Pub_MessageUser messageUser = new Pub_MessageUser
                         {

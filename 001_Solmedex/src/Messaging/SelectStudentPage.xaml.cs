@@ -13,7 +13,7 @@ namespace Solmedex.Messaging
 {
     public partial class SelectStudentPage : ContentPage
     {
-        private List<Recipient> RecipientList { get; set; }
+        private List<Recipient> RecipientList { get; set; } = new List<Recipient>();
         private List<Recipient> FirstRecipientList { get; set; }
 
         public bool FooterIsVisible { get; private set; }

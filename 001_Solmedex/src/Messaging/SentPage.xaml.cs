@@ -59,12 +59,20 @@ namespace Solmedex.Messaging
                                 var page = Items.Count / PageSize;
                                 page++;
 
-                                var items = await apiUsers.SelectUserMessagesAsync(page.ToString(), PageSize.ToString(), Settings.User_ID, "2", Settings.Company_ID, "0",Settings.AccessToken);
-
+                                var items = new List<Pub_MessageUser>();
+                                try
+                                {
+                                    items = await apiUsers.SelectUserMessagesAsync(page.ToString(), PageSize.ToString(), Settings.User_ID, "2", Settings.Company_ID, "0",Settings.AccessToken);
+                                }
+                                catch (Exception ex)
+                                {
+                                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است" + ex.Message);
+                                }
 
                                 IsBusy = false;
                                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
-                                return items;
+                                // after a delete the page number counts fewer items: the ones already shown are not added again
+                                return items.Where(x => !Items.Any(i => i.MessageUser_ID == x.MessageUser_ID)).ToList();
                             },
                             OnCanLoadMore = () => Items.Count < ItemsCount
                         };

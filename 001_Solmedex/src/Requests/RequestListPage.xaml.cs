@@ -3,6 +3,7 @@ using Solmedex.Model.PostModel;
 using Solmedex.Model.Tables;
 using Solmedex.Services;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -62,7 +63,15 @@ namespace Solmedex.Requests
                             int page = Items.Count / PageSize;
 
                             page++;
-                            var items = await apiUsers.SelectAllRequestAsync(page.ToString(), PageSize.ToString(), Helpers.Settings.Branch_ID, customerId, userId, Helpers.Settings.AccessToken);
+                            var items = new List<Req_Request>();
+                            try
+                            {
+                                items = await apiUsers.SelectAllRequestAsync(page.ToString(), PageSize.ToString(), Helpers.Settings.Branch_ID, customerId, userId, Helpers.Settings.AccessToken);
+                            }
+                            catch (Exception ex)
+                            {
+                                DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است" + ex.Message);
+                            }
 
                             IsBusy = false;
                             DependencyService.Get<ILodingPageService>().HideLoadingPage();

@@ -189,6 +189,10 @@ namespace Solmedex.Views {
                         await DisplayAlert("پیام", resp, "تایید");
                     }
                 }
+                else {
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                }
             }
             catch (Exception ex) {
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();

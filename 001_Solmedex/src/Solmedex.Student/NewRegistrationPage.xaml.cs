@@ -118,22 +118,37 @@ namespace Solmedex.Student
         {
             if (pickerDepartment.SelectedItem != null)
             {
-                DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                var apiClient = new ApiBase();
-                var depId = (pickerDepartment.SelectedItem as Pub_Department).Department_ID.ToString();
-                var courseGroups = await apiClient.SelectAllCourseGroupAsync(Settings.Company_ID, Settings.Branch_ID, depId);
-                pickerCourseGroup.ItemsSource = courseGroups;
-                if (courseGroups.Count > 0)
+                try
                 {
-                    pickerCourseGroup.SelectedIndex = 0;
-                }
-                else
-                {
-                    pickerCourseGroup.ItemsSource = null;
-                    pickerCourse.ItemsSource = null;
-                }
+                    DependencyService.Get<ILodingPageService>().ShowLoadingPage();
+                    var apiClient = new ApiBase();
+                    var depId = (pickerDepartment.SelectedItem as Pub_Department).Department_ID.ToString();
+                    var courseGroups = await apiClient.SelectAllCourseGroupAsync(Settings.Company_ID, Settings.Branch_ID, depId);
+                    pickerCourseGroup.ItemsSource = courseGroups;
+                    if (courseGroups.Count > 0)
+                    {
+                        pickerCourseGroup.SelectedIndex = 0;
+                    }
+                    else
+                    {
+                        pickerCourseGroup.ItemsSource = null;
+                        pickerCourse.ItemsSource = null;
+                    }
 
-                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                }
+                catch (Exception ex)
+                {
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    if (ex.Message.Contains("401"))
+                    {
+                        await Navigation.PushAsync(new Login());
+                    }
+                    else
+                    {
+                        DependencyService.Get<IMessage>().ShortTime("متاسفانه خطایی رخ داده است");
+                    }
+                }
             }
         }
         private async void pickerCourseGroup_SelectedIndexChanged(object sender, EventArgs e)

@@ -134,7 +134,7 @@ namespace Solmedex.Views
         }
         private async void Button_Clicked(object sender, EventArgs e)
         {
-            if (entCourse.Text == "")
+            if (string.IsNullOrEmpty(entCourse.Text))
             {
                 await DisplayAlert("خطا", "عنوان دوره را وارد نمایید", "تایید");
                 return;

@@ -87,7 +87,7 @@ namespace Solmedex.Views
                 await DisplayAlert("خطا", "نوع شماره را انتخاب نمایید", "تایید");
                 return;
             }
-            if (entNumber.Text == "")
+            if (string.IsNullOrEmpty(entNumber.Text))
             {
                 await DisplayAlert("خطا", "شماره را وارد نمایید", "تایید");
                 return;

@@ -124,21 +124,36 @@ namespace Solmedex.Student
         {
             if (pickerDepartment.SelectedItem != null)
             {
-                DependencyService.Get<ILodingPageService>().ShowLoadingPage();
-                ApiBase apiBase = new ApiBase();
-                string depId = (pickerDepartment.SelectedItem as Pub_Department).Department_ID.ToString();
-                List<Edu_CourseGroup> courseGroups = await apiBase.SelectAllCourseGroupAsync(Settings.Company_ID, Settings.Branch_ID, depId);
-                pickerCourseGroup.ItemsSource = courseGroups;
-                if (courseGroups.Count > 0)
+                try
                 {
-                    pickerCourseGroup.SelectedIndex = 0;
+                    DependencyService.Get<ILodingPageService>().ShowLoadingPage();
+                    ApiBase apiBase = new ApiBase();
+                    string depId = (pickerDepartment.SelectedItem as Pub_Department).Department_ID.ToString();
+                    List<Edu_CourseGroup> courseGroups = await apiBase.SelectAllCourseGroupAsync(Settings.Company_ID, Settings.Branch_ID, depId);
+                    pickerCourseGroup.ItemsSource = courseGroups;
+                    if (courseGroups.Count > 0)
+                    {
+                        pickerCourseGroup.SelectedIndex = 0;
+                    }
+                    else
+                    {
+                        pickerCourseGroup.ItemsSource = null;
+                        pickerCourse.ItemsSource = null;
+                    }
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 }
-                else
+                catch (Exception ex)
                 {
-                    pickerCourseGroup.ItemsSource = null;
-                    pickerCourse.ItemsSource = null;
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    if (ex.Message.Contains("401"))
+                    {
+                        await Navigation.PushAsync(new Login());
+                    }
+                    else
+                    {
+                        DependencyService.Get<IMessage>().ShortTime("متاسفانه خطایی رخ داده است");
+                    }
                 }
-                DependencyService.Get<ILodingPageService>().HideLoadingPage();
             }
         }
         private async void pickerCourseGroup_SelectedIndexChanged(object sender, EventArgs e)

@@ -216,6 +216,12 @@ namespace Solmedex.Teacher
                 return;
             }
 
+            if (MyAttendanceList == null)
+            {
+                await GetClassStudents((this.BindingContext as Solmedex.Model.Views.ClassSessions).ClassSessions_Class_Ref.ToString(), (this.BindingContext as Solmedex.Model.Views.ClassSessions).ClassSessions_ID.ToString());
+                return;
+            }
+
             bool allChecked = true;
 
             foreach (MyAttendance myAttend in MyAttendanceList)

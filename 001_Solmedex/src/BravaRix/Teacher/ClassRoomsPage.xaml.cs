@@ -62,20 +62,36 @@ namespace Solmedex.Teacher
                 return;
             }
 
-            ApiTeacher apiTeacher = new ApiTeacher();
-            var response = await apiTeacher.GetClassRoomUrlAsync(room.OnlineClass_ID.ToString(), Settings.Customer_ID, Settings.Branch_ID, Settings.AccessToken);
-            string url = response.Content.ReadAsStringAsync().Result;
-            url = url.Replace("\"", "");
-
-            DependencyService.Get<ILodingPageService>().HideLoadingPage();
-
-            if (response.StatusCode == HttpStatusCode.OK)
+            try
             {
-                await Launcher.OpenAsync(new Uri(url));
+                ApiTeacher apiTeacher = new ApiTeacher();
+                var response = await apiTeacher.GetClassRoomUrlAsync(room.OnlineClass_ID.ToString(), Settings.Customer_ID, Settings.Branch_ID, Settings.AccessToken);
+                string url = response.Content.ReadAsStringAsync().Result;
+                url = url.Replace("\"", "");
+
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+
+                if (response.StatusCode == HttpStatusCode.OK)
+                {
+                    await Launcher.OpenAsync(new Uri(url));
+                }
+                else
+                {
+                    await DisplayAlert("خطا", url, "تایید");
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await DisplayAlert("خطا", url, "تایید");
+                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+
+                if (ex.Message.Contains("401"))
+                {
+                    await Navigation.PushAsync(new Login());
+                }
+                else
+                {
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                }
             }
         }
 

@@ -318,6 +318,10 @@ namespace Solmedex.Services
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("multipart/form-data"));
             HttpResponseMessage responseMessage = await client.PostAsync(serviceUrl, multiContent);
+            if (!responseMessage.IsSuccessStatusCode)
+            {
+                return "";
+            }
             var result = await responseMessage.Content.ReadAsStringAsync();
             return result;
         }
@@ -331,6 +335,10 @@ namespace Solmedex.Services
             var serviceUrl = Settings.Web_URL + "/Apps/Upload";
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             HttpResponseMessage responseMessage = await client.PostAsync(serviceUrl, multiContent);
+            if (!responseMessage.IsSuccessStatusCode)
+            {
+                return "";
+            }
             var result = await responseMessage.Content.ReadAsStringAsync();
             return result;
         }

@@ -121,7 +121,7 @@ namespace Solmedex.Student
 				}
 				if (stuff.Stuff_Checked)
 				{
-					sumStuff += stuff.ClassStuffRel_Price;
+					sumStuff += stuff.ClassStuffRel_Price * stuff.StuffCount;
 				}
 			}
 			clsModel.Stuffs_Price = sumStuff;		

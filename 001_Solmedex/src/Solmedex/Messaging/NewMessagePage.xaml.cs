@@ -133,6 +133,7 @@ namespace Solmedex.Messaging
                         string msgID = resMessage.Content.ReadAsStringAsync().Result;
                         msgID = msgID.Replace("\\", "").Trim(new Char[] { '"' });
 
+                        int count = 0;
                         foreach (FileData file in AttachList)
                         {
                             string filename = await apiBase.UploadFile(file, Settings.AccessToken);
@@ -155,9 +156,20 @@ namespace Solmedex.Messaging
                                         MessageAttachment_MessageFile_Ref = long.Parse(fileID),
                                         MessageAttachment_Messgae_Ref = long.Parse(msgID)
                                     };
-                                    await apiUsers.InsertMessageAttachmentAsync(pub_MessageAttachment, Settings.AccessToken);
+                                    HttpResponseMessage resAttach = await apiUsers.InsertMessageAttachmentAsync(pub_MessageAttachment, Settings.AccessToken);
+                                    if (resAttach.IsSuccessStatusCode)
+                                    {
+                                        count++;
+                                    }
                                 }
                             }
+                        }
+
+                        if (count != AttachList.Count)
+                        {
+                            DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                            await DisplayAlert("پیام", "متاسفانه پیام شما ارسال نشد", "تایید");
+                            return;
                         }
 
                         bool sent = true;

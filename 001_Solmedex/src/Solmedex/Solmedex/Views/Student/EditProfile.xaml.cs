@@ -443,16 +443,30 @@ namespace Solmedex.Student
             bool result = await DisplayAlert("اخطار", "آیا این شماره حذف شود؟", "بله", "خیر");
             if (result)
             {
-                ApiCustomer apiCustomer = new ApiCustomer();
-                long id = Int64.Parse((sender as Button).CommandParameter.ToString());
-                string res = await apiCustomer.DeleteCustomerPhoneAsync(id.ToString(), Settings.AccessToken);
-                if (res == "1")
+                try
                 {
-                    await GetPhones();
+                    ApiCustomer apiCustomer = new ApiCustomer();
+                    long id = Int64.Parse((sender as Button).CommandParameter.ToString());
+                    string res = await apiCustomer.DeleteCustomerPhoneAsync(id.ToString(), Settings.AccessToken);
+                    if (res == "1")
+                    {
+                        await GetPhones();
+                    }
+                    else
+                    {
+                        await DisplayAlert("پیام", res, "تایید");
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    await DisplayAlert("پیام", res, "تایید");
+                    if (ex.Message.Contains("401"))
+                    {
+                        await Navigation.PushAsync(new Login());
+                    }
+                    else
+                    {
+                        DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                    }
                 }
             }
             
@@ -683,11 +697,26 @@ namespace Solmedex.Student
                     customer.Customer_Job_Ref = Int64.Parse((JobPicker.SelectedItem as Pub_Job).Job_ID.ToString());
                 }
 
-                ApiCustomer apiCustomer = new ApiCustomer();
-                string response = await apiCustomer.UpdateCustomerAsync(Settings.Customer_ID, Settings.Branch_ID, customer, Settings.AccessToken);
-                DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                try
+                {
+                    ApiCustomer apiCustomer = new ApiCustomer();
+                    string response = await apiCustomer.UpdateCustomerAsync(Settings.Customer_ID, Settings.Branch_ID, customer, Settings.AccessToken);
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
 
-                await DisplayAlert("پیام", response, "تایید");
+                    await DisplayAlert("پیام", response, "تایید");
+                }
+                catch (Exception ex)
+                {
+                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
+                    if (ex.Message.Contains("401"))
+                    {
+                        await Navigation.PushAsync(new Login());
+                    }
+                    else
+                    {
+                        DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                    }
+                }
             }
         }
         #endregion
@@ -717,16 +746,30 @@ namespace Solmedex.Student
             bool result = await DisplayAlert("اخطار", "آیا این سابقه حذف شود؟", "بله", "خیر");
             if (result)
             {
-                ApiCustomer apiCustomer = new ApiCustomer();
-                long id = Int64.Parse((sender as Button).CommandParameter.ToString());
-                string res = await apiCustomer.DeleteEducationHistoryAsync(id.ToString(), Settings.AccessToken);
-                if (res == "1")
+                try
                 {
-                    await GetHistory();
+                    ApiCustomer apiCustomer = new ApiCustomer();
+                    long id = Int64.Parse((sender as Button).CommandParameter.ToString());
+                    string res = await apiCustomer.DeleteEducationHistoryAsync(id.ToString(), Settings.AccessToken);
+                    if (res == "1")
+                    {
+                        await GetHistory();
+                    }
+                    else
+                    {
+                        await DisplayAlert("پیام", res, "تایید");
+                    }
                 }
-                else
+                catch (Exception ex)
                 {
-                    await DisplayAlert("پیام", res, "تایید");
+                    if (ex.Message.Contains("401"))
+                    {
+                        await Navigation.PushAsync(new Login());
+                    }
+                    else
+                    {
+                        DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                    }
                 }
             }
 
