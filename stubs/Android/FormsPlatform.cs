@@ -1,6 +1,22 @@
-// Stand-in for Xamarin.Forms.Platform.Android: the activity hosting a Forms application, and pages shown as native views.
+// Stand-in for Xamarin.Forms.Platform.Android: Forms' start on Android, the activity hosting a Forms application, and pages shown as native views.
+using System;
 using Android.Content;
+using Android.OS;
 using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms
+{
+    public static class Forms
+    {
+        internal static bool IsInitialized;
+
+        // Forms learns the activity it draws in; nothing of Forms can be shown before.
+        public static void Init(Context activity, Bundle bundle)
+        {
+            IsInitialized = true;
+        }
+    }
+}
 
 namespace Xamarin.Forms.Platform.Android
 {
@@ -9,6 +25,8 @@ namespace Xamarin.Forms.Platform.Android
         // The application starts and its main page fills the activity's screen.
         protected void LoadApplication(Application application)
         {
+            if (!Forms.IsInitialized)
+                throw new InvalidOperationException("You must call Xamarin.Forms.Forms.Init() before LoadApplication");
             Phone.Start(application);
         }
     }

@@ -9,6 +9,7 @@ namespace Solmedex.Tests
         {
             var screen = Start();
             Assert.StartsWith("MainPage > NavigationPage > MainPageDetail", screen);
+            Assert.DoesNotContain("crash:", screen);
             Assert.Contains("آموزشگاه زبان سلمدکس", screen);
             var menu = Do("menu");
             Assert.Contains("ورود به ناحیه کاربری", menu);

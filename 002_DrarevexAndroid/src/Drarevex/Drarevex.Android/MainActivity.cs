@@ -15,6 +15,7 @@ namespace Solmedex.Droid
             base.OnCreate(savedInstanceState);
             Instance = this;
 
+            global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             LoadApplication(new App());
 
             FirebaseJobDispatcher dispatcher = this.CreateJobDispatcher();

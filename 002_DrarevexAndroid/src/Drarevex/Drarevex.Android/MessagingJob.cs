@@ -38,7 +38,6 @@ namespace Solmedex.Droid
              {
                  JobFinished(jobParameters, false);
              });
-            JobFinished(jobParameters, false);
             return true;
         }
 
