@@ -118,6 +118,12 @@ namespace Android.App
         {
         }
 
+        // Every activity of the app finishes: the app leaves the screen.
+        public void FinishAffinity()
+        {
+            Xamarin.Forms.Internals.Phone.Close();
+        }
+
         public void OverridePendingTransition(int enterAnim, int exitAnim)
         {
         }

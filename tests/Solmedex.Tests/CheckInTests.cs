@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using Plugin.Geolocator;
 using Plugin.Settings;
 using Solmedex.Model.Tables;
 using Xunit;
@@ -10,6 +12,10 @@ namespace Solmedex.Tests
     public class CheckInTests : AppTest
     {
         App_Attendance[] Today(long customer) => Store.L<App_Attendance>().Where(x => x.Attendance_Customer_Ref == customer && x.Attendance_Date.Date == DateTime.Today).ToArray();
+
+        // The check-in pages following the phone's position.
+        static int Followers() => ((Delegate)typeof(GeolocatorImplementation).GetField("PositionChanged", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(CrossGeolocator.Current))?.GetInvocationList().Count(d => d.Target is Solmedex.Views.GPSAttendPage) ?? 0;
 
         // Sets the phone's location, then "find my location" (granting the permission if it is asked).
         static string Locate(string lat, string lon)
@@ -23,11 +29,14 @@ namespace Solmedex.Tests
         public void StudentChecksInAndOutInsideTheRadiusAndSeesTheDay()
         {
             Login("0012345678", "1234");
+            var others = Followers();
             Do("tap btnAttendance");
+            Locate("35.7016", "51.3913");
             var screen = Locate("35.7015", "51.3912");
             Assert.Contains("lbllocationDesc Label: در محدوده هستید. فاصله از مرکز: 58.46 متر", screen);
             Assert.Contains("MyMap Map: map 35.70150,51.39120", screen);
             Assert.Contains("btnCheckin Button: ثبت ورود", screen);
+            Assert.Equal(others + 1, Followers());
 
             Do("tap btnCheckin");
             Assert.Contains("alert \"پیام\": ورود شما با موفقیت ثبت شد", Do("answer بله"));
@@ -47,6 +56,13 @@ namespace Solmedex.Tests
             screen = Do("tab 2");
             Assert.Contains("AttendListView ListView: 2 items", screen);
             Assert.Contains("2. خروج | " + checkout.Attendance_Date.ToShortTimeString() + " | شعبه مرکزی | " + TimeSpan.FromSeconds(checkout.Attendance_Duration).ToString(@"hh\:mm\:ss"), screen);
+
+            // the page follows the position only while it shows
+            Assert.Equal((false, others), (CrossGeolocator.Current.IsListening, Followers()));
+            Do("tab 1");
+            Assert.Equal((true, others + 1), (CrossGeolocator.Current.IsListening, Followers()));
+            Do("back");
+            Assert.Equal((false, others), (CrossGeolocator.Current.IsListening, Followers()));
         }
 
         // The check-in button follows the distance (on the Earth, against the branch's radius); the check-out button

@@ -30,11 +30,14 @@ namespace Solmedex.Tests
             }
         }
 
-        // Back on the dashboard asks to leave the app (the answer "no" stays); logout clears the login and shows the guest page.
-        static void BackAsksThenLogout(string shell, int logoutItem)
+        // Back on the dashboard asks to leave the app: "no" stays, "yes" closes it. Logout clears the login and shows the guest page.
+        void BackAsksThenLogout(string shell, int logoutItem, string nationalCode, string password)
         {
             Assert.Contains("alert \"اخطار!\": آیا مایل به خروج از برنامه هستید؟", Do("back"));
             Shows(shell, shell + "Detail", Do("answer خیر"));
+            Do("back");
+            Assert.Contains("exit: the app is closed", Do("answer بله"));
+            Shows(shell, shell + "Detail", Login(nationalCode, password));
             Assert.Contains("آیا می خواهید از ناحیه کاربری خارج شوید؟", Menu(logoutItem));
             Assert.StartsWith("MainPage > NavigationPage > MainPageDetail", Do("answer بله"));
             Assert.Equal(("", "", "0", "0", "0", ""), (Settings.AccessToken, Settings.User_ID, Settings.Customer_ID, Settings.Branch_ID, Settings.Company_ID, Settings.Password));
@@ -58,7 +61,7 @@ namespace Solmedex.Tests
                     "GPSAttendTabPage", "FreeExamsPage", "NewFreeExam", "CertificatesPage", "MessaginPageTab", "RequestListPage", "NewIdeaPage" },
                 ("btnClasses", "StudentClasses"), ("btnWaitlist", "WaitingListPage"), ("btnOnlineClass", "OnlineClassesPage"), ("btnAttendance", "GPSAttendTabPage"),
                 ("btnExams", "FreeExamsPage"), ("btnDiploma", "CertificatesPage"), ("btnMessages", "MessaginPageTab"), ("btnRequest", "RequestListPage"), ("13", "StudentClasses"));
-            BackAsksThenLogout("StudentMDPage", 16);
+            BackAsksThenLogout("StudentMDPage", 16, "0012345678", "1234");
         }
 
         [Fact]
@@ -78,7 +81,7 @@ namespace Solmedex.Tests
                 new[] { "TeacherClassesPage", "OnlineClassesPage", "TodaySessionsPage", "GPSAttendTabPage", "PaymentsPage", "TeacherTimePage", "MessaginPageTab", "RequestListPage", "NewIdeaPage" },
                 ("btnClasses", "TeacherClassesPage"), ("btnOnlineClass", "OnlineClassesPage"), ("btnAttendance", "TodaySessionsPage"), ("btnCheckIn", "GPSAttendTabPage"),
                 ("btnSalary", "PaymentsPage"), ("btnMessages", "MessaginPageTab"), ("btnRequest", "RequestListPage"), ("11", "TeacherClassesPage"));
-            BackAsksThenLogout("TeacherMDPage", 11);
+            BackAsksThenLogout("TeacherMDPage", 11, "0023456789", "2345");
         }
 
         [Fact]
@@ -88,7 +91,7 @@ namespace Solmedex.Tests
             Assert.Equal(("3", "3"), (Settings.RoleKind, Settings.Customer_ID));
             OpensPages("StaffMDPage", new[] { "PaymentsPage", "GPSAttendTabPage", "MessaginPageTab", "RequestListPage", "NewIdeaPage" },
                 ("btnSalary", "PaymentsPage"), ("btnCheckIn", "GPSAttendTabPage"), ("btnMessages", "MessaginPageTab"), ("btnRequest", "RequestListPage"));
-            BackAsksThenLogout("StaffMDPage", 7);
+            BackAsksThenLogout("StaffMDPage", 7, "0034567890", "3456");
         }
 
         [Fact]

@@ -123,6 +123,11 @@ namespace Solmedex.Tests
             Assert.Contains("TimeListView ListView: 2 items", Do("answer بله"));
             Assert.Null(Store.Get<Time>(1));
             Assert.Empty(Store.L<TimeDtl>().Where(d => d.TeacherTimeDtl_TeacherTime_Ref == 1));
+
+            // with an expired token the list sends the teacher to log in again
+            Do("back");
+            Store.Tokens.Clear();
+            Assert.StartsWith("TeacherMDPage > NavigationPage > Login", Menu(7));
         }
 
         // The popups' own checks, then the server's: end before begin, and slots overlapping on the same day.

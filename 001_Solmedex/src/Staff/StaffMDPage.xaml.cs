@@ -105,8 +105,7 @@ namespace Solmedex.Staff
 						bool isExit = await DisplayAlert("اخطار!", "آیا مایل به خروج از برنامه هستید؟", "بله", "خیر");
 						if (isExit)
 						{
-							System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-							System.Diagnostics.Process.GetCurrentProcess().Close();
+							DependencyService.Get<ICloseApplication>().CloseApplication();
 						}
 					});
 					return true;

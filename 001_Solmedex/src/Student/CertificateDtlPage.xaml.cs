@@ -35,7 +35,7 @@ namespace Solmedex.Student
                     this.DisplayAlert("پیام", "دانلود انجام شد", "تایید");
 
                 });
-            });
+            }, this);
         }
         protected async override void OnAppearing()
         {

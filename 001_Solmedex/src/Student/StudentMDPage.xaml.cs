@@ -99,8 +99,7 @@ namespace Solmedex.Student
                         var result = await DisplayAlert("اخطار!", "آیا مایل به خروج از برنامه هستید؟", "بله", "خیر");
                         if (result)
                         {
-                            System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-                            System.Diagnostics.Process.GetCurrentProcess().Close();
+                            DependencyService.Get<ICloseApplication>().CloseApplication();
                         }
                     });
                     return true;

@@ -62,6 +62,7 @@ namespace Solmedex.Teacher
 
                     if (ex.Message.Contains("401"))
                     {
+                        await Navigation.PushAsync(new Login());
                     }
                     else
                     {

@@ -21,11 +21,29 @@ namespace Solmedex.Views
             InitializeLocation();
         }
 
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             btnCheckin.IsEnabled = false;
             btnCheckin.TextColor = Color.White;
             base.OnAppearing();
+
+            // back on the page: the location is followed again
+            if (branch != null)
+            {
+                CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
+                CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
+                if (!CrossGeolocator.Current.IsListening)
+                {
+                    await CrossGeolocator.Current.StartListeningAsync(TimeSpan.FromSeconds(1), 0.01);
+                }
+            }
+        }
+
+        protected override async void OnDisappearing()
+        {
+            base.OnDisappearing();
+            CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
+            await CrossGeolocator.Current.StopListeningAsync();
         }
 
         private async void InitializeLocation()
@@ -56,6 +74,7 @@ namespace Solmedex.Views
             }
             catch { }
 
+            CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
             CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
             if (!CrossGeolocator.Current.IsListening)
             {
@@ -207,6 +226,7 @@ namespace Solmedex.Views
 
                         }
 
+                        CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
                         CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
                         if (!CrossGeolocator.Current.IsListening)
                         {

@@ -61,7 +61,7 @@ namespace Xamarin.Forms
 
         public INavigation Navigation => navigation ?? (navigation = new NavigationProxy(this));
 
-        // On the screen: OnAppearing is sent once each time the page comes onto it.
+        // On the screen: OnAppearing is sent once each time the page comes onto it, OnDisappearing when it leaves.
         internal bool IsShown;
 
         internal void SendAppearing()
@@ -72,7 +72,19 @@ namespace Xamarin.Forms
             OnAppearing();
         }
 
+        internal void SendDisappearing()
+        {
+            if (!IsShown)
+                return;
+            IsShown = false;
+            OnDisappearing();
+        }
+
         protected virtual void OnAppearing()
+        {
+        }
+
+        protected virtual void OnDisappearing()
         {
         }
 
@@ -354,7 +366,7 @@ namespace Xamarin.Forms
         }
     }
 
-    // Sends OnAppearing as pages come onto the screen, and notes those that leave it.
+    // Sends OnAppearing as pages come onto the screen, and OnDisappearing as they leave it.
     static class PageTracker
     {
         static List<Page> shown = new List<Page>();
@@ -392,7 +404,7 @@ namespace Xamarin.Forms
             var come = now.Where(p => !shown.Contains(p)).ToList();
             shown = now;
             foreach (var p in gone)
-                p.IsShown = false;
+                p.SendDisappearing();
             foreach (var p in come)
                 p.SendAppearing();
         }

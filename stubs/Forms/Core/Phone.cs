@@ -30,6 +30,15 @@ namespace Xamarin.Forms.Internals
             PageTracker.Refresh();
         }
 
+        // The app's activities have finished: nothing of it is on the screen, the phone shows its home screen.
+        public static void Close()
+        {
+            PopupStack.Pages.Clear();
+            Application.Current = null;
+            PageTracker.Refresh();
+            DeviceHost.Report("exit: the app is closed");
+        }
+
         // Forgets the previous application (for a fresh start in the same process).
         public static void Reset()
         {

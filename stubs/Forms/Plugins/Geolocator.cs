@@ -70,6 +70,12 @@ namespace Plugin.Geolocator
             return Task.FromResult(true);
         }
 
+        public Task<bool> StopListeningAsync()
+        {
+            IsListening = false;
+            return Task.FromResult(true);
+        }
+
         void Check()
         {
             var position = Read();

@@ -26,7 +26,7 @@ namespace Solmedex.Messaging
                 Device.BeginInvokeOnMainThread(() => {
                     DisplayAlert("پیام", "دانلود انجام شد", "تایید");
                 });
-            });
+            }, this);
         }
 
         private void BtnDownload_clicked(object sender, EventArgs e)

@@ -19,7 +19,8 @@ namespace Solmedex
 
         public MainPage ( Page detailpage )
         {
-            Master = new MainPageMaster();
+            InitializeComponent();
+            MasterPage.ListView.ItemSelected += ListView_ItemSelected;
             Detail = new NavigationPage(detailpage);
         }
 
@@ -33,9 +34,7 @@ namespace Solmedex
             {
                 if ( await DisplayAlert("اخطار", "آیا می خواهید از برنامه خارج شوید؟", "بله", "خیر") )
                 {
-                    System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
-
-                    System.Diagnostics.Process.GetCurrentProcess().Close();
+                    DependencyService.Get<ICloseApplication>().CloseApplication();
                 }
             }
             else if ( item.CommandName == "dashboard" )

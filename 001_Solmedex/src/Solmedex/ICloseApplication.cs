@@ -1,0 +1,7 @@
+namespace Solmedex
+{
+    public interface ICloseApplication
+    {
+        void CloseApplication();
+    }
+}
