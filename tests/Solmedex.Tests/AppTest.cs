@@ -25,10 +25,15 @@ namespace Solmedex.Tests
 
         protected AppTest()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            // A free port; the app takes "401" anywhere in an error message for an expired login, so not one that holds it.
+            do
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+            }
+            while (Url.Contains("401"));
             Server = SolmedexServer.Build(Url);
             Server.StartAsync().GetAwaiter().GetResult();
             Store = Server.Services.GetRequiredService<Store>();
