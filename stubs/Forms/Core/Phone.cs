@@ -42,9 +42,7 @@ namespace Xamarin.Forms.Internals
         // Forgets the previous application (for a fresh start in the same process).
         public static void Reset()
         {
-            PopupStack.Pages.Clear();
-            Application.Current = null;
-            PageTracker.Refresh();
+            Close();
             MessagingCenter.Clear();
             DeviceHost.Reset();
             MainLoop.Instance.Reset();
