@@ -11,7 +11,6 @@ using Solmedex.Model;
 using System.Collections.Generic;
 using Solmedex.Admin;
 using Solmedex.Student;
-using Solmedex.Interfaces;
 using Newtonsoft.Json.Linq;
 using static Xamarin.Essentials.Platform;
 using Solmedex.Staff;

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using Solmedex.Helpers;
-using Solmedex.Model.Class;
 using Solmedex.Model.Tables;
 using Solmedex.Services;
 using System;

@@ -1,5 +1,4 @@
 using Solmedex.Helpers;
-using Solmedex.Model.Class;
 using Solmedex.Model.Views;
 using Solmedex.Services;
 using System;

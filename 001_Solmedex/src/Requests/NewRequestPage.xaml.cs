@@ -1,5 +1,4 @@
 using Solmedex.Helpers;
-using Solmedex.Model.PostModel;
 using Solmedex.Model.Tables;
 using Solmedex.Services;
 using System;

@@ -1,7 +1,6 @@
 using Solmedex.Helpers;
 using Solmedex.Model.Tables;
 using Solmedex.Services;
-using Solmedex.Services.User;
 using System;
 using System.Collections.Generic;
 using System.Linq;

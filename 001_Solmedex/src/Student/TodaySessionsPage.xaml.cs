@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Solmedex.Helpers;
-using Solmedex.Models;
 using Solmedex.Model.Views;
 using Solmedex.Services;
 using Xamarin.Forms;

@@ -1,8 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Solmedex.Models;
-using Solmedex.Registers;
 
 namespace Solmedex.Student
 {

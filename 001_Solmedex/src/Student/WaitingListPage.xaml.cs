@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Solmedex.Helpers;
-using Solmedex.Models;
 using Solmedex.Model.Views;
 using Solmedex.Services;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Solmedex.Model.Models;
 using System.ComponentModel.DataAnnotations;
 
 namespace Solmedex.Model.Views

@@ -1,4 +1,3 @@
-using Solmedex.Model.Entities;
 using System;
 
 namespace Solmedex.Model.Views

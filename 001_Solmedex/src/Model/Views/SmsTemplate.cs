@@ -1,4 +1,3 @@
-using Solmedex.Model.Entities;
 
 namespace Solmedex.Model.Views
 {
