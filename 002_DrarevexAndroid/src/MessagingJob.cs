@@ -10,7 +10,7 @@ namespace Solmedex.Droid
     [Android.App.IntentFilter(new[] { "com.firebase.jobdispatcher.ACTION_EXECUTE" })]
     public class MessagingJob : JobService
     {
-        private static readonly string TAG = "SOLMEDEXJOB_TAG";
+        internal static readonly string TAG = "SOLMEDEXJOB_TAG";
 
         public override bool OnStartJob(IJobParameters jobParameters)
         {
@@ -21,8 +21,7 @@ namespace Solmedex.Droid
                  try
                  {
                      var u = new ApiUsers();
-                     var lastmsg = await u.SelectLastMessageIDAsync(Settings.User_ID, Settings.Company_ID, "0", Settings.AccessToken);
-                     long lastmsgdev = lastmsg;
+                     long lastmsgdev = await u.SelectLastMessageIDAsync(Settings.User_ID, Settings.Company_ID, "0", Settings.AccessToken);
                      long lastmsglocal = long.Parse(Settings.LastMessageID);
                      if (lastmsgdev > lastmsglocal)
                      {

@@ -20,7 +20,7 @@ namespace Solmedex.Droid
 
             FirebaseJobDispatcher dispatcher = this.CreateJobDispatcher();
             Job job = dispatcher.NewJobBuilder()
-                .SetService<MessagingJob>("SOLMEDEXJOB_TAG")
+                .SetService<MessagingJob>(MessagingJob.TAG)
                 .SetRecurring(true)
                 .SetTrigger(Trigger.ExecutionWindow(60, 120))
                 .Build();
