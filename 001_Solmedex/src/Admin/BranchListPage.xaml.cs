@@ -74,11 +74,11 @@ namespace Solmedex.Admin
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            var proper = (sender as Frame).BindingContext as Pub_Branch;
-            proper.StudentCount = 10;
+            var branch = (sender as Frame).BindingContext as Pub_Branch;
+            branch.StudentCount = 10;
             
             BranchReportPage reportPage = new BranchReportPage
-            { Branch = proper}; 
+            { Branch = branch}; 
             await Navigation.PushAsync(reportPage);
         }
     }

@@ -228,8 +228,8 @@ namespace Solmedex.Student
         }
         private async void Handle_Tapped(object sender, EventArgs e)
         {
-            var regID = ((sender as Frame).FindByName("lblClassID") as Label).Text;
-            await Navigation.PushAsync(new ClassInfoTab(regID));
+            var clsID = ((sender as Frame).FindByName("lblClassID") as Label).Text;
+            await Navigation.PushAsync(new ClassInfoTab(clsID));
         }
     }
 }

@@ -53,10 +53,10 @@ namespace Solmedex.Teacher
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
 
                 ApiTeacher apiTeacher = new ApiTeacher();
-                var times = await apiTeacher.SelectAllTeacherClassSessionsAsync(ClassID,Settings.Customer_ID, Settings.AccessToken);
+                var sessions = await apiTeacher.SelectAllTeacherClassSessionsAsync(ClassID,Settings.Customer_ID, Settings.AccessToken);
 
-                SessionsListView.ItemsSource = times;
-                FooterIsVisible = times.Count() == 0;
+                SessionsListView.ItemsSource = sessions;
+                FooterIsVisible = sessions.Count() == 0;
                 BindingContext = null;
                 BindingContext = this;
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();

@@ -77,9 +77,9 @@ namespace Solmedex.Teacher
         }
         async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            Label clsID = (Label)(sender as Frame).FindByName("lblClassID");
-            string regID = clsID.Text;
-            await Navigation.PushAsync(new ClassRoomsPage(regID));
+            Label lblclsID = (Label)(sender as Frame).FindByName("lblClassID");
+            string clsID = lblclsID.Text;
+            await Navigation.PushAsync(new ClassRoomsPage(clsID));
         }
 
         async void PickerDepartment_SelectedIndexChanged(object sender, EventArgs e)

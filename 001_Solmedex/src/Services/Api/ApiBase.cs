@@ -139,8 +139,8 @@ namespace Solmedex.Services
         {
             HttpClient client = new HttpClient(new NativeMessageHandler());
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Base/SelectAllTerm?companyId=" + companyId + "&branchId=" + branchId);
-            List<Edu_Term> departs = JsonConvert.DeserializeObject<List<Edu_Term>>(json);
-            return departs;
+            List<Edu_Term> terms = JsonConvert.DeserializeObject<List<Edu_Term>>(json);
+            return terms;
         }
         #endregion
 
@@ -235,8 +235,8 @@ namespace Solmedex.Services
         {
             HttpClient client = new HttpClient(new NativeMessageHandler());
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Base/SelectAllClassSessions?classId=" + classId);
-            List<ClassSessions> times = JsonConvert.DeserializeObject<List<ClassSessions>>(json);
-            return times;
+            List<ClassSessions> sessions = JsonConvert.DeserializeObject<List<ClassSessions>>(json);
+            return sessions;
         }
 
         public async Task<List<Edu_ClassStuffRel>> SelectAllClassStuffAsync(string classId)
