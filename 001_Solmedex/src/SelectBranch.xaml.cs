@@ -34,7 +34,6 @@ namespace Solmedex
             base.OnAppearing();
             if (Solmedex.Helpers.Settings.ShowType == "1")
             {
-                var selectType = new List<TeacherOrStudent>();
                 gridType.IsVisible = true;
             }
             else

@@ -121,9 +121,8 @@ namespace Solmedex.Admin
                 DateTime bdate = GlobalFunctions.ConvertPersianDate(date);
                 MyDatePicker myDatePicker = new MyDatePicker(bdate);
                 DateTime result = await myDatePicker.Show();
-                DateTime _date = result;
                 DateTime _now = DateTime.Now;
-                regDate = new DateTime(_date.Year, _date.Month, _date.Day, _now.Hour, _now.Minute, _now.Second);
+                regDate = new DateTime(result.Year, result.Month, result.Day, _now.Hour, _now.Minute, _now.Second);
                 entryDate.Text = result.PersianDate();
 
                 try

@@ -174,8 +174,7 @@ namespace Solmedex.Admin
             long branchId = (pickerBranch.SelectedItem as Pub_Branch).Branch_ID;
 
             SelectCustomerPage selectCutomer = new SelectCustomerPage(branchId, Navigation, Customer);
-            BranchCustomer result = await selectCutomer.Show();
-            Customer = result;
+            Customer = await selectCutomer.Show();
             if (Customer != null)
             {
                 entPersonel.Text = Customer.Customer_FName + " " + Customer.Customer_LName;

@@ -55,7 +55,7 @@ namespace Solmedex.Admin
             }
         }
 
-        private async Task GetBranchReport(string v)
+        private async Task GetBranchReport(string branchId)
         {
             try
             {
@@ -130,9 +130,8 @@ namespace Solmedex.Admin
                     var myDatePicker = new MyDatePicker(bdate);
                     var result = await myDatePicker.Show();
 
-                    DateTime _date = result;
                     var _now = DateTime.Now;
-                    regDate = new DateTime(_date.Year, _date.Month, _date.Day, _now.Hour, _now.Minute, _now.Second);
+                    regDate = new DateTime(result.Year, result.Month, result.Day, _now.Hour, _now.Minute, _now.Second);
                     CurrentDate = GlobalFunctions.PersianDate(result);
                     try
                     {

@@ -11,8 +11,7 @@ namespace Solmedex.Helpers
             if (value == null)
                 return "#FFFFFF";
 
-            var scoreType = (bool)value ? "#FFFFFF" : "#ffe0b2";
-            return scoreType;
+            return (bool)value ? "#FFFFFF" : "#ffe0b2";
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

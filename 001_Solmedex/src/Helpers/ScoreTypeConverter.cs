@@ -11,8 +11,7 @@ namespace Solmedex.Helpers
             if (value == null)
                 return true;
 
-            var scoreType = value.ToString() =="0";
-            return scoreType;
+            return value.ToString() == "0";
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

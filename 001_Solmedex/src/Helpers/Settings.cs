@@ -134,8 +134,7 @@ namespace Solmedex.Helpers
         {
             get
             {
-                var s= AppSettings.GetValueOrDefault(nameof(Web_URL), "");
-                return s;
+                return AppSettings.GetValueOrDefault(nameof(Web_URL), "");
             }
             set
             {

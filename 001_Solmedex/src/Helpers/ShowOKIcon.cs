@@ -11,13 +11,12 @@ namespace Solmedex.Helpers
             if (value == null)
                 return string.Empty;
 
-            var scoreType = (bool)value ? "\uf00c" : "\uf251";
-            return scoreType;
+            return (bool)value ? FontAwesomeIcon.Check : FontAwesomeIcon.HourglassStart;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return "\uf00c";
+            return FontAwesomeIcon.Check;
         }
     }
 }

@@ -92,7 +92,6 @@ namespace Solmedex.Messaging
                 FileData fileData = await CrossFilePicker.Current.PickFile(GlobalFunctions.AllowedMessageFileExtension);
                 if (fileData != null)
                 {
-                    string fileName = fileData.FileName;
                     FileData tmp = AttachList.FirstOrDefault<FileData>(x => x.FileName == fileData.FileName);
                     if (tmp == null)
                     {

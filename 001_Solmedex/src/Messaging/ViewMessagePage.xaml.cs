@@ -129,7 +129,7 @@ namespace Solmedex.Messaging
                     }
                     recList = recList.Trim(' ').Trim(('٬'));
                     //********Read Message
-                    var Res = await apiUser.SetMessageReadAsync((this.BindingContext as Pub_MessageUser).MessageUser_ID.ToString(), "1", Settings.AccessToken);
+                    await apiUser.SetMessageReadAsync((this.BindingContext as Pub_MessageUser).MessageUser_ID.ToString(), "1", Settings.AccessToken);
 
                     //***Message Detail
                     (this.BindingContext as Pub_MessageUser).Message_Body = Message.Message_Body;

@@ -39,7 +39,6 @@ namespace Solmedex.Services
 
                 result = content;
 
-                var accessToken = jwtDynamic.Value<string>("access_token");
                 var accessTokenExpiration = jwtDynamic.Value<DateTime>(".expires");
 
                 Settings.AccessTokenExpiration = accessTokenExpiration;

@@ -40,7 +40,7 @@ namespace Solmedex.Staff
 			if (Settings.CanEditProfile != "1") return;
 
 			AvatarUploader avatarUploader = new AvatarUploader();
-			var imageFilePath = await avatarUploader.Show();
+			await avatarUploader.Show();
 		}
 
 		private async void EditProfileClick()
@@ -97,8 +97,8 @@ namespace Solmedex.Staff
 			var mdp = Application.Current.MainPage as MasterDetailPage;
 			if (mdp != null)
 			{
-				var ische = (mdp.Detail.Navigation.NavigationStack.Count > 1 || mdp.IsPresented);
-				if (!ische)
+				var hasInnerPages = (mdp.Detail.Navigation.NavigationStack.Count > 1 || mdp.IsPresented);
+				if (!hasInnerPages)
 				{
 					Device.BeginInvokeOnMainThread(async () =>
 					{

@@ -37,7 +37,7 @@ namespace Solmedex.Staff
 			if (Settings.CanEditProfile != "1") return;
 
 			AvatarUploader avatarUploader = new AvatarUploader();
-			var imageFilePath = await avatarUploader.Show();
+			await avatarUploader.Show();
 		}
 
 		protected async override void OnAppearing()
@@ -73,7 +73,7 @@ namespace Solmedex.Staff
 				if (customer != null)
 				{
 					ApiBase apiBase = new ApiBase();
-					var moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(Settings.Company_ID);
+					await apiBase.GetCompanyMoneyUnitAsync(Settings.Company_ID);
 
 
 					lblCustomerName.Text = customer.Customer_FName + " " + customer.Customer_LName;

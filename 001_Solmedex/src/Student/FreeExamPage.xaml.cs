@@ -32,7 +32,7 @@ namespace Solmedex.Student
                 {
                     var retID = response.Content.ReadAsStringAsync().Result;
                     retID = retID.Replace(@"\", "").Trim(new Char[]{'"'});
-                    if (examModel.FreeExam_Price > (decimal)0)
+                    if (examModel.FreeExam_Price > 0)
                     {
                         bool ret = await DisplayAlert("پیام", " ثبت نام شما بصورت موقت و تایید نشده ثبت شد. جهت تایید خودکار حداقل شهریه را پرداخت نمایید", "پرداخت", "تایید");
                         if (ret)

@@ -164,7 +164,7 @@ namespace Solmedex.Student
             {
                 FreeExamSessionPage examSessionPage = new FreeExamSessionPage()
                 {
-                    _freeExam = e.Item as FreeExams
+                    _freeExam = selectedExam
                 };
                 await Navigation.PushAsync(examSessionPage);
             }
@@ -177,7 +177,7 @@ namespace Solmedex.Student
                 }
                 FreeExamPage examPage = new FreeExamPage()
                 {
-                    BindingContext = e.Item as FreeExams
+                    BindingContext = selectedExam
                 };
                 await Navigation.PushAsync(examPage);
             }

@@ -88,7 +88,6 @@ namespace Solmedex.Student
 
                 // Registrtion
                 RegistrationStudent regModel = await apiStudent.GetRegistrationAsync(RegID, Helpers.Settings.AccessToken);
-                string examId = regModel.Registration_Exam_Ref.HasValue ? regModel.Registration_Exam_Ref.ToString() : "0";
 
                 // Scores
                 List<ScoresStudent> scores = await apiStudent.SelectRegFinalScoresAsync(RegID, Helpers.Settings.AccessToken);

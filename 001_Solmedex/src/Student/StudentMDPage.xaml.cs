@@ -35,7 +35,7 @@ namespace Solmedex.Student
             if (Settings.CanEditProfile != "1") return;
 
             AvatarUploader avatarUploader = new AvatarUploader();
-            var result = await avatarUploader.Show();
+            await avatarUploader.Show();
         }
 
         private async void EditProfileClick()

@@ -117,7 +117,7 @@ namespace Solmedex.Student
         {
             if (Settings.CanEditProfile != "1") return;
             AvatarUploader avatarUploader = new AvatarUploader();
-            string result = await avatarUploader.Show();
+            await avatarUploader.Show();
         }
 
         private async void btnEdit_ClickedAsync(object sender, EventArgs e)

@@ -82,7 +82,7 @@ namespace Solmedex.Student
                 {
                     //show customer Fname Lname
                     ApiStudent apiStudent = new ApiStudent();
-                    CustomerDebtDemand debt = await apiStudent.GetStudentDebtDemandAsync(Settings.Customer_ID, Settings.Branch_ID, Settings.AccessToken);
+                    await apiStudent.GetStudentDebtDemandAsync(Settings.Customer_ID, Settings.Branch_ID, Settings.AccessToken);
                     CustomerName = customer.Customer_FName + " " + customer.Customer_LName;
                     lblCustomerName.Text = CustomerName;
                     if (!string.IsNullOrEmpty(customer.Customer_Picture))

@@ -31,7 +31,7 @@ namespace Solmedex.Teacher
 
             AvatarUploader avatarUploader = new AvatarUploader();
 
-            string result = await avatarUploader.Show();
+            await avatarUploader.Show();
 
         }
         async void EditProfileClick()

@@ -34,7 +34,7 @@ namespace Solmedex.Teacher
         {
             if (Settings.CanEditProfile != "1") return;
             AvatarUploader avatarUploader = new AvatarUploader();
-            var result = await avatarUploader.Show();
+            await avatarUploader.Show();
         }
         protected override async void OnAppearing()
         {
@@ -74,7 +74,7 @@ namespace Solmedex.Teacher
                     lblClassCount.Text = statistic["ClassCount"].ToString();
                     lblMsgCount.Text = statistic["MsgCount"].ToString();
                     ApiBase apiBase = new ApiBase();
-                    string moneyUnit = await apiBase.GetCompanyMoneyUnitAsync(Settings.Company_ID);
+                    await apiBase.GetCompanyMoneyUnitAsync(Settings.Company_ID);
 
                     var sessions = await apiTeacher.SelectTodaySessionsAsync(Settings.Customer_ID, Settings.Branch_ID, Settings.AccessToken);
                     lblSessionCount.Text = sessions.Count.ToString();

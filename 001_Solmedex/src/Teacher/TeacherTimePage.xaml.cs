@@ -91,7 +91,6 @@ namespace Solmedex.Teacher
                 DependencyService.Get<ILodingPageService>().ShowLoadingPage();
 
                 ApiTeacher apiTeacher = new ApiTeacher();
-                var time = (Edu_TeacherTime)(sender as Button).BindingContext;
                 var id = long.Parse((sender as Button).CommandParameter.ToString());
                 var res = await apiTeacher.DeleteTeacherTimeAsync(id.ToString(), Settings.AccessToken);
 

@@ -76,9 +76,8 @@ namespace Solmedex.Views
                 var bdate = GlobalFunctions.ConvertPersianDate(date);
                 var myDatePicker = new MyDatePicker(bdate);
                 var result = await myDatePicker.Show();
-                DateTime _date = result;
                 DateTime _now = DateTime.Now;
-                regDate = new DateTime(_date.Year, _date.Month, _date.Day, _now.Hour, _now.Minute, _now.Second);
+                regDate = new DateTime(result.Year, result.Month, result.Day, _now.Hour, _now.Minute, _now.Second);
                 entryDate.Text = GlobalFunctions.PersianDate(result);
                 await GetAttends(regDate);
             }

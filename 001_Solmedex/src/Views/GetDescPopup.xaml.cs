@@ -45,9 +45,7 @@ namespace Solmedex.Views
 
             await PopupNavigation.Instance.PushAsync(this);
 
-            var resulttask = await _tcs.Task;
-
-            return resulttask;
+            return await _tcs.Task;
         }
 
         private async void Button_Clicked_1(object sender, EventArgs e)
