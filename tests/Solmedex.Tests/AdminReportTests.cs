@@ -108,11 +108,12 @@ namespace Solmedex.Tests
             Do("answer تایید");
             Do("pick pickerBranch 1");
             Assert.Contains("alert \"پیام\": موردی یافت نشد", Do("tap btnReport"));
-            Do("answer تایید");
+            Assert.Contains("Label: موردی یافت نشد", Do("answer تایید"));
 
             PickDate("entBeginDate", "stackBDate", DateTime.Today.AddDays(-2));
             var screen = Do("tap btnReport");
             Assert.Contains("AttendListView ListView: 6 items", screen);
+            Assert.DoesNotContain("Label: موردی یافت نشد", screen);
             Assert.Contains("مریم حسینی | 0034567890 | خروج", screen);
             Assert.DoesNotContain("رضا کریمی", screen);
             Assert.Contains("btnReport Button: مشاهده فیلتر", screen);

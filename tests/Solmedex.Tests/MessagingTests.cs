@@ -315,6 +315,14 @@ namespace Solmedex.Tests
             Store.Add(new Pub_MessageUser { MessageUser_Company_Ref = 1, MessageUser_Message_Ref = m.Message_ID, MessageUser_UserID = Student, MessageUser_Folder = 1 });
             Assert.Contains("notification: نمونه: شما پیام جدید دارید", RunJobs());
             Assert.Equal(m.Message_ID.ToString(), CrossSettings.Current.GetValueOrDefault("LastMessageID", "0"));
+
+            // the refresh at a start near expiry, refused (the password was changed meanwhile), keeps the stored login
+            var token = CrossSettings.Current.GetValueOrDefault("AccessToken", "");
+            CrossSettings.Current.AddOrUpdateValue("AccessTokenExpiration", DateTime.UtcNow.AddMinutes(30));
+            Store.L<SolmedexApi.Account>().Single(a => a.UserName == "0012345678").Password = "4321";
+            Phone.Reset();
+            Start();
+            Assert.Equal(token, CrossSettings.Current.GetValueOrDefault("AccessToken", ""));
         }
 
         [Fact]

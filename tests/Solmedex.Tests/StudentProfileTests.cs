@@ -56,6 +56,10 @@ namespace Solmedex.Tests
             Do("item lstYear 104");
             Assert.Contains("lstDay ListView: 30 items", Do("item lstMonth 12"));
             Assert.Contains("lblSelectedDate Label: 1403/12/30", Do("item lstDay 30"));
+            // another year rebuilds the days: Esfand 1404 has 29, and the day goes back to its first
+            screen = Do("item lstYear 105");
+            Assert.Contains("lstDay ListView: 29 items", screen);
+            Assert.Contains("lblSelectedDate Label: 1404/12/01", screen);
             Assert.Contains("lblSelectedDate Label: " + Fa(DateTime.Today), Do("tap 7"));
             PickDate(1399, 7, 1);
             Assert.Contains("entMarDate Entry (disabled): 1399/07/01", Do("tap 6"));

@@ -207,6 +207,11 @@ namespace Solmedex.Tests
             Assert.Contains("alert \"خطا\": نمره را صحیح وارد نمایید1x", Do("type ScoresListView/3/entScore 1x"));
             Do("answer تایید");
             Do("type ScoresListView/3/entScore 2/5");
+            // an emptied field counts as no score
+            screen = Do("type ScoresListView/1/entScore");
+            Assert.Contains("1. Listening | (از 25) | entScore«0»", screen);
+            Assert.Contains("5. جمع کل | (از 100) | entScore«2.5»", screen);
+            Do("type ScoresListView/1/entScore 20");
             Assert.Contains("5. جمع کل | (از 100) | entScore«22.5»", Do("type ScoresListView/6/entScore 7"));
             Assert.Contains("10. جمع کل | (از 100) | entScore«7»", Do("show"));
 

@@ -144,6 +144,15 @@ namespace Solmedex.Tests
             Do("answer تایید");
             Assert.Equal(2, Store.L<Time>().Count);
             Do("back");
+            // a refused edit leaves the range as stored: saved again unchanged, it goes through
+            Do("cell TimeListView 1 btnEdit");
+            PickYear("stackEDate", -1);
+            Assert.Contains("alert \"خطا\": متاسفانه بازه تاریخی ثبت نشد", Do("tap btnSave"));
+            Do("answer تایید");
+            Do("tap btnCancel");
+            Do("cell TimeListView 1 btnEdit");
+            Assert.Contains("alert \"پیام\": بازه تاریخی با موفقیت ثبت شد", Do("tap btnSave"));
+            Do("answer تایید");
 
             Do("cell TimeListView 1 cardTime");
             Do("tap btnAdd");
@@ -163,6 +172,14 @@ namespace Solmedex.Tests
             Do("type entBeginTime 12:00");
             Do("tap btnSave");
             Assert.Contains("DetailListView ListView: 3 items", Do("answer تایید"));
+
+            // a refused edit leaves the slot as stored
+            Do("cell DetailListView 1 btnEdit");
+            Do("type entEndTime 07:00");
+            Assert.Contains("alert \"خطا\": متاسفانه بازه زمانی ثبت نشد", Do("tap btnSave"));
+            Do("answer تایید");
+            Do("tap btnCancel");
+            Assert.Contains("entEndTime Entry: 12:00", Do("cell DetailListView 1 btnEdit"));
         }
 
         // Saving without a new password keeps the old one; Persian digits are read; the teacher's attachment types.

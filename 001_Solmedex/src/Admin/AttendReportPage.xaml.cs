@@ -114,6 +114,8 @@ namespace Solmedex.Admin
                 List<App_Attendance> alist = await apiAdmin.SelectAllAppAttendanceReportAsync(Settings.Company_ID, branchId.ToString(), custId, bdate, edate, Settings.AccessToken);
                 AttendListView.ItemsSource = alist;
                 FooterIsVisible = alist.Count == 0 ? true : false;
+                BindingContext = null;
+                BindingContext = this;
                 DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 if (alist.Count == 0)
                 {

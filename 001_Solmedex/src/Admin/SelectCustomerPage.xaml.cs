@@ -92,6 +92,12 @@ namespace Solmedex.Admin
 
         }
 
+        protected override bool OnBackButtonPressed()
+        {
+            _tcs?.TrySetResult(Customer);
+            return base.OnBackButtonPressed();
+        }
+
         public async Task<BranchCustomer> Show()
         {
             _tcs = new TaskCompletionSource<Model.Views.BranchCustomer>();

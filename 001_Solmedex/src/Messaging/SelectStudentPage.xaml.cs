@@ -146,7 +146,7 @@ namespace Solmedex.Messaging
                     Selecteds.Add(item);
                 }
             }
-            _tcs?.SetResult(Selecteds);
+            _tcs?.TrySetResult(Selecteds);
 
         }
         public async System.Threading.Tasks.Task<List<Recipient>> Show()
@@ -160,7 +160,7 @@ namespace Solmedex.Messaging
         {
             await navi.PopModalAsync();
 
-            _tcs?.SetResult(FirstRecipientList);
+            _tcs?.TrySetResult(FirstRecipientList);
         }
 
         private void btnSelectAll_Clicked(object sender, EventArgs e)

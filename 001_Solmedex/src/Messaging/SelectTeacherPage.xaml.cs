@@ -143,9 +143,15 @@ namespace Solmedex.Messaging
                     Selecteds.Add(item);
                 }
             }
-            _tcs?.SetResult(Selecteds);
+            _tcs?.TrySetResult(Selecteds);
 
         }
+        protected override bool OnBackButtonPressed()
+        {
+            _tcs?.TrySetResult(FirstRecipientList);
+            return base.OnBackButtonPressed();
+        }
+
         public async System.Threading.Tasks.Task<List<Recipient>> Show()
         {
             _tcs = new TaskCompletionSource<List<Recipient>>();
@@ -157,7 +163,7 @@ namespace Solmedex.Messaging
         {
             await navi.PopModalAsync();
 
-            _tcs?.SetResult(FirstRecipientList);
+            _tcs?.TrySetResult(FirstRecipientList);
         }
 
         private void btnSelectAll_Clicked(object sender, EventArgs e)

@@ -104,6 +104,12 @@ namespace Solmedex.Messaging
 
         }
 
+        protected override bool OnBackButtonPressed()
+        {
+            _tcs?.TrySetResult(null);
+            return base.OnBackButtonPressed();
+        }
+
         public async Task<List<Recipient>> Show()
         {
             _tcs = new TaskCompletionSource<List<Recipient>>();
@@ -151,9 +157,8 @@ namespace Solmedex.Messaging
                         List<Classes> yourClasses = new List<Classes>();
                         yourClasses.Clear();
                         ClassesListView.ItemsSource = yourClasses;
+                        DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     }
-                        
-                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 }
                 catch (Exception ex)
                 {

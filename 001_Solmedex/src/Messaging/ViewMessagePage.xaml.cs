@@ -105,13 +105,13 @@ namespace Solmedex.Messaging
             base.OnAppearing();
             if (_firstAppearance == true)
             {
-                _firstAppearance = false;
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
                     string messsge = "اینترنت شما قطع است";
                     DependencyService.Get<IMessage>().ShortTime(messsge);
                     return;
                 }
+                _firstAppearance = false;
 
                 DependencyService.Get<ILodingPageService>().InitLoadingPage(new LoadingIndicatorPage1());
                 try

@@ -65,6 +65,7 @@ namespace Solmedex.Services
 
             var client = new HttpClient(new NativeMessageHandler());
             var response = await client.SendAsync(request);
+            response.EnsureSuccessStatusCode(); // a refused refresh keeps the stored token
             var content = await response.Content.ReadAsStringAsync();
 
             JObject jwtDynamic = JsonConvert.DeserializeObject<dynamic>(content);

@@ -37,11 +37,10 @@ namespace Solmedex.Student
 
             if (_firstAppearance)
             {
-                _firstAppearance = false; // at end of first appearance
-
                 var networkAccess = Connectivity.NetworkAccess;
                 if (networkAccess == NetworkAccess.Internet)
                 {
+                    _firstAppearance = false; // fetched once, when the network is there
 
                     await GetData();
                 }

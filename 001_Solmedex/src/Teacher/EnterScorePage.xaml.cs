@@ -192,7 +192,7 @@ namespace Solmedex.Teacher
             var txt = (sender as Entry).Text;
             
             if (txt == "")
-                return;
+                txt = "0"; // an emptied field counts as no score
             txt=txt.Replace("/","."); // For persian keyboard!!!
             double per=0 ;
            

@@ -94,10 +94,15 @@ namespace Solmedex.Teacher
 					}
 					else
 					{
-						Detail.TeacherTimeDtl_BeginTime = this.entBeginTime.Text;
-						Detail.TeacherTimeDtl_EndTime = this.entEndTime.Text;
-						Detail.TeacherTimeDtl_Day = (this.pickerDay.SelectedItem as StaticPickerModel).ID;
-						var response = await apiTeacher.UpdateTeacherTimeDtlAsync(Detail, Settings.AccessToken);
+						Edu_TeacherTimeDtl dtl = new Edu_TeacherTimeDtl
+						{
+							TeacherTimeDtl_ID = Detail.TeacherTimeDtl_ID,
+							TeacherTimeDtl_BeginTime = this.entBeginTime.Text,
+							TeacherTimeDtl_EndTime = this.entEndTime.Text,
+							TeacherTimeDtl_Day = (this.pickerDay.SelectedItem as StaticPickerModel).ID,
+							TeacherTimeDtl_TeacherTime_Ref = Detail.TeacherTimeDtl_TeacherTime_Ref
+						};
+						var response = await apiTeacher.UpdateTeacherTimeDtlAsync(dtl, Settings.AccessToken);
 						DependencyService.Get<ILodingPageService>().HideLoadingPage();
 						if (response == "1")
 						{
@@ -131,6 +136,7 @@ namespace Solmedex.Teacher
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync();
+            _tcs?.SetResult(false);
         }
          public async Task<bool> Show(Edu_TeacherTimeDtl detail,long timeId)
         {

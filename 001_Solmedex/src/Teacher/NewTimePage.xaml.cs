@@ -138,10 +138,15 @@ namespace Solmedex.Teacher
                 else
                 {
 
-                    teacherTime.TeacherTime_BeginDate = BeginDate.Value;
-                    teacherTime.TeacherTime_EndDate = EndDate.Value;
+                    Edu_TeacherTime time = new Edu_TeacherTime()
+                    {
+                        TeacherTime_ID = teacherTime.TeacherTime_ID,
+                        TeacherTime_BeginDate = BeginDate.Value,
+                        TeacherTime_EndDate = EndDate.Value,
+                        TeacherTime_Teacher_Ref = teacherTime.TeacherTime_Teacher_Ref
+                    };
 
-                    var response = await apiTeacher.UpdateTeacherTimeAsync(teacherTime, Settings.AccessToken);
+                    var response = await apiTeacher.UpdateTeacherTimeAsync(time, Settings.AccessToken);
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     if (response == "1")
                     {
@@ -174,6 +179,7 @@ namespace Solmedex.Teacher
         async void Button_Clicked_1(object sender, System.EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync();
+            _tcs?.SetResult(new Dictionary<bool, long>());
         }
 
         public async Task<Dictionary<bool, long>> Show(Edu_TeacherTime teacherTime)

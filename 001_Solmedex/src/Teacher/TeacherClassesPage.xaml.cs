@@ -139,9 +139,8 @@ namespace Solmedex.Teacher
                         List<Classes> yourClasses = new List<Classes>();
                         yourClasses.Clear();
                         ClassesListView.ItemsSource = yourClasses;
+                        DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     }
-
-                    DependencyService.Get<ILodingPageService>().HideLoadingPage();
                 }
                 catch (Exception ex)
                 {

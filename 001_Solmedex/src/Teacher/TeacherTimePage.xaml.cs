@@ -134,7 +134,7 @@ namespace Solmedex.Teacher
             if (result.ContainsKey(true))
             {
                 await GetTimes();
-                var time = TimesList.FirstOrDefault(X => X.TeacherTime_ID == result.Values.First());
+                var time = TimesList?.FirstOrDefault(X => X.TeacherTime_ID == result.Values.First());
                 if (time != null)
                 {
                     TeacherTimeDtlPage dtlPage = new TeacherTimeDtlPage() { BindingContext = time };

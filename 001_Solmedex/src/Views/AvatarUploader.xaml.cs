@@ -122,6 +122,12 @@ namespace Solmedex.Views
             await PopupNavigation.Instance.PopAsync();
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _tcs?.TrySetResult(null);
+        }
+
         public async Task<string> Show()
         {
 

@@ -51,6 +51,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync();
+            _tcs?.SetResult(null);
         }
     }
 }

@@ -184,6 +184,7 @@ namespace Solmedex.Views
         private async void Button_Clicked_1(object sender, EventArgs e)
         {
             await PopupNavigation.Instance.PopAsync();
+            _tcs?.SetResult(false);
         }
         public async Task<Boolean> Show()
         {

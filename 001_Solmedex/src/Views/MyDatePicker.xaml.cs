@@ -147,6 +147,7 @@ namespace Solmedex.Views {
 
         private void LstYear_ItemSelected(object sender, SelectedItemChangedEventArgs e) {
             PrYear = (lstYear.SelectedItem as YearModel).YearNumber;
+            InitDayList();
             CalcNewDate();
             ScrollToDates();
         }

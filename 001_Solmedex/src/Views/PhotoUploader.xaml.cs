@@ -209,6 +209,7 @@ namespace Solmedex.Views {
 
         async private void Button_Clicked_1(object sender, EventArgs e) {
             await PopupNavigation.Instance.PopAsync(true);
+            _tcs?.SetResult(false);
         }
         async public Task<bool> Show() {
             _tcs = new TaskCompletionSource<bool>();
