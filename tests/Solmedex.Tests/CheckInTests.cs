@@ -123,6 +123,10 @@ namespace Solmedex.Tests
             Assert.Contains("AttendListView ListView: 2 items", screen);
             Assert.Contains("1. ورود | " + DateTime.Today.AddHours(8).ToShortTimeString() + " | شعبه مرکزی | 00:00:00", screen);
             Assert.Contains("2. خروج | " + DateTime.Today.AddHours(16).ToShortTimeString() + " | شعبه مرکزی | 08:00:00", screen);
+
+            // without the server the page cannot learn where the branch is, and says so
+            Offline();
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", Menu(3));
         }
     }
 }

@@ -278,7 +278,8 @@ namespace Solmedex.Tests
             Assert.Contains("22. علی محمدی | تعطیلی آموزشگاه |", screen);
         }
 
-        // A further page that cannot be loaded (the token has expired meanwhile) is reported and leaves the list usable.
+        // A further page that cannot be loaded (the token has expired meanwhile) is reported and leaves the list usable;
+        // a folder that shows with the expired token sends the user to log in.
         [Fact]
         public void AFurtherPageThatFailsToLoadIsReported()
         {
@@ -286,18 +287,23 @@ namespace Solmedex.Tests
             Twenty("ارسال ", 2);
             Twenty("حذف ", 3);
             Messages("0012345678", "1234");
-            Do("tab 2");
-            Do("tab 3");
-            Store.Tokens.Clear();
-            foreach (var tab in new[] { 3, 2, 1 })
+            var tokens = Store.Tokens.ToList();
+            foreach (var (tab, next) in new[] { (3, 1), (2, 3), (1, 2) })
             {
                 Do("tab " + tab);
+                Store.Tokens.Clear();
                 var screen = Do("more MsgListView");
                 Assert.Contains("toast: متاسفانه خطایی رخ داده است", screen);
                 Assert.Contains("MsgListView ListView: 15 items", screen);
                 Assert.DoesNotContain("LoadingIndicatorPage1", screen);
                 Assert.DoesNotContain("crash:", screen);
+                Assert.StartsWith("StudentMDPage > NavigationPage > Login", Do("tab " + next));
+                foreach (var t in tokens)
+                    Store.Tokens[t.Key] = t.Value;
+                Do("back");
             }
+            Store.Tokens.Clear();
+            Assert.StartsWith("StudentMDPage > NavigationPage > Login", Do("item MsgListView 1"));
         }
 
         [Fact]

@@ -118,6 +118,9 @@ namespace Solmedex.Tests
             screen = Do("item RoomsListView 1");
             Assert.Contains("alert \"خطا\": به علت بدهی ورود به کلاس آنلاین امکان پذیر نیست", screen);
             Assert.DoesNotContain("link:", screen);
+            Do("answer تایید");
+            Offline();
+            Assert.Contains("toast: متاسفانه خطایی رخ داده است", Do("item RoomsListView 1"));
         }
 
         [Fact]

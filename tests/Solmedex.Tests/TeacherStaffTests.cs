@@ -54,7 +54,7 @@ namespace Solmedex.Tests
             Assert.Contains("مانده: 11,160,000 | وضعیت: قبول دارم", Do("back"));
         }
 
-        // The staff shell opens the same pages; a rejection needs a reason, and cancelling the reason changes nothing.
+        // The staff shell opens the same pages; a rejection needs a reason (sent as typed), and cancelling the reason changes nothing.
         [Fact]
         public void TheStaffMemberRejectsAStatementWithAReason()
         {
@@ -68,14 +68,14 @@ namespace Solmedex.Tests
             Assert.Contains("alert \"خطا\": علت عدم تایید را وارد نمایید", Do("tap btnOK"));
             Do("answer تایید");
             Assert.Equal(0, Store.Get<Payment>(3).PersonelPayments_TeacherConfirmed);
-            Do("type entDesc اضافه کار کامل حساب نشده");
+            Do("type entDesc اضافه کار & ماموریت حساب نشده");
             Do("tap btnOK");
             screen = Do("answer بله");
             Assert.Contains("alert \"پیام\": عدم تایید محاسبه حقوق شما با موفقیت ثبت شد", screen);
             Assert.Contains("وضعیت: قبول ندارم", screen);
-            Assert.Contains("اضافه کار کامل حساب نشده", screen);
+            Assert.Contains("اضافه کار & ماموریت حساب نشده", screen);
             Assert.Equal(2, Store.Get<Payment>(3).PersonelPayments_TeacherConfirmed);
-            Assert.Equal("اضافه کار کامل حساب نشده", Store.Get<Payment>(3).PersonelPayments_Description);
+            Assert.Equal("اضافه کار & ماموریت حساب نشده", Store.Get<Payment>(3).PersonelPayments_Description);
         }
 
         [Fact]
@@ -124,9 +124,12 @@ namespace Solmedex.Tests
             Assert.Null(Store.Get<Time>(1));
             Assert.Empty(Store.L<TimeDtl>().Where(d => d.TeacherTimeDtl_TeacherTime_Ref == 1));
 
-            // with an expired token the list sends the teacher to log in again
-            Do("back");
+            // with an expired token the day list and the list send the teacher to log in again
             Store.Tokens.Clear();
+            Assert.StartsWith("TeacherMDPage > NavigationPage > Login", Do("cell TimeListView 1 cardTime"));
+            Do("back");
+            Do("back");
+            Do("back");
             Assert.StartsWith("TeacherMDPage > NavigationPage > Login", Menu(7));
         }
 

@@ -77,6 +77,7 @@ namespace Solmedex.Messaging
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     if (ex.Message.Contains("401"))
                     {
+                        await Navigation.PushAsync(new Login());
                     }
                     else
                     {

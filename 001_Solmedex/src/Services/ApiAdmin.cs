@@ -4,6 +4,7 @@ using Solmedex.Model;
 using Solmedex.Model.Tables;
 using Solmedex.Model.Views;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
@@ -15,11 +16,11 @@ namespace Solmedex.Services
 
         public async Task<long> GetAdminCompanyIDAsync(string username, string accessToken)
         {
-            HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization =
             new AuthenticationHeaderValue("Bearer", accessToken);
 
-            var result = await client.GetStringAsync(Settings.API_URL + "/api/Admin/GetAdminCompanyID?username=" + username);
+            var result = await client.GetStringAsync(Settings.API_URL + "/api/Admin/GetAdminCompanyID?username=" + WebUtility.UrlEncode(username));
 
             var headerModel = long.Parse(result);
             return headerModel;
@@ -28,12 +29,12 @@ namespace Solmedex.Services
 
         public async Task<CounterModel> GetAllBranchStatAsync(string companyId, string username, string fromDate, string toDate, string accessToken)
         {
-            HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization =
             new AuthenticationHeaderValue("Bearer", accessToken);
 
             var json = await client.GetStringAsync(Settings.API_URL + "/api/admin/GetAllBranchStat?companyId=" + companyId
-                + "&username=" + username + "&fromDate=" + fromDate + "&toDate=" + toDate);
+                + "&username=" + WebUtility.UrlEncode(username) + "&fromDate=" + fromDate + "&toDate=" + toDate);
             var headerModel = JsonConvert.DeserializeObject<CounterModel>(json);
             return headerModel;
         }
@@ -41,12 +42,12 @@ namespace Solmedex.Services
 
         public async Task<CounterModel> GetBranchStatAsync(long branchId, string username, string fromDate, string toDate, string accessToken)
         {
-            HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization =
             new AuthenticationHeaderValue("Bearer", accessToken);
 
             var json = await client.GetStringAsync(Settings.API_URL + "/api/admin/GetBranchStat?branchId=" + branchId.ToString()
-                + "&username=" + username + "&fromDate=" + fromDate + "&toDate=" + toDate);
+                + "&username=" + WebUtility.UrlEncode(username) + "&fromDate=" + fromDate + "&toDate=" + toDate);
             var headerModel = JsonConvert.DeserializeObject<CounterModel>(json);
             return headerModel;
         }
@@ -54,19 +55,19 @@ namespace Solmedex.Services
 
         public async Task<List<RegisterDateCount>> GetRegisterStatisticsReportAsync(string companyId, string username, string fromDate, string toDate, string branchId, string accessToken)
         {
-            HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization =
          new AuthenticationHeaderValue("Bearer", accessToken);
 
             var json = await client.GetStringAsync(Settings.API_URL + "/api/admin/GetRegisterStatisticsReport?companyId=" + companyId
-                + "&username=" + username + "&fromDate=" + fromDate + "&toDate=" + toDate + "&branchId=" + branchId);
+                + "&username=" + WebUtility.UrlEncode(username) + "&fromDate=" + fromDate + "&toDate=" + toDate + "&branchId=" + branchId);
             var headerModel = JsonConvert.DeserializeObject<List<RegisterDateCount>>(json);
             return headerModel;
         }
 
         public async Task<List<App_Attendance>> SelectAllAppAttendanceReportAsync(string companyId, string branchId, string customerId, string beginDate, string endDate, string accessToken)
         {
-            HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization =
            new AuthenticationHeaderValue("Bearer", accessToken);
 
@@ -78,11 +79,11 @@ namespace Solmedex.Services
 
         public async Task<List<BranchCustomer>> SelectAllBranchCustomerAsync(string companyId, string branchId, string keyword, string accessToken)
         {
-            HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
+            using HttpClient client = new HttpClient(new ModernHttpClient.NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization =
            new AuthenticationHeaderValue("Bearer", accessToken);
 
-            var json = await client.GetStringAsync(Settings.API_URL + "/api/admin/SelectAllBranchCustomer?companyId=" + companyId + "&branchId=" + branchId + "&keyword=" + keyword);
+            var json = await client.GetStringAsync(Settings.API_URL + "/api/admin/SelectAllBranchCustomer?companyId=" + companyId + "&branchId=" + branchId + "&keyword=" + WebUtility.UrlEncode(keyword));
             var headerModel = JsonConvert.DeserializeObject<List<BranchCustomer>>(json);
             return headerModel;
         }

@@ -14,7 +14,7 @@ namespace Solmedex.Services
     {
         public async Task<List<Pub_Department>> SelectAllDepartmentAsync(string customerId, int online, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllDepartment?customerId=" + customerId + "&online=" + online + "&branchId=" + branchId);
             List<Pub_Department> result = JsonConvert.DeserializeObject<List<Pub_Department>>(json);
@@ -23,7 +23,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_Term>> SelectAllTermAsync(string customerId, int online, string branchId, string departmentId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllTerm?customerId=" + customerId + "&online=" + online + "&branchId=" + branchId + "&departmentId=" + departmentId);
             List<Edu_Term> result = JsonConvert.DeserializeObject<List<Edu_Term>>(json);
@@ -32,7 +32,7 @@ namespace Solmedex.Services
 
         public async Task<List<Classes>> SelectAllClassesAsync(string companyId, string customerId, string departmentId, string termId, string branchId, string status, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllClasses?companyId=" + companyId + "&customerId=" + customerId + "&departmentId=" + departmentId + "&termId=" + termId + "&branchId=" + branchId + "&status=" + status);
             List<Classes> result = JsonConvert.DeserializeObject<List<Classes>>(json);
@@ -41,7 +41,7 @@ namespace Solmedex.Services
 
         public async Task<Classes> SelectClassAsync(string classId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectClass?classId=" + classId);
             Classes result = JsonConvert.DeserializeObject<Classes>(json);
@@ -50,7 +50,7 @@ namespace Solmedex.Services
 
         public async Task<List<ClassTimes>> SelectClassTimeAsync(string classId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectClassTime?classId=" + classId);
             List<ClassTimes> result = JsonConvert.DeserializeObject<List<ClassTimes>>(json);
@@ -59,7 +59,7 @@ namespace Solmedex.Services
 
         public async Task<List<ClassSessions>> SelectAllClassSessionsAsync(string classId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllClassSessions?classId=" + classId);
             List<ClassSessions> result = JsonConvert.DeserializeObject<List<ClassSessions>>(json);
@@ -68,7 +68,7 @@ namespace Solmedex.Services
 
         public async Task<List<ClassSessions>> SelectAllTeacherClassSessionsAsync(string classId, string customerId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllTeacherClassSessions?classId=" + classId + "&customerId=" + customerId);
             List<ClassSessions> result = JsonConvert.DeserializeObject<List<ClassSessions>>(json);
@@ -77,7 +77,7 @@ namespace Solmedex.Services
 
         public async Task<List<ClassSessionsReport>> SelectTodaySessionsAsync(string customerId, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectTodaySessions?customerId=" + customerId + "&branchId=" + branchId);
             List<ClassSessionsReport> result = JsonConvert.DeserializeObject<List<ClassSessionsReport>>(json);
@@ -86,7 +86,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> SessionConfirmAsync(string sessionId, string confirm, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent("ok");
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var result = await client.PutAsync(Settings.API_URL + "/api/Teacher/SessionConfirm?sessionId=" + sessionId + "&confirm=" + confirm, httpContent);
@@ -95,7 +95,7 @@ namespace Solmedex.Services
 
         public async Task<List<Registration>> SelectAllRegistrationAsync(string classId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllRegistration?classId=" + classId);
             List<Registration> result = JsonConvert.DeserializeObject<List<Registration>>(json);
@@ -104,7 +104,7 @@ namespace Solmedex.Services
 
         public async Task<List<Attendance>> SelectAttendanceListAsync(string classId, string sessionId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAttendanceList?classId=" + classId + "&sessionId=" + sessionId);
             List<Attendance> result = JsonConvert.DeserializeObject<List<Attendance>>(json);
@@ -113,7 +113,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> SaveAttendanceAsync(string list, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent(list);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
@@ -123,7 +123,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_Exam>> SelectAllExamAsync(string companyId, string branchId, string departmentId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllExam?companyId=" + companyId + "&branchId=" + branchId + "&departmentId=" + departmentId);
             List<Edu_Exam> result = JsonConvert.DeserializeObject<List<Edu_Exam>>(json);
@@ -132,7 +132,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_ExamScore>> SelectAllEdu_ExamScoreAsync(string examId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllEdu_ExamScore?examId=" + examId);
             List<Edu_ExamScore> result = JsonConvert.DeserializeObject<List<Edu_ExamScore>>(json);
@@ -141,7 +141,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_Score>> SelectAllEdu_ScoreAsync(string classId, string examId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllEdu_Score?classId=" + classId + "&examId=" + examId);
             List<Edu_Score> result = JsonConvert.DeserializeObject<List<Edu_Score>>(json);
@@ -150,7 +150,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> SaveScoresAsync(string list, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent(list);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
@@ -160,7 +160,7 @@ namespace Solmedex.Services
 
         public async Task<List<OnlineClass>> SelectAllOnlineClassAsync(string customerId, string departmentId, string termId, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllOnlineClass?customerId=" + customerId + "&departmentId=" + departmentId + "&termId=" + termId + "&branchId=" + branchId);
             List<OnlineClass> result = JsonConvert.DeserializeObject<List<OnlineClass>>(json);
@@ -169,7 +169,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_OnlineClass>> SelectAllClassRoomAsync(string classId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllClassRoom?classId=" + classId);
             List<Edu_OnlineClass> result = JsonConvert.DeserializeObject<List<Edu_OnlineClass>>(json);
@@ -178,7 +178,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> GetClassRoomUrlAsync(string onlineClassId, string customerId, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var result = await client.GetAsync(Settings.API_URL + "/api/Teacher/GetClassRoomUrl?onlineClassId=" + onlineClassId + "&customerId=" + customerId + "&branchId=" + branchId);
             return result;
@@ -186,7 +186,7 @@ namespace Solmedex.Services
 
         public async Task<Dictionary<string, int>> GetTeacherStatisticsAsync(string companyId, string customerId, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/GetTeacherStatistics?companyId=" + companyId + "&customerId=" + customerId + "&branchId=" + branchId);
             Dictionary<string, int> result = JsonConvert.DeserializeObject<Dictionary<string, int>>(json);
@@ -195,7 +195,7 @@ namespace Solmedex.Services
 
         public async Task<List<PersonelPayment>> SelectAllPersonelPaymentAsync(string branchId, string customerId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllPersonelPayment?branchId=" + branchId + "&customerId=" + customerId);
             List<PersonelPayment> result = JsonConvert.DeserializeObject<List<PersonelPayment>>(json);
@@ -204,7 +204,7 @@ namespace Solmedex.Services
 
         public async Task<List<PersonelPaymentsDetails>> SelectPersonelPaymentDetailsAsync(string personelPaymentId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectPersonelPaymentDetails?personelPaymentId=" + personelPaymentId);
             List<PersonelPaymentsDetails> result = JsonConvert.DeserializeObject<List<PersonelPaymentsDetails>>(json);
@@ -213,7 +213,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_TeacherTime>> SelectAllTeacherTimeAsync(string customerId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllTeacherTime?customerId=" + customerId);
             List<Edu_TeacherTime> result = JsonConvert.DeserializeObject<List<Edu_TeacherTime>>(json);
@@ -222,7 +222,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertTeacherTimeAsync(Edu_TeacherTime time, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(time);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -233,7 +233,7 @@ namespace Solmedex.Services
 
         public async Task<string> UpdateTeacherTimeAsync(Edu_TeacherTime time, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(time);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -245,7 +245,7 @@ namespace Solmedex.Services
 
         public async Task<string> DeleteTeacherTimeAsync(string timeId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.DeleteAsync(Settings.API_URL + "/api/Teacher/DeleteTeacherTime?timeId=" + timeId);
             string result = response.Content.ReadAsStringAsync().Result.Replace("\\", "").Trim('"');
@@ -254,7 +254,7 @@ namespace Solmedex.Services
 
         public async Task<List<Edu_TeacherTimeDtl>> SelectAllTeacherTimeDtlAsync(string timeId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Teacher/SelectAllTeacherTimeDtl?timeId=" + timeId);
             List<Edu_TeacherTimeDtl> result = JsonConvert.DeserializeObject<List<Edu_TeacherTimeDtl>>(json);
@@ -263,7 +263,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertTeacherTimeDtlAsync(Edu_TeacherTimeDtl dtl, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(dtl);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -274,7 +274,7 @@ namespace Solmedex.Services
 
         public async Task<string> UpdateTeacherTimeDtlAsync(Edu_TeacherTimeDtl dtl, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(dtl);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -286,7 +286,7 @@ namespace Solmedex.Services
 
         public async Task<string> DeleteTeacherTimeDtlAsync(string timeDtlId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.DeleteAsync(Settings.API_URL + "/api/Teacher/DeleteTeacherTimeDtl?timeDtlId=" + timeDtlId);
             string result = response.Content.ReadAsStringAsync().Result.Replace("\\", "").Trim('"');

@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 
@@ -31,7 +32,7 @@ namespace Solmedex.Services
                 var request = new HttpRequestMessage(HttpMethod.Post, Settings.API_URL + "/Token");
                 request.Content = new FormUrlEncodedContent(keyValues);
 
-                var client = new HttpClient(new NativeMessageHandler());
+                using var client = new HttpClient(new NativeMessageHandler());
                 var response = await client.SendAsync(request);
                 var content = await response.Content.ReadAsStringAsync();
 
@@ -63,7 +64,7 @@ namespace Solmedex.Services
             var request = new HttpRequestMessage(HttpMethod.Post, Settings.API_URL + "/Token");
             request.Content = new FormUrlEncodedContent(keyValues);
 
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             var response = await client.SendAsync(request);
             response.EnsureSuccessStatusCode(); // a refused refresh keeps the stored token
             var content = await response.Content.ReadAsStringAsync();
@@ -78,27 +79,27 @@ namespace Solmedex.Services
 
         public async Task<Users> SelectUserInfoAsync(string username, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
-            var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUser?username=" + username);
+            var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUser?username=" + WebUtility.UrlEncode(username));
             Users result = JsonConvert.DeserializeObject<Users>(content);
             return result;
         }
 
         public async Task<List<Pub_Branch>> SelectUserBranchListAsync(string username, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
-            var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUserBranchList?username=" + username);
+            var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUserBranchList?username=" + WebUtility.UrlEncode(username));
             List<Pub_Branch> result = JsonConvert.DeserializeObject<List<Pub_Branch>>(json);
             return result;
         }
 
         public async Task<Pub_Company> SelectUser_CompanyAsync(string username, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
-            var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUser_Company?username=" + username);
+            var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUser_Company?username=" + WebUtility.UrlEncode(username));
             Pub_Company result = JsonConvert.DeserializeObject<Pub_Company>(content);
             return result;
         }
@@ -106,7 +107,7 @@ namespace Solmedex.Services
         // company
         public async Task<int> getUserCompanyCountAsync(string userId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/getUserCompanyCount?userId=" + userId);
             int result = int.Parse(content);
@@ -115,7 +116,7 @@ namespace Solmedex.Services
 
         public async Task<long> getUserCompanyIDAsync(string userId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/getUserCompanyID?userId=" + userId);
             long result = long.Parse(content);
@@ -126,7 +127,7 @@ namespace Solmedex.Services
 
         public async Task<int> getUserBranchCountAsync(string userId, long companyId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL 
                 + "/api/Account/getUserBranchCount?userId=" + userId
@@ -137,7 +138,7 @@ namespace Solmedex.Services
 
         public async Task<long> getUserCustomerIDAsync(string userId, long companyId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL 
                 + "/api/Account/getUserCustomerID?userId=" + userId
@@ -148,7 +149,7 @@ namespace Solmedex.Services
 
         public async Task<long> getUserBranchIDAsync(string userId, long companyId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL 
                 + "/api/Account/getUserBranchID?userId=" + userId
@@ -159,9 +160,9 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> SendPasswordAsync(string username)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent("ok");
-            var result = await client.PostAsync(Settings.API_URL + "/api/Account/SendPassword?username=" + username, httpContent);
+            var result = await client.PostAsync(Settings.API_URL + "/api/Account/SendPassword?username=" + WebUtility.UrlEncode(username), httpContent);
             return result;
         }
 
@@ -169,7 +170,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertMessageAsync(Pub_Message message, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(message);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -180,7 +181,7 @@ namespace Solmedex.Services
 
         public async Task<string> DeleteMessageAsync(string messageId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.DeleteAsync(Settings.API_URL + "/api/Account/DeleteMessage?messageId=" + messageId);
             string result = response.Content.ReadAsStringAsync().Result.Replace("\\", "").Trim('"');
@@ -189,7 +190,7 @@ namespace Solmedex.Services
 
         public async Task<Pub_Message> SelectMessageAsync(string messageId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectMessage?messageId=" + messageId);
             Pub_Message result = JsonConvert.DeserializeObject<Pub_Message>(content);
@@ -200,7 +201,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertMessageAttachmentAsync(Pub_MessageAttachment attachment, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(attachment);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -211,7 +212,7 @@ namespace Solmedex.Services
 
         public async Task<string> DeleteMessageAttachmentAsync(string attachmentId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.DeleteAsync(Settings.API_URL + "/api/Account/DeleteMessageAttachment?attachmentId=" + attachmentId);
             string result = response.Content.ReadAsStringAsync().Result.Replace("\\", "").Trim('"');
@@ -220,7 +221,7 @@ namespace Solmedex.Services
 
         public async Task<List<Pub_MessageAttachment>> SelectMessageAttachmentsAsync(string messageId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectMessageAttachments?messageId=" + messageId);
             List<Pub_MessageAttachment> result = JsonConvert.DeserializeObject<List<Pub_MessageAttachment>>(json);
@@ -231,7 +232,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertMessageFileAsync(Pub_MessageFile file, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(file);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -242,7 +243,7 @@ namespace Solmedex.Services
 
         public async Task<string> DeleteMessageFileAsync(string fileId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.DeleteAsync(Settings.API_URL + "/api/Account/DeleteMessageFile?fileId=" + fileId);
             string result = response.Content.ReadAsStringAsync().Result.Replace("\\", "").Trim('"');
@@ -253,7 +254,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertMessageUserAsync(Pub_MessageUser message, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(message);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -264,7 +265,7 @@ namespace Solmedex.Services
 
         public async Task<string> DeleteMessageUserAsync(string messageUserId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.DeleteAsync(Settings.API_URL + "/api/Account/DeleteMessageUser?messageUserId=" + messageUserId);
             string result = response.Content.ReadAsStringAsync().Result.Replace("\\", "").Trim('"');
@@ -275,7 +276,7 @@ namespace Solmedex.Services
 
         public async Task<List<Pub_MessageRecipient>> SelectAllMessageRecipientsAsync(string messageId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectAllMessageRecipients?messageId=" + messageId);
             List<Pub_MessageRecipient> result = JsonConvert.DeserializeObject<List<Pub_MessageRecipient>>(json);
@@ -290,7 +291,7 @@ namespace Solmedex.Services
             string isRead,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUserMessagesCount?userId=" + userId
                 + "&companyId=" + companyId + "&folder=" + folder + "&branchId=" + branchId + "&isRead=" + isRead);
@@ -300,11 +301,11 @@ namespace Solmedex.Services
 
         public async Task<long> SelectLastMessageIDAsync(string userId, string companyId, string branchId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectLastMessageID?userId=" + userId
                 + "&companyId=" + companyId + "&branchId=" + branchId);
-            int result = int.Parse(content);
+            long result = long.Parse(content);
             return result;
         }
 
@@ -319,7 +320,7 @@ namespace Solmedex.Services
             string branchId,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectUserMessages?userId=" + userId
                     + "&companyId=" + companyId + "&folder=" + folder + "&branchId=" + branchId
@@ -333,7 +334,7 @@ namespace Solmedex.Services
             string folder,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent("ok");
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.PutAsync(Settings.API_URL + "/api/Account/SetMessageFolder?messageUserId=" + messageUserId + "&folder=" + folder,
@@ -347,7 +348,7 @@ namespace Solmedex.Services
             string isRead,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent("ok");
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var response = await client.PutAsync(Settings.API_URL + "/api/Account/SetMessageRead?messageUserId=" + messageUserId + "&isRead=" + isRead,
@@ -364,7 +365,7 @@ namespace Solmedex.Services
             byte kind,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectAllRequestType?companyId=" + companyId
                 + "&student=" + student + "&teacher=" + teacher + "&personel=" + personel + "&kind=" + kind);
@@ -374,7 +375,7 @@ namespace Solmedex.Services
 
         public async Task<List<Req_RequestStatus>> SelectAllRequestStatusAsync(string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectAllRequestStatus");
             List<Req_RequestStatus> result = JsonConvert.DeserializeObject<List<Req_RequestStatus>>(json);
@@ -387,7 +388,7 @@ namespace Solmedex.Services
             long userId,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectAllRequestCount?branchId=" + branchId
                 + "&customerId=" + customerId + "&userId=" + userId);
@@ -403,7 +404,7 @@ namespace Solmedex.Services
             long userId,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectAllRequest?branchId=" + branchId
                 + "&customerId=" + customerId + "&userId=" + userId + "&pageNo=" + pageNo + "&rowCount=" + rowCount);
@@ -415,7 +416,7 @@ namespace Solmedex.Services
             string requestId,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             string content = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectRequest?requestId=" + requestId);
             Req_Request result = JsonConvert.DeserializeObject<Req_Request>(content);
@@ -424,7 +425,7 @@ namespace Solmedex.Services
 
         public async Task<HttpResponseMessage> InsertRequestAsync(Req_Request request, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(request);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -437,7 +438,7 @@ namespace Solmedex.Services
             Req_RequestComment comment,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string json = JsonConvert.SerializeObject(comment);
             HttpContent httpContent = new StringContent(json);
             httpContent.Headers.ContentType = new MediaTypeHeaderValue("application/json");
@@ -448,7 +449,7 @@ namespace Solmedex.Services
 
         public async Task<List<Req_RequestComment>> SelectAllRequestCommentAsync(string requestId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/Account/SelectAllRequestComment?requestId=" + requestId);
             List<Req_RequestComment> result = JsonConvert.DeserializeObject<List<Req_RequestComment>>(json);
@@ -460,7 +461,7 @@ namespace Solmedex.Services
             string statusId,
             string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             HttpContent httpContent = new StringContent("ok");
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
             var result = await client.PutAsync(Settings.API_URL + "/api/Account/SetRequestStatus?requestId=" + requestId + "&statusId=" + statusId,
@@ -470,7 +471,7 @@ namespace Solmedex.Services
 
         public async Task<AppModules> SelectModulesAsync(string companyId, string accessToken)
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             client.Timeout = TimeSpan.FromMinutes(5);
             var json = await client.GetStringAsync(Settings.API_URL + "/api/account/SelectModules?companyId=" + companyId);
             AppModules result = JsonConvert.DeserializeObject<AppModules>(json);
@@ -481,7 +482,7 @@ namespace Solmedex.Services
 
         public async Task<string> StudentCanEditProfileAsync()
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string content = await client.GetStringAsync(Settings.API_URL + "/api/account/StudentCanEditProfile");
             return content;
         }
@@ -490,7 +491,7 @@ namespace Solmedex.Services
 
         public async Task<string> TeacherCanEditProfileAsync()
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string content = await client.GetStringAsync(Settings.API_URL + "/api/account/TeacherCanEditProfile");
             return content;
         }
@@ -499,7 +500,7 @@ namespace Solmedex.Services
 
         public async Task<string> PersonelCanEditProfileAsync()
         {
-            var client = new HttpClient(new NativeMessageHandler());
+            using var client = new HttpClient(new NativeMessageHandler());
             string content = await client.GetStringAsync(Settings.API_URL + "/api/account/PersonelCanEditProfile");
             return content;
         }

@@ -67,7 +67,17 @@ namespace Solmedex.Student
                     await DisplayAlert("خطا",url , "تایید");
                 }
             }
-            catch (Exception ) { }
+            catch (Exception ex)
+            {
+                if (ex.Message.Contains("401"))
+                {
+                    await Navigation.PushAsync(new Login());
+                }
+                else
+                {
+                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
+                }
+            }
 			finally { DependencyService.Get<ILodingPageService>().HideLoadingPage(); }
 			
 

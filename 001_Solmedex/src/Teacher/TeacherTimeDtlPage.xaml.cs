@@ -67,6 +67,7 @@ namespace Solmedex.Teacher
                     DependencyService.Get<ILodingPageService>().HideLoadingPage();
                     if (ex.Message.Contains("401"))
                     {
+                        await Navigation.PushAsync(new Login());
                     }
                     else
                     {

@@ -72,7 +72,10 @@ namespace Solmedex.Views
                 ApiBase apiBase = new ApiBase();
                 branch = await apiBase.SelectBranchAsync(Settings.Branch_ID);
             }
-            catch { }
+            catch (Exception)
+            {
+                DependencyService.Get<IMessage>().ShortTime("متاسفانه خطایی رخ داده است");
+            }
 
             CrossGeolocator.Current.PositionChanged -= Current_PositionChanged;
             CrossGeolocator.Current.PositionChanged += Current_PositionChanged;
