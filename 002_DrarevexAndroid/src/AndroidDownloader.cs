@@ -34,6 +34,7 @@ namespace Solmedex.Droid
 
         private void Completed(object sender, AsyncCompletedEventArgs e)
         {
+            ((WebClient)sender).Dispose();
             if(e.Error !=null)
                 OnFileDownloaded?.Invoke(this, new DownloadEventArgs(false));
             else
