@@ -119,6 +119,9 @@ namespace Solmedex.Tests
             Assert.Contains("alert \"خطا\": به علت بدهی ورود به کلاس آنلاین امکان پذیر نیست", screen);
             Assert.DoesNotContain("link:", screen);
             Do("answer تایید");
+            Store.Tokens.Clear();
+            Assert.StartsWith("StudentMDPage > NavigationPage > Login", Do("item RoomsListView 1"));
+            Do("back");
             Offline();
             Assert.Contains("toast: متاسفانه خطایی رخ داده است", Do("item RoomsListView 1"));
         }

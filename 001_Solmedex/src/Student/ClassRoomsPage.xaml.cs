@@ -63,20 +63,17 @@ namespace Solmedex.Student
                 {					
 					await Launcher.OpenAsync(new Uri(url));
                 }
+                else if (response.StatusCode == System.Net.HttpStatusCode.Unauthorized)
+                {
+                    await Navigation.PushAsync(new Login());
+                }
                 else {
                     await DisplayAlert("خطا",url , "تایید");
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                if (ex.Message.Contains("401"))
-                {
-                    await Navigation.PushAsync(new Login());
-                }
-                else
-                {
-                    DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
-                }
+                DependencyService.Get<IMessage>().LongTime("متاسفانه خطایی رخ داده است");
             }
 			finally { DependencyService.Get<ILodingPageService>().HideLoadingPage(); }
 			
